@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.Assertions;
+
+namespace TeldaVel.DrawingAndColoring.Utility
+{
+	[DisallowMultipleComponent]
+	public class AdMob : MonoBehaviour { }
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+namespace com.m3839.sdk.bean
+{
+	public class HykbUser
+	{
+		private string userId;
+		private string nick;
+		private string type;
+		private string accessToken;
+
+		public HykbUser(AndroidJavaObject user)
+		{
+			this.userId = user.Call<string>("getUserId", System.Array.Empty<object>());
+			this.nick = user.Call<string>("getNick", System.Array.Empty<object>());
+			this.type = user.Call<string>("getType", System.Array.Empty<object>());
+			this.accessToken = user.Call<string>("getAccessToken", System.Array.Empty<object>());
+		}
+
+		public string getUserId()
+		{
+			return this.userId;
+		}
+
+		public string getNick()
+		{
+			return this.nick;
+		}
+
+		public string getType()
+		{
+			return this.type;
+		}
+
+		public string getAccessToken()
+		{
+			return this.accessToken;
+		}
+	}
+}
