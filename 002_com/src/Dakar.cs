@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DefaultNamespace;
 using DG.Tweening;
 using TeldaVel.DrawingAndColoring.Logic;
 using Unity.Collections;
@@ -306,6 +305,7 @@ public class PaintAnswerView : FadeableView
     void Update()
     {
         RefreshTimer();
+        UpdateMobileInputFieldPosition();
     }
 
     #endregion

@@ -960,12 +960,12 @@ public class GameStateController : MonoBehaviour
                 // Prepare stages share the lobby music. Everything after Answer falls through to
                 // the rewind track.
                 case GameStateJson.GameState.Prepare:
-                case GameStateJson.GameState.Prepare_tick:
+                case GameStateJson.GameState.PrepareTick:
                     SoundController.SwitchMusic(SoundController.MusicType.Lobby);
                     break;
-                case GameStateJson.GameState.ChooseWord:
-                case GameStateJson.GameState.Paint:
-                case GameStateJson.GameState.Answer:
+                case GameStateJson.GameState.Choosing:
+                case GameStateJson.GameState.Painting:
+                case GameStateJson.GameState.Answering:
                     SoundController.SwitchMusic(SoundController.MusicType.Gaming);
                     break;
                 default:

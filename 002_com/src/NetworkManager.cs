@@ -977,7 +977,7 @@ public class NetworkManager : MonoBehaviour
         [NotNull] object jsonSerializableObject,
         int retryCount,
         IErrorHandler errorHandler,
-        Action<object> onSucceed,
+        Action<object> onSucceed = null,
         float delay = 0
     )
     {

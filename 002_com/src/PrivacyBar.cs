@@ -1,4 +1,3 @@
-using QuickEye.UIToolkit;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -434,7 +434,7 @@ public class ReadyListView : FadeableView
         if (isOwner)
         {
             circle.RequireCircle();
-            yield return NetworkManager.ChangeRoomProperties(null, null, null, roomIsPrivate: newIsPublic == false,
+            yield return NetworkManager.ChangeRoomProperties(null, null, null, isPrivate: newIsPublic == false,
                 customProperties: newConfirmedProperty, false, errorDialog);
             circle.ReleaseCircle();
         }

@@ -208,7 +208,7 @@ public class RewindChooseView : FadeableView
     {
         circle.RequireCircle();
         isCircling = true;
-        yield return NetworkManager.SendToServer(NetworkCommand.OwnerVote.Get(selectedID), OpCode.CustomOpCode);
+        yield return NetworkManager.SendToServer(NetworkCommand.OwnerVote.Get(selectedID), 3, null);
         // OnDisable may already have released the spinner, so release only if still held.
         if (isCircling)
         {

@@ -70,7 +70,7 @@ public class RewindNode : MonoBehaviour
             nameText.text = $"{UserInfo.GetPlayerName(playerID)} <br><color=#bababa>{(isChoose ? "掉线了，服务器老哥帮忙选的" : "掉线了，服务器老哥帮忙猜的")}</color>";
         }
         else if (conformState == GameStateJson.eConfirmState.NullOnLine ||
-                 conformState == GameStateJson.eConfirmState.Null)
+                 conformState == GameStateJson.eConfirmState.None)
         {
             nameText.text = $"{UserInfo.GetPlayerName(playerID)} <br><color=#bababa>{(isChoose ? "没有选，服务器老哥帮忙选的" : "没有答，服务器老哥帮忙答的")}</color>";
         }
@@ -106,7 +106,7 @@ public class RewindNode : MonoBehaviour
             nameText.text = $"{UserInfo.GetPlayerName(playerID)} <br><color=#bababa>掉线了，服务器老哥帮忙画的</color>";
         }
         else if (conformState == GameStateJson.eConfirmState.NullOnLine ||
-                 conformState == GameStateJson.eConfirmState.Null)
+                 conformState == GameStateJson.eConfirmState.None)
         {
             nameText.text = $"{UserInfo.GetPlayerName(playerID)} <color=#bababa>交了白卷</color>";
         }

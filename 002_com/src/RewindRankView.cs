@@ -37,7 +37,7 @@ public class RewindRankView : FadeableView
         
         // Sets the shared back-to-room flag before asking the server to return.
         yield return NetworkManager.ChangePlayerProperties(req);
-        yield return NetworkManager.SendToServer(NetworkCommand.BackToRoom.Get());
+        NetworkManager.SendToServer(NetworkCommand.BackToRoom.Get());
     }
     
     public override IEnumerator FadeOut(float delay = 0, float duration = 0.25f, bool disableEventSystem = false)

@@ -87,7 +87,7 @@ public class RewindRateView : FadeableView
         userBoolMask[UserSharedBooleanType.IsVoteUp] = isVoteUp;
 
         yield return NetworkManager.ChangePlayerProperties(userBoolMask, true);
-        yield return NetworkManager.SendToServer(NetworkCommand.PlayerVote.Get(isVoteUp));
+        NetworkManager.SendToServer(NetworkCommand.PlayerVote.Get(isVoteUp));
     }
 
     /// <summary>

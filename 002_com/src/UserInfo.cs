@@ -114,7 +114,7 @@ public class UserInfo : MonoBehaviour
         userCustomDesc = "";
     }
 
-    public static UserProperties GetProperty(bool randomNew)
+    public static UserProperties GetProperty(bool randomNew = true)
     {
         // Asking for a new seed overwrites the stored one, so later calls return it too.
         if (randomNew) userProperty.userIconSeed = UnityEngine.Random.Range(int.MinValue, int.MaxValue);

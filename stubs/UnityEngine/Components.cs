@@ -1,0 +1,96 @@
+// Stand-in for Unity's AudioSource, AudioClip and CanvasGroup (called members only).
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>Sound data; only its length matters here.</summary>
+    public sealed class AudioClip : Object
+    {
+        public float length { get; private set; }
+        public int samples { get; private set; }
+        public int channels { get; private set; }
+        public int frequency { get; private set; }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+            => new AudioClip
+            {
+                m_name = name, samples = lengthSamples, channels = channels, frequency = frequency,
+                length = frequency > 0 ? (float)lengthSamples / frequency : 0f
+            };
+    }
+
+    /// <summary>
+    /// Plays nothing audible: Play counts in playCount and isPlaying holds until the clip's
+    /// length has passed (a looping or clip-less source plays until stopped).
+    /// </summary>
+    public class AudioSource : Behaviour
+    {
+        private float m_volume = 1f;
+        private bool m_playing;
+        private double m_startTime;
+
+        /// <summary>How many times Play/PlayOneShot started a sound (not Unity API: for tests).</summary>
+        public int playCount;
+
+        public AudioClip clip;
+        public bool loop;
+        public bool mute;
+        public bool playOnAwake = true;
+        public float pitch = 1f;
+
+        public float volume
+        {
+            get => m_volume;
+            set => m_volume = Mathf.Clamp01(value);
+        }
+
+        public bool isPlaying
+        {
+            get
+            {
+                if (m_playing && !loop && clip != null && Time.timeAsDouble - m_startTime >= clip.length / Math.Max(0.01f, Math.Abs(pitch)))
+                    m_playing = false;
+                return m_playing;
+            }
+        }
+
+        public float time => m_playing ? (float)(Time.timeAsDouble - m_startTime) : 0f;
+
+        public void Play()
+        {
+            if (!isActiveAndEnabled)
+            {
+                Debug.LogWarning("Can not play a disabled audio source", this);
+                return;
+            }
+            playCount++;
+            m_playing = true;
+            m_startTime = Time.timeAsDouble;
+        }
+
+        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f)
+        {
+            if (isActiveAndEnabled) playCount++;
+        }
+
+        public void Stop() => m_playing = false;
+        public void Pause() => m_playing = false;
+        public void UnPause() => m_playing = isActiveAndEnabled;
+
+        private void OnEnable()
+        {
+            if (playOnAwake && clip != null) Play();
+        }
+
+        private void OnDisable() => m_playing = false;
+    }
+
+    /// <summary>Alpha and input switches for a UI subtree.</summary>
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true;
+        public bool blocksRaycasts = true;
+        public bool ignoreParentGroups;
+    }
+}

@@ -1,0 +1,269 @@
+// Stand-in for Unity's GameObject, Component, Behaviour and MonoBehaviour (the component model).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>A scene object: a name, an active flag, a transform and components.</summary>
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_components = new List<Component>();
+        internal readonly Transform m_transform;
+        internal bool m_activeSelf = true;
+        internal bool m_activeInHierarchy;
+        internal bool m_destroying;
+        internal bool m_dontDestroyOnLoad;
+
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name)
+        {
+            m_name = name ?? "";
+            m_transform = new RectTransform { m_gameObject = this };
+            m_components.Add(m_transform);
+            EngineLoop.Register(this, false);
+            EngineLoop.RefreshActive(this);
+        }
+
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (var t in components) AddComponent(t);
+        }
+
+        /// <summary>Bare object for Instantiate: not registered, not active yet.</summary>
+        internal GameObject(GameObject cloneOf, bool raw)
+        {
+            m_transform = new RectTransform { m_gameObject = this };
+            m_components.Add(m_transform);
+        }
+
+        public Transform transform => m_transform;
+        public GameObject gameObject => this;
+        public bool activeSelf => m_activeSelf;
+        public bool activeInHierarchy => m_activeInHierarchy;
+
+        public void SetActive(bool value)
+        {
+            if (m_destroyed || m_activeSelf == value) return;
+            m_activeSelf = value;
+            EngineLoop.RefreshActive(this);
+        }
+
+        public bool CompareTag(string t) => tag == t;
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type type)
+        {
+            if (m_destroyed) throw new InvalidOperationException("The GameObject has been destroyed.");
+            if (typeof(Transform).IsAssignableFrom(type)) return m_transform;
+            if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type))
+            {
+                Debug.LogError($"AddComponent: {type.Name} is not a component that can be added.");
+                return null;
+            }
+            if (type.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(type) != null)
+            {
+                Debug.LogError($"Can't add component '{type.Name}' to {name} because such a component is already added.");
+                return null;
+            }
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+            }
+            var c = (Component)Activator.CreateInstance(type, true);
+            c.m_gameObject = this;
+            m_components.Add(c);
+            EngineLoop.RegisterComponent(c);
+            EngineLoop.RefreshComponent(c);
+            return c;
+        }
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in m_components)
+                if (!c.m_destroyed && type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var list = new List<T>();
+            GetComponents(list);
+            return list.ToArray();
+        }
+
+        public void GetComponents<T>(List<T> results)
+        {
+            results.Clear();
+            foreach (var c in m_components)
+                if (!c.m_destroyed && c is T t) results.Add(t);
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            Collect(this, includeInactive, list, true);
+            return list.Count > 0 ? list[0] : default;
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            Collect(this, includeInactive, list, false);
+            return list.ToArray();
+        }
+
+        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        {
+            results.Clear();
+            Collect(this, includeInactive, results, false);
+        }
+
+        public T GetComponentInParent<T>(bool includeInactive = false)
+        {
+            for (Transform t = m_transform; t != null; t = t.m_parent)
+            {
+                if (!includeInactive && !t.m_gameObject.m_activeInHierarchy) continue;
+                foreach (var c in t.m_gameObject.m_components)
+                    if (!c.m_destroyed && c is T found) return found;
+            }
+            return default;
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            for (Transform t = m_transform; t != null; t = t.m_parent)
+            {
+                if (!includeInactive && !t.m_gameObject.m_activeInHierarchy) continue;
+                foreach (var c in t.m_gameObject.m_components)
+                    if (!c.m_destroyed && c is T found) list.Add(found);
+            }
+            return list.ToArray();
+        }
+
+        /// <summary>Depth first, the object itself first; inactive objects only when asked.</summary>
+        private static bool Collect<T>(GameObject go, bool includeInactive, List<T> results, bool firstOnly)
+        {
+            if (go.m_destroyed || (!includeInactive && !go.m_activeInHierarchy)) return false;
+            foreach (var c in go.m_components)
+            {
+                if (!c.m_destroyed && c is T t)
+                {
+                    results.Add(t);
+                    if (firstOnly) return true;
+                }
+            }
+            foreach (var child in go.m_transform.m_children.ToArray())
+                if (Collect(child.m_gameObject, includeInactive, results, firstOnly) && firstOnly) return true;
+            return false;
+        }
+
+        /// <summary>First active object with this name (a path "a/b" looks under the root "a").</summary>
+        public static GameObject Find(string name)
+        {
+            foreach (var o in EngineLoop.EnumerateObjects(typeof(GameObject), false))
+            {
+                var go = (GameObject)o;
+                if (go.m_transform.m_parent == null && name.Contains('/'))
+                {
+                    var t = go.m_transform.Find(name.Substring(name.IndexOf('/') + 1));
+                    if (t != null && go.m_name == name.Substring(0, name.IndexOf('/'))) return t.gameObject;
+                }
+                else if (go.m_name == name) return go;
+            }
+            return null;
+        }
+    }
+
+    /// <summary>Something attached to a GameObject.</summary>
+    public class Component : Object
+    {
+        [NonSerialized] internal GameObject m_gameObject;
+        [NonSerialized] internal bool m_awoken, m_on, m_started;
+
+        public GameObject gameObject => m_gameObject;
+        public Transform transform => m_gameObject?.m_transform;
+
+        public string tag
+        {
+            get => m_gameObject.tag;
+            set => m_gameObject.tag = value;
+        }
+
+        public bool CompareTag(string t) => m_gameObject.tag == t;
+        public T GetComponent<T>() => m_gameObject.GetComponent<T>();
+        public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
+        public bool TryGetComponent<T>(out T component) => m_gameObject.TryGetComponent(out component);
+        public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
+        public void GetComponents<T>(List<T> results) => m_gameObject.GetComponents(results);
+        public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
+        public void GetComponentsInChildren<T>(List<T> results) => m_gameObject.GetComponentsInChildren(results);
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_gameObject.GetComponentsInChildren(includeInactive, results);
+        public T GetComponentInParent<T>(bool includeInactive = false) => m_gameObject.GetComponentInParent<T>(includeInactive);
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_gameObject.GetComponentsInParent<T>(includeInactive);
+    }
+
+    /// <summary>A component that can be enabled and disabled.</summary>
+    public class Behaviour : Component
+    {
+        [NonSerialized] internal bool m_enabled = true;
+
+        public bool enabled
+        {
+            get => m_enabled;
+            set
+            {
+                if (m_enabled == value) return;
+                m_enabled = value;
+                if (m_gameObject != null && !m_destroyed) EngineLoop.RefreshComponent(this);
+            }
+        }
+
+        public bool isActiveAndEnabled => m_enabled && m_gameObject != null && m_gameObject.m_activeInHierarchy && !m_destroyed;
+    }
+
+    /// <summary>Base of scripts: receives Unity's messages and runs coroutines.</summary>
+    public class MonoBehaviour : Behaviour
+    {
+        public bool useGUILayout { get; set; } = true;
+
+        /// <summary>
+        /// Starts the routine: it runs at once up to its first yield. As in Unity it refuses (and
+        /// logs an error) when the GameObject is inactive.
+        /// </summary>
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (m_destroyed || m_gameObject == null || !m_gameObject.m_activeInHierarchy)
+            {
+                Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!", this);
+                return null;
+            }
+            return EngineLoop.StartCoroutine(this, routine);
+        }
+
+        public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutines(this, c => c == routine);
+        public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutines(this, c => c.m_root == routine);
+        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, null);
+
+        public static void print(object message) => Debug.Log(message);
+    }
+}

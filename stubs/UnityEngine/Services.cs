@@ -1,0 +1,432 @@
+// Stand-in for Unity's services: Random, PlayerPrefs, JsonUtility, Debug, Application, SystemInfo, GUIUtility, Resources, TextAsset, ScriptableObject, SceneManagement, TouchScreenKeyboard, UnityEngine.Android.AndroidDevice.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    /// <summary>Seeded xorshift128 generator whose state can be saved and restored.</summary>
+    public static class Random
+    {
+        [Serializable]
+        public struct State
+        {
+            [SerializeField] private uint s0, s1, s2, s3;
+
+            internal static State FromSeed(int seed)
+            {
+                var st = new State { s0 = (uint)seed };
+                st.s1 = st.s0 * 1812433253u + 1u;
+                st.s2 = st.s1 * 1812433253u + 1u;
+                st.s3 = st.s2 * 1812433253u + 1u;
+                return st;
+            }
+
+            internal uint Next()
+            {
+                uint t = s0 ^ (s0 << 11);
+                s0 = s1;
+                s1 = s2;
+                s2 = s3;
+                s3 = s3 ^ (s3 >> 19) ^ t ^ (t >> 8);
+                return s3;
+            }
+        }
+
+        internal const int DefaultSeed = 0x2F6B1D;
+        private static readonly object s_lock = new object();
+        private static State s_state = State.FromSeed(DefaultSeed);
+
+        public static State state
+        {
+            get { lock (s_lock) return s_state; }
+            set { lock (s_lock) s_state = value; }
+        }
+
+        public static void InitState(int seed)
+        {
+            lock (s_lock) s_state = State.FromSeed(seed);
+        }
+
+        private static uint Next()
+        {
+            lock (s_lock) return s_state.Next();
+        }
+
+        /// <summary>0..1, both ends included.</summary>
+        public static float value => (Next() & 0x7FFFFFu) / 8388607f;
+
+        /// <summary>min inclusive, max inclusive.</summary>
+        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
+
+        /// <summary>min inclusive, max exclusive (when min &gt; max: max exclusive, min inclusive).</summary>
+        public static int Range(int minInclusive, int maxExclusive)
+        {
+            if (minInclusive < maxExclusive) return (int)(minInclusive + (long)(Next() % (ulong)((long)maxExclusive - minInclusive)));
+            if (minInclusive > maxExclusive) return (int)(minInclusive - (long)(Next() % (ulong)((long)minInclusive - maxExclusive)));
+            return minInclusive;
+        }
+
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                float a = value * 2f * Mathf.PI, r = Mathf.Sqrt(value);
+                return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Values kept in memory; Save writes them as JSON to %TEMP%/DrawGame/playerprefs.json, which
+    /// the first access reads.
+    /// </summary>
+    public static class PlayerPrefs
+    {
+        private static Dictionary<string, object> s_values;
+        private static readonly object s_lock = new object();
+
+        internal static string FilePath => Path.Combine(Path.GetTempPath(), "DrawGame", "playerprefs.json");
+
+        private static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (s_values != null) return s_values;
+                s_values = new Dictionary<string, object>();
+                try
+                {
+                    if (File.Exists(FilePath))
+                    {
+                        foreach (var p in JObject.Parse(File.ReadAllText(FilePath)).Properties())
+                        {
+                            s_values[p.Name] = p.Value.Type switch
+                            {
+                                JTokenType.Integer => (object)p.Value.Value<int>(),
+                                JTokenType.Float => p.Value.Value<float>(),
+                                _ => p.Value.Value<string>()
+                            };
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("PlayerPrefs: could not read " + FilePath + ": " + e.Message);
+                }
+                return s_values;
+            }
+        }
+
+        private static T Get<T>(string key, T defaultValue)
+        {
+            lock (s_lock) return Values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
+        }
+
+        private static void Set(string key, object value)
+        {
+            lock (s_lock) Values[key] = value;
+        }
+
+        public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
+        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
+        public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
+        public static void SetInt(string key, int value) => Set(key, value);
+        public static void SetFloat(string key, float value) => Set(key, value);
+        public static void SetString(string key, string value) => Set(key, value ?? "");
+
+        public static bool HasKey(string key)
+        {
+            lock (s_lock) return Values.ContainsKey(key);
+        }
+
+        public static void DeleteKey(string key)
+        {
+            lock (s_lock) Values.Remove(key);
+        }
+
+        public static void DeleteAll()
+        {
+            lock (s_lock) Values.Clear();
+        }
+
+        public static void Save()
+        {
+            lock (s_lock)
+            {
+                var o = new JObject();
+                foreach (var kv in Values) o[kv.Key] = JToken.FromObject(kv.Value);
+                Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                File.WriteAllText(FilePath, o.ToString(Formatting.Indented));
+            }
+        }
+    }
+
+    /// <summary>Unity's JSON: public and [SerializeField] fields (no properties), through Newtonsoft.</summary>
+    public static class JsonUtility
+    {
+        private sealed class FieldsResolver : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                var list = new List<MemberInfo>();
+                var seen = new HashSet<string>();
+                for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
+                {
+                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (f.IsDefined(typeof(NonSerializedAttribute)) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField)))) continue;
+                        if (typeof(Delegate).IsAssignableFrom(f.FieldType) || !seen.Add(f.Name)) continue;
+                        list.Add(f);
+                    }
+                }
+                return list;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var p = base.CreateProperty(member, memberSerialization);
+                p.Readable = true;
+                p.Writable = true;
+                p.Ignored = false;
+                return p;
+            }
+        }
+
+        private static readonly JsonSerializerSettings s_settings = new JsonSerializerSettings
+        {
+            ContractResolver = new FieldsResolver(),
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+        };
+
+        public static string ToJson(object obj) => ToJson(obj, false);
+
+        public static string ToJson(object obj, bool prettyPrint)
+            => obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_settings);
+
+        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
+
+        public static object FromJson(string json, Type type)
+        {
+            if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
+            return JsonConvert.DeserializeObject(json, type, s_settings);
+        }
+
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
+            if (!string.IsNullOrEmpty(json)) JsonConvert.PopulateObject(json, objectToOverwrite, s_settings);
+        }
+    }
+
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    /// <summary>Logs to the console: Log to stdout, warnings, errors and exceptions to stderr.</summary>
+    public static class Debug
+    {
+        public static bool isDebugBuild => false;
+
+        private static string Text(object message, Object context)
+            => (message?.ToString() ?? "Null") + (context is null ? "" : " [" + context.name + "]");
+
+        public static void Log(object message) => Console.Out.WriteLine(Text(message, null));
+        public static void Log(object message, Object context) => Console.Out.WriteLine(Text(message, context));
+        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
+        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + Text(message, null));
+        public static void LogWarning(object message, Object context) => Console.Error.WriteLine("Warning: " + Text(message, context));
+        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
+        public static void LogError(object message) => Console.Error.WriteLine("Error: " + Text(message, null));
+        public static void LogError(object message, Object context) => Console.Error.WriteLine("Error: " + Text(message, context));
+        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
+        public static void LogException(Exception exception) => LogException(exception, null);
+        public static void LogException(Exception exception, Object context) => Console.Error.WriteLine("Exception: " + Text(exception, context));
+
+        public static void Assert(bool condition, object message = null)
+        {
+            if (!condition) Console.Error.WriteLine("Assertion failed: " + (message ?? ""));
+        }
+    }
+
+    public enum RuntimePlatform { WindowsEditor = 7, WindowsPlayer = 2, Android = 11, IPhonePlayer = 8, LinuxPlayer = 13 }
+
+    public enum SystemLanguage { ChineseSimplified = 40, English = 10, Unknown = 43 }
+
+    /// <summary>The running player build (not the editor).</summary>
+    public static class Application
+    {
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static bool isMobilePlatform => true;
+        public static string version => "1.0.0";
+        public static string productName => "DrawGame";
+        public static string identifier => "com.drawgame.app";
+        public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static SystemLanguage systemLanguage => SystemLanguage.ChineseSimplified;
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                string p = Path.Combine(Path.GetTempPath(), "DrawGame");
+                Directory.CreateDirectory(p);
+                return p;
+            }
+        }
+
+        public static string dataPath => AppContext.BaseDirectory;
+
+        /// <summary>Records the request in EngineLoop.QuitRequested; the host decides.</summary>
+        public static void Quit() => Quit(0);
+
+        public static void Quit(int exitCode)
+        {
+            Debug.Log("Application.Quit(" + exitCode + ")");
+            EngineLoop.QuitRequested = true;
+        }
+
+        /// <summary>Opens nothing: the URL is recorded in EngineLoop.OpenedUrls.</summary>
+        public static void OpenURL(string url)
+        {
+            Debug.Log("Application.OpenURL: " + url);
+            EngineLoop.OpenedUrls.Add(url);
+        }
+    }
+
+    public static class SystemInfo
+    {
+        private static readonly string s_id = Guid.NewGuid().ToString("N");
+
+        /// <summary>Random per process, stable within it.</summary>
+        public static string deviceUniqueIdentifier => s_id;
+        public static string deviceModel => "DrawGame stand-in device";
+        public static string operatingSystem => "Android OS 13 / API-33";
+    }
+
+    public static class GUIUtility
+    {
+        private static string s_clipboard = "";
+
+        /// <summary>The clipboard (null is stored as empty).</summary>
+        public static string systemCopyBuffer
+        {
+            get => s_clipboard;
+            set => s_clipboard = value ?? "";
+        }
+    }
+
+    /// <summary>A text or binary file shipped with the game.</summary>
+    public class TextAsset : Object
+    {
+        private readonly byte[] m_bytes;
+
+        public TextAsset() : this("") { }
+        public TextAsset(string text) => m_bytes = Encoding.UTF8.GetBytes(text ?? "");
+        internal TextAsset(byte[] bytes) => m_bytes = bytes;
+
+        public string text => Encoding.UTF8.GetString(m_bytes);
+        public byte[] bytes => (byte[])m_bytes.Clone();
+        public long dataSize => m_bytes.Length;
+        public override string ToString() => text;
+    }
+
+    /// <summary>Reads text assets from &lt;app dir&gt;/Resources/&lt;path&gt;.json|.txt|.bytes.</summary>
+    public static class Resources
+    {
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
+            foreach (var ext in new[] { ".json", ".txt", ".bytes" })
+            {
+                string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
+                if (File.Exists(file)) return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+            }
+            return null;
+        }
+
+        public static void UnloadAsset(Object assetToUnload) { }
+    }
+
+    /// <summary>A data object not attached to a GameObject.</summary>
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.m_name = "";
+            EngineLoop.Send(so, "Awake");
+            EngineLoop.Send(so, "OnEnable");
+            return so;
+        }
+    }
+
+    /// <summary>A background operation: a scene load.</summary>
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool allowSceneActivation { get; set; } = true;
+        /// <summary>A load completes at once unless activation is held back (then it stays at 0.9).</summary>
+        public bool isDone => allowSceneActivation;
+        public float progress => isDone ? 1f : 0.9f;
+        public int priority { get; set; }
+    }
+
+    /// <summary>This device has no on-screen keyboard the game must avoid.</summary>
+    public class TouchScreenKeyboard
+    {
+        public static bool isSupported => false;
+        public static bool visible => false;
+        public static Rect area => new Rect(0, 0, 0, 0);
+        public static bool hideInput { get; set; }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    /// <summary>There is one scene: loading another just completes.</summary>
+    public static class SceneManager
+    {
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
+        {
+            Debug.Log("SceneManager.LoadSceneAsync(" + sceneBuildIndex + ")");
+            return new AsyncOperation();
+        }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        {
+            Debug.Log("SceneManager.LoadSceneAsync(" + sceneName + ")");
+            return new AsyncOperation();
+        }
+    }
+}
+
+namespace UnityEngine.Android
+{
+    public static class AndroidDevice
+    {
+        /// <summary>Recorded in EngineLoop.SustainedPerformanceMode.</summary>
+        public static void SetSustainedPerformanceMode(bool enabled) => EngineLoop.SustainedPerformanceMode = enabled;
+    }
+}
+
+namespace UnityEngine.Assertions
+{
+    internal static class AssertionsNamespace { }
+}
+
+namespace UnityEngine.Networking
+{
+    internal static class NetworkingNamespace { }
+}
