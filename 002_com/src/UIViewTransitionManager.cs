@@ -135,6 +135,8 @@ public class UIViewTransitionManager : MonoBehaviour
             startMenu.gameObject.SetActive(false);
             yield return SwitchGameState(nowGameState);
         }
+
+        eventSystem.enabled = true;
     }
 
     public IEnumerator SwitchGameState(GameStateJson nowGameState)

@@ -288,7 +288,7 @@ namespace com.unity.mgobe
             return refused ?? Ok(new JoinRoomRsp { RoomInfo = room.Info.Clone() });
         }
 
-        /// <summary>Joins the oldest open public room of the type and size; an error when there is none.</summary>
+        /// <summary>Joins the oldest open public room of the type and size; makes one when there is none.</summary>
         internal static ResponseEvent MatchRoom(string me, MatchRoomPara para)
         {
             var p = players[me];
@@ -301,7 +301,8 @@ namespace com.unity.mgobe
                 r.Info.MaxPlayers == (para?.MaxPlayers ?? 0) && r.Info.PlayerList.Count < r.Info.MaxPlayers);
             if (room == null)
             {
-                return Err(ErrNoRoomToMatch, "no room to match");
+                var made = CreateRoom(me, new CreateRoomPara { RoomName = "match", RoomType = para.RoomType, MaxPlayers = para.MaxPlayers, PlayerInfo = para.PlayerInfo });
+                return made.Code != 0 ? made : Ok(new MatchRoomRsp { RoomInfo = ((CreateRoomRsp)made.Data).RoomInfo });
             }
             AddMember(p, room, para.PlayerInfo);
             return Ok(new MatchRoomRsp { RoomInfo = room.Info.Clone() });

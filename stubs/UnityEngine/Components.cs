@@ -7,16 +7,9 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip
-            {
-                m_name = name, samples = lengthSamples, channels = channels, frequency = frequency,
-                length = frequency > 0 ? (float)lengthSamples / frequency : 0f
-            };
+            => new AudioClip { m_name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
     }
 
     /// <summary>
@@ -29,7 +22,7 @@ namespace UnityEngine
         private bool m_playing;
         private double m_startTime;
 
-        /// <summary>How many times Play/PlayOneShot started a sound (not Unity API: for tests).</summary>
+        /// <summary>How many times Play started a sound (not Unity API: for tests).</summary>
         public int playCount;
 
         public AudioClip clip;
@@ -68,14 +61,7 @@ namespace UnityEngine
             m_startTime = Time.timeAsDouble;
         }
 
-        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f)
-        {
-            if (isActiveAndEnabled) playCount++;
-        }
-
         public void Stop() => m_playing = false;
-        public void Pause() => m_playing = false;
-        public void UnPause() => m_playing = isActiveAndEnabled;
 
         private void OnEnable()
         {
@@ -91,6 +77,5 @@ namespace UnityEngine
         public float alpha = 1f;
         public bool interactable = true;
         public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
 }

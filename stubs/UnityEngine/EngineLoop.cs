@@ -14,7 +14,7 @@ namespace UnityEngine
         private static readonly List<Component> s_pendingStart = new List<Component>();
         private static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         private static readonly List<(Object obj, double time)> s_destroyQueue = new List<(Object, double)>();
-        private static readonly Dictionary<(Type, string), MethodInfo> s_messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> s_messages = new Dictionary<(Type, string, int), MethodInfo>();
 
         public static int frameCount { get; private set; }
 
@@ -23,6 +23,12 @@ namespace UnityEngine
 
         /// <summary>Every URL given to Application.OpenURL, in order.</summary>
         public static List<string> OpenedUrls { get; } = new List<string>();
+
+        /// <summary>
+        /// Every exception given to Debug.LogException, including those a script message or a
+        /// coroutine threw (Unity logs those and goes on). Not Unity API: for tests.
+        /// </summary>
+        public static List<Exception> LoggedExceptions { get; } = new List<Exception>();
 
         /// <summary>Last value given to AndroidDevice.SetSustainedPerformanceMode.</summary>
         public static bool SustainedPerformanceMode { get; internal set; }
@@ -34,8 +40,10 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (var go in s_objects.ToArray())
-                if (go.m_transform.m_parent == null) DestroyNow(go);
+            // OnDestroy may create objects: repeat until nothing is left.
+            for (int pass = 0; pass < 10 && s_objects.Exists(g => !g.m_destroyed); pass++)
+                foreach (var go in s_objects.ToArray())
+                    if (go.m_transform.m_parent == null) DestroyNow(go);
             foreach (var co in s_coroutines) co.m_done = true;
             s_coroutines.Clear();
             s_objects.Clear();
@@ -46,6 +54,7 @@ namespace UnityEngine
             Time.ResetClock();
             QuitRequested = false;
             OpenedUrls.Clear();
+            lock (LoggedExceptions) LoggedExceptions.Clear();
             GUIUtility.systemCopyBuffer = "";
             Application.targetFrameRate = -1;
             SustainedPerformanceMode = false;
@@ -63,7 +72,6 @@ namespace UnityEngine
             RunStarts();
             Broadcast("Update");
             ResumeCoroutines(false);
-            RunStarts();
             Broadcast("LateUpdate");
             ResumeCoroutines(true);
             for (int i = 0; i < s_destroyQueue.Count; i++)
@@ -84,13 +92,20 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Step(deltaTime);
         }
 
-        /// <summary>Steps until condition holds (checked before each frame); false on timeout.</summary>
+        /// <summary>
+        /// Steps until condition holds (checked before each frame); false when maxSeconds of game
+        /// time passed. The game clock is kept at most 100 times ahead of real time, so work on
+        /// other threads (a request to a local stand-in server) has time to finish.
+        /// </summary>
         public static bool RunUntil(Func<bool> condition, float maxSeconds = 30f, float deltaTime = 1f / 30f)
         {
-            double end = Time.unscaledTimeAsDouble + maxSeconds;
+            double start = Time.unscaledTimeAsDouble, end = start + maxSeconds;
+            var watch = System.Diagnostics.Stopwatch.StartNew();
             while (!condition())
             {
                 if (Time.unscaledTimeAsDouble >= end - 1e-6) return false;
+                double ahead = (Time.unscaledTimeAsDouble - start) / 100.0 - watch.Elapsed.TotalSeconds;
+                if (ahead > 0.001) System.Threading.Thread.Sleep((int)(ahead * 1000));
                 Step(deltaTime);
             }
             return true;
@@ -172,7 +187,7 @@ namespace UnityEngine
             if (go.m_activeInHierarchy && !c.m_awoken)
             {
                 c.m_awoken = true;
-                s_pendingStart.Add(c);
+                if (!(c is Transform)) s_pendingStart.Add(c);
                 Send(c, "Awake");
                 if (c.m_destroyed) return;
             }
@@ -278,13 +293,13 @@ namespace UnityEngine
         /// <summary>Calls a Unity message by name (private included); exceptions are logged, as Unity does.</summary>
         internal static object Send(Object target, string message, object arg = null)
         {
-            int argc = arg == null ? 0 : 1;
-            MethodInfo m = FindMessage(target.GetType(), message, argc);
-            if (m == null && argc == 1) m = FindMessage(target.GetType(), message, 0);
+            MethodInfo m = arg == null ? null : FindMessage(target.GetType(), message, 1);
+            object[] args = m == null ? null : new[] { arg };
+            m ??= FindMessage(target.GetType(), message, 0);
             if (m == null) return null;
             try
             {
-                return m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
+                return m.Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {
@@ -297,7 +312,7 @@ namespace UnityEngine
         {
             lock (s_messages)
             {
-                if (s_messages.TryGetValue((type, name + argc), out var found)) return found;
+                if (s_messages.TryGetValue((type, name, argc), out var found)) return found;
                 for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
                 {
                     foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -310,7 +325,7 @@ namespace UnityEngine
                     }
                     if (found != null) break;
                 }
-                s_messages[(type, name + argc)] = found;
+                s_messages[(type, name, argc)] = found;
                 return found;
             }
         }
@@ -430,10 +445,7 @@ namespace UnityEngine
 
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static float time => (float)s_time;
         public static double timeAsDouble => s_time;
         public static float unscaledTime => (float)s_unscaledTime;
@@ -488,8 +500,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     /// <summary>A yield instruction that waits while keepWaiting is true (checked once a frame).</summary>
     public abstract class CustomYieldInstruction : IEnumerator

@@ -35,7 +35,7 @@ namespace UnityEngine
         }
 
         /// <summary>Bare object for Instantiate: not registered, not active yet.</summary>
-        internal GameObject(GameObject cloneOf, bool raw)
+        internal GameObject(bool forClone)
         {
             m_transform = new RectTransform { m_gameObject = this };
             m_components.Add(m_transform);
@@ -93,12 +93,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -146,18 +140,6 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-            {
-                if (!includeInactive && !t.m_gameObject.m_activeInHierarchy) continue;
-                foreach (var c in t.m_gameObject.m_components)
-                    if (!c.m_destroyed && c is T found) list.Add(found);
-            }
-            return list.ToArray();
-        }
-
         /// <summary>Depth first, the object itself first; inactive objects only when asked.</summary>
         private static bool Collect<T>(GameObject go, bool includeInactive, List<T> results, bool firstOnly)
         {
@@ -173,22 +155,6 @@ namespace UnityEngine
             foreach (var child in go.m_transform.m_children.ToArray())
                 if (Collect(child.m_gameObject, includeInactive, results, firstOnly) && firstOnly) return true;
             return false;
-        }
-
-        /// <summary>First active object with this name (a path "a/b" looks under the root "a").</summary>
-        public static GameObject Find(string name)
-        {
-            foreach (var o in EngineLoop.EnumerateObjects(typeof(GameObject), false))
-            {
-                var go = (GameObject)o;
-                if (go.m_transform.m_parent == null && name.Contains('/'))
-                {
-                    var t = go.m_transform.Find(name.Substring(name.IndexOf('/') + 1));
-                    if (t != null && go.m_name == name.Substring(0, name.IndexOf('/'))) return t.gameObject;
-                }
-                else if (go.m_name == name) return go;
-            }
-            return null;
         }
     }
 
@@ -210,7 +176,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => m_gameObject.tag == t;
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => m_gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
         public void GetComponents<T>(List<T> results) => m_gameObject.GetComponents(results);
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
@@ -218,7 +183,6 @@ namespace UnityEngine
         public void GetComponentsInChildren<T>(List<T> results) => m_gameObject.GetComponentsInChildren(results);
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_gameObject.GetComponentsInChildren(includeInactive, results);
         public T GetComponentInParent<T>(bool includeInactive = false) => m_gameObject.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_gameObject.GetComponentsInParent<T>(includeInactive);
     }
 
     /// <summary>A component that can be enabled and disabled.</summary>
@@ -243,8 +207,6 @@ namespace UnityEngine
     /// <summary>Base of scripts: receives Unity's messages and runs coroutines.</summary>
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         /// <summary>
         /// Starts the routine: it runs at once up to its first yield. As in Unity it refuses (and
         /// logs an error) when the GameObject is inactive.
@@ -263,7 +225,5 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutines(this, c => c == routine);
         public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutines(this, c => c.m_root == routine);
         public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, null);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

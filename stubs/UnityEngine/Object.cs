@@ -136,7 +136,13 @@ namespace UnityEngine
             root.m_name = srcGo.m_name + "(Clone)";
             foreach (var (src, dst) in pairs) CopyFields(src, dst, map);
 
-            root.m_transform.CopyLocalFrom(srcGo.m_transform);
+            if (parent == null || worldPositionStays)
+            {
+                // The clone starts where the original is in the world.
+                root.m_transform.m_localPosition = srcGo.m_transform.position;
+                root.m_transform.m_localRotation = srcGo.m_transform.rotation;
+                root.m_transform.m_localScale = srcGo.m_transform.lossyScale;
+            }
             if (parent != null) root.m_transform.SetParentInternal(parent, worldPositionStays);
             EngineLoop.Register(root, true);
             EngineLoop.RefreshActive(root);
@@ -145,7 +151,7 @@ namespace UnityEngine
 
         private static GameObject CloneStructure(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
         {
-            var go = new GameObject(src, true);
+            var go = new GameObject(true);
             go.m_name = src.m_name;
             go.tag = src.tag;
             go.layer = src.layer;

@@ -71,15 +71,6 @@ namespace UnityEngine
             if (minInclusive > maxExclusive) return (int)(minInclusive - (long)(Next() % (ulong)((long)minInclusive - maxExclusive)));
             return minInclusive;
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float a = value * 2f * Mathf.PI, r = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-            }
-        }
     }
 
     /// <summary>
@@ -179,7 +170,7 @@ namespace UnityEngine
                 {
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsDefined(typeof(NonSerializedAttribute)) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField)))) continue;
+                        if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField)))) continue;
                         if (typeof(Delegate).IsAssignableFrom(f.FieldType) || !seen.Add(f.Name)) continue;
                         list.Add(f);
                     }
@@ -228,46 +219,33 @@ namespace UnityEngine
     /// <summary>Logs to the console: Log to stdout, warnings, errors and exceptions to stderr.</summary>
     public static class Debug
     {
-        public static bool isDebugBuild => false;
-
         private static string Text(object message, Object context)
             => (message?.ToString() ?? "Null") + (context is null ? "" : " [" + context.name + "]");
 
         public static void Log(object message) => Console.Out.WriteLine(Text(message, null));
         public static void Log(object message, Object context) => Console.Out.WriteLine(Text(message, context));
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + Text(message, null));
         public static void LogWarning(object message, Object context) => Console.Error.WriteLine("Warning: " + Text(message, context));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + Text(message, null));
         public static void LogError(object message, Object context) => Console.Error.WriteLine("Error: " + Text(message, context));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => LogException(exception, null);
-        public static void LogException(Exception exception, Object context) => Console.Error.WriteLine("Exception: " + Text(exception, context));
-
-        public static void Assert(bool condition, object message = null)
+        public static void LogException(Exception exception, Object context)
         {
-            if (!condition) Console.Error.WriteLine("Assertion failed: " + (message ?? ""));
+            lock (EngineLoop.LoggedExceptions) EngineLoop.LoggedExceptions.Add(exception);
+            Console.Error.WriteLine("Exception: " + Text(exception, context));
         }
     }
 
-    public enum RuntimePlatform { WindowsEditor = 7, WindowsPlayer = 2, Android = 11, IPhonePlayer = 8, LinuxPlayer = 13 }
-
-    public enum SystemLanguage { ChineseSimplified = 40, English = 10, Unknown = 43 }
+    public enum RuntimePlatform { WindowsEditor = 7, Android = 11 }
 
     /// <summary>The running player build (not the editor).</summary>
     public static class Application
     {
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => true;
         public static string version => "1.0.0";
-        public static string productName => "DrawGame";
-        public static string identifier => "com.drawgame.app";
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static SystemLanguage systemLanguage => SystemLanguage.ChineseSimplified;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         public static string persistentDataPath
         {
@@ -278,8 +256,6 @@ namespace UnityEngine
                 return p;
             }
         }
-
-        public static string dataPath => AppContext.BaseDirectory;
 
         /// <summary>Records the request in EngineLoop.QuitRequested; the host decides.</summary>
         public static void Quit() => Quit(0);
@@ -304,8 +280,6 @@ namespace UnityEngine
 
         /// <summary>Random per process, stable within it.</summary>
         public static string deviceUniqueIdentifier => s_id;
-        public static string deviceModel => "DrawGame stand-in device";
-        public static string operatingSystem => "Android OS 13 / API-33";
     }
 
     public static class GUIUtility
@@ -331,7 +305,6 @@ namespace UnityEngine
 
         public string text => Encoding.UTF8.GetString(m_bytes);
         public byte[] bytes => (byte[])m_bytes.Clone();
-        public long dataSize => m_bytes.Length;
         public override string ToString() => text;
     }
 
@@ -352,8 +325,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     /// <summary>A data object not attached to a GameObject.</summary>
@@ -378,7 +349,6 @@ namespace UnityEngine
         /// <summary>A load completes at once unless activation is held back (then it stays at 0.9).</summary>
         public bool isDone => allowSceneActivation;
         public float progress => isDone ? 1f : 0.9f;
-        public int priority { get; set; }
     }
 
     /// <summary>This device has no on-screen keyboard the game must avoid.</summary>
@@ -387,7 +357,6 @@ namespace UnityEngine
         public static bool isSupported => false;
         public static bool visible => false;
         public static Rect area => new Rect(0, 0, 0, 0);
-        public static bool hideInput { get; set; }
     }
 }
 

@@ -1,14 +1,11 @@
 // Stand-in for Unity's Transform, RectTransform and RectTransformUtility (hierarchy and 3D placement).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     /// <summary>Position, rotation, scale and place in the hierarchy of a GameObject.</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform m_parent;
         [NonSerialized] internal readonly List<Transform> m_children = new List<Transform>();
@@ -24,19 +21,8 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
 
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (t.m_parent != null) t = t.m_parent;
-                return t;
-            }
-        }
-
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
-        public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
 
         public void SetParent(Transform p) => SetParent(p, true);
 
@@ -80,28 +66,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.m_parent)
-                if (t == p) return true;
-            return false;
-        }
-
-        /// <summary>Child by name, or by path "a/b".</summary>
-        public Transform Find(string n)
-        {
-            Transform cur = this;
-            foreach (var part in n.Split('/'))
-            {
-                Transform next = null;
-                foreach (var c in cur.m_children)
-                    if (c.m_gameObject.m_name == part) { next = c; break; }
-                if (next == null) return null;
-                cur = next;
-            }
-            return cur;
-        }
-
         public Vector3 localPosition
         {
             get => m_localPosition;
@@ -118,12 +82,6 @@ namespace UnityEngine
         {
             get => m_localScale;
             set => m_localScale = value;
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get => m_localRotation.eulerAngles;
-            set => m_localRotation = Quaternion.Euler(value);
         }
 
         public Vector3 position
@@ -147,18 +105,12 @@ namespace UnityEngine
         /// <summary>World scale as the product of the local scales (rotation skew ignored).</summary>
         public Vector3 lossyScale => m_parent != null ? Vector3.Scale(m_parent.lossyScale, m_localScale) : m_localScale;
 
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
-
         public Vector3 TransformPoint(Vector3 p)
         {
             for (Transform t = this; t != null; t = t.m_parent)
                 p = t.m_localRotation * Vector3.Scale(t.m_localScale, p) + t.m_localPosition;
             return p;
         }
-
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -167,27 +119,9 @@ namespace UnityEngine
             return new Vector3(Div(p.x, m_localScale.x), Div(p.y, m_localScale.y), Div(p.z, m_localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-
-        public void Translate(Vector3 d, Space relativeTo = Space.Self)
-            => position += relativeTo == Space.Self ? TransformDirection(d) : d;
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
-            => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) m_localRotation = m_localRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void SetPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            position = p;
-            rotation = r;
-        }
+        /// <summary>Rotates about the object's own axes.</summary>
+        public void Rotate(float xAngle, float yAngle, float zAngle)
+            => m_localRotation = m_localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
 
         internal virtual void CopyLocalFrom(Transform src)
         {
@@ -217,12 +151,6 @@ namespace UnityEngine
             set => m_localPosition = new Vector3(value.x, value.y, m_localPosition.z);
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get => m_localPosition;
-            set => m_localPosition = value;
-        }
-
         public Rect rect
         {
             get
@@ -236,26 +164,6 @@ namespace UnityEngine
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
         }
-
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-        {
-            Vector2 parentSize = m_parent is RectTransform p ? p.rect.size : Vector2.zero;
-            int i = (int)axis;
-            Vector2 sd = sizeDelta;
-            sd[i] = size - (anchorMax[i] - anchorMin[i]) * parentSize[i];
-            sizeDelta = sd;
-        }
-
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
-
-        public enum Axis { Horizontal, Vertical }
 
         internal override void CopyLocalFrom(Transform src)
         {
@@ -281,12 +189,6 @@ namespace UnityEngine
             Vector3 p = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
             localPoint = new Vector2(p.x, p.y);
             return true;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null)
-        {
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var lp);
-            return rect.rect.Contains(lp);
         }
     }
 }
