@@ -110,8 +110,54 @@ public static class DrawGameScene
         controller.fallbackTextures = Enumerable.Range(0, 4).Select(i => BlankSprite("Fallback" + i)).ToArray();
 
         Fill();
+        WireButtons();
         root.SetActive(true);
         return controller;
+    }
+
+    /// <summary>The buttons of the views, each calling the handler its view offers.</summary>
+    private static void WireButtons()
+    {
+        T Find<T>() where T : Component => sceneRoot.GetComponentsInChildren<T>(true).First();
+        var dialog = Find<ErrorDialog>();
+        Wire(dialog.yesButton, dialog.OnYesClicked);
+        Wire(dialog.noButton, dialog.OnNoClicked);
+        var ready = Find<ReadyListView>();
+        Wire(Part<Button>(ready, "Ready"), ready.OnReadyButtonClicked);
+        Wire(Part<Button>(ready, "Kick"), ready.OnKickButtonClicked);
+        Wire(Part<Button>(ready, "Settings"), ready.OnSettingsButtonClicked);
+        Wire(Part<Button>(ready, "Copy"), ready.OnCopyClicked);
+        Wire(Part<Button>(ready, "Back"), ready.OnBackButtonClicked);
+        foreach (var head in ready.headNodes)
+        {
+            Wire(head.gameObject.AddComponent<Button>(), head.OnClick);
+        }
+
+        foreach (var node in Find<RewindView>().rewindNodes)
+        {
+            Wire(Part<Button>(node, "Report"), node.OnReportClicked);
+        }
+
+        var report = Find<ReportWindowView>();
+        Wire(Part<Button>(report, "Report"), report.OnReportButtonClicked);
+        Wire(Part<Button>(report, "Close"), report.OnCloseButtonClicked);
+        var chat = Find<ChatView>();
+        Wire(Part<Button>(chat, "Send"), chat.OnSendClicked);
+        var search = Find<SearchRoomView>();
+        Wire(Part<Button>(search, "Confirm"), search.OnConfirmClicked);
+        Wire(Part<Button>(search, "Close"), search.OnCloseClicked);
+        var privacy = Find<FirstPrivacyWindow>();
+        Wire(Part<Button>(privacy, "Confirm"), privacy.OnConfirmClicked);
+        foreach (var window in sceneRoot.GetComponentsInChildren<AgreementWindows>(true))
+        {
+            Wire(Part<Button>(window, "Close"), window.OnCloseClicked);
+        }
+
+        var settings = Find<RoomSettingsView>();
+        Wire(Part<Button>(settings, "Confirm"), settings.OnConfirmClicked);
+        Wire(Part<Button>(settings, "Cancel"), settings.OnCancelClicked);
+        var answer = Find<PaintAnswerView>();
+        Wire(Part<Button>(answer, "Confirm"), answer.OnConfirmInput);
     }
 
     private static void BuildSound()
