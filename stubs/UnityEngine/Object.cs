@@ -109,7 +109,8 @@ namespace UnityEngine
     /// (field initialisers run) into which the serialized fields are copied (public or
     /// [SerializeField], not [NonSerialized]; for the engine stand-ins' own types every field).
     /// References to objects inside the cloned hierarchy are remapped to their clones; lists,
-    /// arrays and [Serializable] classes are copied, delegates are not.
+    /// arrays, [Serializable] classes and the stand-ins' own plain classes are copied; delegates
+    /// are not.
     /// </summary>
     internal static class Cloner
     {
@@ -252,14 +253,16 @@ namespace UnityEngine
                 result = boxed;
                 return true;
             }
-            if (type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            // [Serializable] classes are copied as Unity does; so is the plain state of the stand-ins.
+            if ((type.IsDefined(typeof(SerializableAttribute), false) || (engine && IsEngineType(type)))
+                && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
             {
                 object copy = Activator.CreateInstance(type, true);
                 CopyFields(value, copy, map, depth + 1);
                 result = copy;
                 return true;
             }
-            return engine; // other engine state is shared; other game state is not serialized by Unity
+            return engine; // other stand-in state is shared; other game state is not serialized by Unity
         }
     }
 }

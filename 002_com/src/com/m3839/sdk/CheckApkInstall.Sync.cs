@@ -1,31 +1,21 @@
-using UnityEngine;
-using System.IO;
-using System.Net;
-using System.Text;
+using System.Threading;
 
 namespace com.m3839.sdk
 {
     public partial class CheckApkInstall
     {
         /// <summary>
-        /// 同步取值守卫包名: the same request as the asynchronous HttpGet, waited on here. A failed
-        /// request gives null, as there.
+        /// 同步取值守卫包名: the asynchronous HttpGet, waited on here. A failed request gives null, as
+        /// there.
         /// </summary>
         public static PackageModel HttpGet(string host, string url, string data)
         {
             PackageModel package = null;
-            try
+            var request = HttpGet(host, url, data, _package => package = _package);
+            while (request.MoveNext())
             {
-                ServicePointManager.ServerCertificateValidationCallback = CheckValidationResult;
-                HttpWebRequest req = (HttpWebRequest)WebRequest.Create($"{host}{url}{data}");
-                req.Method = "GET";
-                req.ContentType = "application/json; charset=utf-8";
-                HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
-                StreamReader sr = new StreamReader(resp.GetResponseStream(), Encoding.UTF8);
-                string response_data = sr.ReadToEnd();
-                package = JsonUtility.FromJson<PackageModel>(response_data);
+                Thread.Sleep(1);
             }
-            catch (WebException) { }
             return package;
         }
     }
