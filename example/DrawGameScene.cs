@@ -50,9 +50,18 @@ public static class DrawGameScene
         var alert = Add<SimpleAlertView>("SimpleAlertView", false);
         alert.canvasGroup = alert.gameObject.AddComponent<CanvasGroup>();
         transition.alertView = alert;
-        Add<ConnectionCircle>("ConnectionCircle");
+        // The connecting spinner turns clockwise, a turn every two seconds, and shows while required.
+        var connection = Add<ConnectionCircle>("ConnectionCircle");
+        var spinner = Part<RotatingCircle>(connection, "Circle");
+        spinner.cachedTransform = (RectTransform)spinner.transform;
+        spinner.rotatingSpeed = -180f;
+        spinner.gameObject.SetActive(false);
+        connection.circle = spinner.gameObject;
         Add<DialogMasks>("DialogMasks");
-        Add<ErrorDialog>("ErrorDialog", false);
+        // The dialog's buttons carry their labels: a hidden button's label is off screen with it.
+        var dialog = Add<ErrorDialog>("ErrorDialog", false);
+        dialog.yesText = Part<TextMeshProUGUI>(dialog.yesButton = Part<Button>(dialog, "Yes"), "Text");
+        dialog.noText = Part<TextMeshProUGUI>(dialog.noButton = Part<Button>(dialog, "No"), "Text");
 
         // Start menu, with its start button and the privacy bar's links.
         var startMenu = Add<CanvasGroup>("StartMenu", false);
@@ -165,6 +174,20 @@ public static class DrawGameScene
         var sound = Add<SoundController>("SoundController");
         var musics = Enum.GetNames(typeof(SoundController.MusicType)).Select(n => Part<AudioSource>(sound, n)).ToList();
         var clips = Enum.GetNames(typeof(SoundController.SoundType)).Select(n => Part<AudioSource>(sound, n)).ToList();
+        // The tracks loop and start silent and off: the controller turns one on as it fades in. The
+        // sounds play once, when asked.
+        foreach (var music in musics)
+        {
+            music.clip = AudioClip.Create(music.name, 44100 * 120, 2, 44100, false);
+            music.loop = true;
+            music.volume = 0;
+            music.enabled = false;
+        }
+        foreach (var clip in clips)
+        {
+            clip.clip = AudioClip.Create(clip.name, 44100, 1, 44100, false);
+            clip.playOnAwake = false;
+        }
         Set(sound, "musics", musics);
         Set(sound, "soundClips", clips);
         // The scene's volumes: at the code's default of 0 no music could ever be heard.
@@ -179,6 +202,8 @@ public static class DrawGameScene
         roomList.transitionManager = transition;
         // The scene's refresh period: at the code's default of 0 the list would be fetched every frame.
         roomList.autoRefreshTime = 10f;
+        roomList.emptyAlert = Part<TextMeshProUGUI>(roomList, "EmptyAlert");
+        roomList.emptyAlert.text = "还没有房间，创建一个吧";
         Wire(roomList.refreshButton = Part<Button>(roomList, "Refresh"), () => roomList.TryToRefresh(0));
         Wire(roomList.prevButton = Part<Button>(roomList, "Prev"), () => roomList.TryToRefresh(-1));
         Wire(roomList.nextButton = Part<Button>(roomList, "Next"), () => roomList.TryToRefresh(1));
@@ -203,10 +228,12 @@ public static class DrawGameScene
         transition.paintView = paintView;
         controller.paintView = paintView;
 
-        // The drawing root: its first child takes the player's strokes.
-        paintView.root = Part<Transform>(paintView, "DrawingRoot");
+        // The drawing world (strokes, screenshot camera, fallback picture) is world space beside the
+        // UI, so drawings are rendered for the rewind while the paint view is hidden. The drawing
+        // root's first child takes the player's strokes.
+        paintView.root = Part<Transform>(sceneRoot, "DrawingRoot");
         var shapes = Part<Transform>(paintView.root, "Shapes");
-        paintView.screenShotCamera = Part<Camera>(paintView, "ScreenShotCamera");
+        paintView.screenShotCamera = Part<Camera>(sceneRoot, "ScreenShotCamera");
         // The screenshot camera sees only the restored strokes and the fallback picture (layer 8), on
         // white, over the -5..5 square the paint data spans.
         paintView.screenShotCamera.orthographic = true;
@@ -222,7 +249,7 @@ public static class DrawGameScene
         template.useWorldSpace = false;
         template.sharedMaterial = paintView.lineMaterials[0];
         Set(paintView.poolPenLine, "template", template);
-        paintView.fallback2DRenderer = Part<SpriteRenderer>(paintView, "Fallback");
+        paintView.fallback2DRenderer = Part<SpriteRenderer>(sceneRoot, "Fallback");
         paintView.fallback2DRenderer.enabled = false;
         paintView.fallback2DRenderer.gameObject.layer = 8;
 
@@ -288,6 +315,8 @@ public static class DrawGameScene
             node.thisTransform = (RectTransform)node.transform;
             node.canvasGroup = node.gameObject.AddComponent<CanvasGroup>();
             node.reportWindow = report;
+            // Hidden until the rewind fills them: it fills the first hidden entry.
+            node.gameObject.SetActive(false);
         }
 
         var rate = Add<RewindRateView>("RewindRateView", false);
@@ -345,7 +374,7 @@ public static class DrawGameScene
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized &&
-                            (field.GetValue(component) is not UnityEngine.Object value || value == null))
+                            (field.GetValue(component) is not { } value || value is UnityEngine.Object o && o == null))
                         {
                             var made = Make(field.FieldType, component, field.Name);
                             if (made != null)
@@ -380,6 +409,8 @@ public static class DrawGameScene
             return existing ?? Part(type, shared ? sceneRoot : owner.transform, name);
         }
 
+        // Unity's serializer never leaves an array of serializable values null: it loads empty.
+        if (type.IsArray && type.GetElementType().IsSerializable) return Array.CreateInstance(type.GetElementType(), 0);
         if (type == typeof(Sprite)) return BlankSprite(name);
         if (type == typeof(Material)) return new Material(Shader.Find(name));
         if (type == typeof(RenderTexture)) return new RenderTexture(256, 256, 0);

@@ -22,8 +22,11 @@ public sealed class Game
     public GameStateController Controller { get; private set; }
     public ErrorDialog Dialog => Controller.errorDialog;
 
-    /// <summary>A fresh scene with fresh services; the player's PlayerPrefs are kept unless cleared.</summary>
-    public static Game Build(bool clearPrefs = true)
+    /// <summary>
+    /// A fresh scene with fresh services; the player's PlayerPrefs are kept unless cleared, and the
+    /// room server's rooms and players when <paramref name="keepRooms"/> (a restart of the game).
+    /// </summary>
+    public static Game Build(bool clearPrefs = true, bool keepRooms = false)
     {
         EngineLoop.Reset();
         if (clearPrefs)
@@ -31,7 +34,11 @@ public sealed class Game
             PlayerPrefs.DeleteAll();
         }
 
-        MgobeServer.Reset();
+        if (!keepRooms)
+        {
+            MgobeServer.Reset();
+        }
+
         UnityMiddleware.Reset();
         CloudFunctionsServer.Reset();
         Program.StartServices();
@@ -39,9 +46,9 @@ public sealed class Game
     }
 
     /// <summary>Builds the scene and runs it until the licence check refuses with its dialog.</summary>
-    public static Game AtLicenceDialog(bool clearPrefs = true)
+    public static Game AtLicenceDialog(bool clearPrefs = true, bool keepRooms = false)
     {
-        var game = Build(clearPrefs);
+        var game = Build(clearPrefs, keepRooms);
         Assert.True(game.Until(() => game.Dialog.CurrentText == LicenceText), "the licence dialog did not show");
         return game;
     }
@@ -51,9 +58,9 @@ public sealed class Game
     /// away, and the steps after the check run as the start runs them (consent already given unless
     /// <paramref name="privacyConsented"/> is false).
     /// </summary>
-    public static Game BehindLicence(bool privacyConsented = true, bool clearPrefs = true)
+    public static Game BehindLicence(bool privacyConsented = true, bool clearPrefs = true, bool keepRooms = false)
     {
-        var game = AtLicenceDialog(clearPrefs);
+        var game = AtLicenceDialog(clearPrefs, keepRooms);
         if (privacyConsented)
         {
             PlayerPrefs.SetInt("privacy_first", 1);

@@ -368,8 +368,9 @@ public class GameStateController : MonoBehaviour
                             Debug.Log("收到了数据，虽然服务器时间戳太老了，但由于其包含图像，因此缓存这个图像");
                         }
 
+                        // Decoded with the next state: marking the message dirty here would replay
+                        // the held state, a second rewind entry.
                         cachedPaints[json.ThisPlayerID] = json.Paint;
-                        messageDirty = true;
                     }
                     else
                     {
@@ -878,9 +879,12 @@ public class GameStateController : MonoBehaviour
                     //清理画作记录
                     ClearRewindPaintCache();
 
-                    // The flag is reset before asking for the stage, so the wait below only ends
-                    // on a reply to this request. The screen does not switch using a stale state.
+                    // The flag is reset, and the room's stored state dropped, before asking for the
+                    // stage, so the wait below only ends on a reply to this request, taken as the
+                    // room's first message even when the stage came before (asked on returning to
+                    // the room). The screen does not switch using a stale state.
                     messageDirty = false;
+                    currentJson.Remove(room.RoomInfo.Id);
                     yield return NetworkManager.SendToServer(NetworkCommand.GetCurrentStage.Get(), 3, errorDialog);
                     while (!messageDirty)
                     {

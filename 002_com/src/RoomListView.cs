@@ -204,9 +204,8 @@ public class RoomListView : MonoBehaviour
             }
         }
 
-        // Ten rooms per page; e.g. 25 rooms gives 25/10 + 1 = 3 pages. An exact multiple such as
-        // 20 also yields 3, so the last page is empty.
-        var maxPage = bufferMaxCount.Count == 0 ? 1 : bufferMaxCount[0] / 10 + 1;
+        // Ten rooms per page, rounded up; e.g. 25 rooms give 3 pages, 20 give 2.
+        var maxPage = bufferMaxCount.Count == 0 ? 1 : (bufferMaxCount[0] + 9) / 10;
 
         var emptyRoom = buffer.Count == 0;
         emptyAlert.enabled = emptyRoom;
