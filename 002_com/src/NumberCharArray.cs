@@ -32,6 +32,8 @@ public class NumberCharArray
     /// </summary>
     public void Set(int _number, bool _comma, char _symbol)
     {
+        // Room for the number's 14 chars and the two in front.
+        InternalMakesureCapacity(16);
         Set(_number, _comma);
         startIndex--;
         array[startIndex] = ' ';

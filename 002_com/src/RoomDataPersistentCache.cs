@@ -58,11 +58,12 @@ public class RoomDataPersistentCache : MonoBehaviour
             try
             {
                 // Only roomID and leftUsers survive; the user dictionary is JsonIgnore, so it
-                // comes back null.
+                // comes back empty and the live room's online users are kept.
                 RoomDataCache cache = JsonConvert.DeserializeObject<RoomDataCache>(value);
 
                 lock (locker)
                 {
+                    if (roomData.TryGetValue(cache.roomID, out var live)) cache.user = live.user;
                     roomData[cache.roomID] = cache;
                 }
             }
@@ -293,7 +294,7 @@ public class RoomDataPersistentCache : MonoBehaviour
 
         public void ClearOnlineUsers()
         {
-            // Throws if user is null, as it is after Load.
+            // Throws if user is null; a loaded cache has one, made by the constructor.
             user.Clear();
         }
 
@@ -310,9 +311,9 @@ public class RoomDataPersistentCache : MonoBehaviour
                 {
                     leftUsers = new List<UserCache>(32);
                 }
-                // Once the list reaches capacity the oldest entry is evicted; the list only grows
-                // when it was deserialized with a larger capacity.
-                if(leftUsers.Count == leftUsers.Capacity)
+                // Once 32 are kept the oldest entry is evicted (the list's capacity is no guide: a
+                // loaded list grows to 4, 8, 16...).
+                if(leftUsers.Count >= 32)
                 {
                     leftUsers.RemoveAt(0);
                 }
