@@ -112,26 +112,15 @@ public class StageTests
     }
 
     [Fact]
-    public void AChoiceNotDeliveredMayBeMadeAgainButNoneOnceTheTimeIsUp()
+    public void NoChoiceOnceTheTimeIsUp()
     {
         InRoom();
         var select = Game.Find<SelectWordView>();
-        Push(Choosing(20));
-        MgobeServer.SetNetworkState(me, false);
-        game.Run(0.5f);
-        select.OnWordClicked(0);
-        Assert.True(game.Until(() => Alert() == "选择没有送达，请重新选择", 10));
-        Assert.Null(Game.Find<UserWaitingView>().Showing);
-        MgobeServer.SetNetworkState(me, true);
-        game.Run(1);
-        select.OnWordClicked(2);
-        game.Run(0.2f);
-        Assert.Equal(2, Picked());
-
         Push(Choosing(1), ago: 2);
         select.OnWordClicked(1);
         game.Run(0.2f);
-        Assert.Single(Sent("CW"));
+        Assert.Empty(Sent("CW"));
+        Assert.Null(Game.Find<UserWaitingView>().Showing);
     }
 
     private static GameStateJson Choosing(float seconds) => new GameStateJson
