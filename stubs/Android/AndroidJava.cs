@@ -18,7 +18,7 @@ namespace UnityEngine
     }
 
     /// <summary>A reference to a Java object (or, for <see cref="AndroidJavaClass"/>, a Java class).</summary>
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         /// <summary>The Java classes this device knows, by Java name.</summary>
         private static readonly Dictionary<string, Type> classes = new()
@@ -28,26 +28,7 @@ namespace UnityEngine
         };
 
         private readonly Type javaClass;
-        private object javaObject;
-        private bool disposed;
-
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            javaClass = FindClass(className);
-            args = ToJava(args ?? Array.Empty<object>());
-            try
-            {
-                javaObject = Activator.CreateInstance(javaClass, args);
-            }
-            catch (MissingMethodException)
-            {
-                throw new AndroidJavaException($"java.lang.NoSuchMethodError: no constructor of {className} for {args.Length} arguments");
-            }
-            catch (TargetInvocationException e)
-            {
-                throw FromJava(e.InnerException);
-            }
-        }
+        private readonly object javaObject;
 
         private protected AndroidJavaObject(Type javaClass, object javaObject)
         {
@@ -58,12 +39,12 @@ namespace UnityEngine
         /// <summary>Wraps a stand-in Java object handed to C#.</summary>
         internal static AndroidJavaObject Wrap(object javaObject)
         {
-            return javaObject == null ? null : javaObject as AndroidJavaObject ?? new AndroidJavaObject(javaObject.GetType(), javaObject);
+            return javaObject == null ? null : new AndroidJavaObject(javaObject.GetType(), javaObject);
         }
 
         private protected static Type FindClass(string className)
         {
-            if (className != null && classes.TryGetValue(className, out var type)) return type;
+            if (classes.TryGetValue(className, out var type)) return type;
             throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
         }
 
@@ -82,51 +63,24 @@ namespace UnityEngine
             return FromJava<T>(Invoke(methodName, args, true));
         }
 
-        public T Get<T>(string fieldName)
-        {
-            return FromJava<T>(GetField(fieldName, false));
-        }
-
         public T GetStatic<T>(string fieldName)
         {
-            return FromJava<T>(GetField(fieldName, true));
-        }
-
-        public void Dispose()
-        {
-            disposed = true;
-            javaObject = null;
-        }
-
-        private object Target(bool isStatic)
-        {
-            if (disposed) throw new ObjectDisposedException(nameof(AndroidJavaObject));
-            if (!isStatic && javaObject == null) throw new AndroidJavaException("java.lang.NullPointerException: instance call on a class");
-            return isStatic ? null : javaObject;
-        }
-
-        private object GetField(string name, bool isStatic)
-        {
-            object target = Target(isStatic);
-            var flags = BindingFlags.Public | (isStatic ? BindingFlags.Static : BindingFlags.Instance);
-            var field = javaClass.GetField(name, flags);
-            if (field != null) return field.GetValue(target);
-            var property = javaClass.GetProperty(name, flags);
-            if (property != null) return property.GetValue(target);
-            throw new AndroidJavaException($"java.lang.NoSuchFieldError: {javaClass.Name}.{name}");
+            var field = javaClass.GetField(fieldName, BindingFlags.Public | BindingFlags.Static)
+                ?? throw new AndroidJavaException($"java.lang.NoSuchFieldError: {javaClass.Name}.{fieldName}");
+            return FromJava<T>(field.GetValue(null));
         }
 
         private object Invoke(string name, object[] args, bool isStatic)
         {
-            object target = Target(isStatic);
-            args = ToJava(args ?? Array.Empty<object>());
-            var flags = BindingFlags.Public | (isStatic ? BindingFlags.Static : BindingFlags.Instance);
-            foreach (var method in javaClass.GetMethods(flags))
+            if (!isStatic && javaObject == null) throw new AndroidJavaException("java.lang.NullPointerException: instance call on a class");
+            // A wrapped object is handed to Java as the object itself.
+            args = Array.ConvertAll(args, a => a is AndroidJavaObject o ? o.javaObject : a);
+            foreach (var method in javaClass.GetMethods(BindingFlags.Public | (isStatic ? BindingFlags.Static : BindingFlags.Instance)))
             {
-                if (method.Name != name || !TryBind(method.GetParameters(), args, out var bound)) continue;
+                if (method.Name != name || !Binds(method, args)) continue;
                 try
                 {
-                    return method.Invoke(target, bound);
+                    return method.Invoke(javaObject, args);
                 }
                 catch (TargetInvocationException e)
                 {
@@ -137,47 +91,24 @@ namespace UnityEngine
             throw new AndroidJavaException($"java.lang.NoSuchMethodError: {javaClass.Name}.{name} for {args.Length} arguments");
         }
 
-        /// <summary>Matches arguments to parameters, converting numbers as JNI would.</summary>
-        internal static bool TryBind(ParameterInfo[] parameters, object[] args, out object[] bound)
+        /// <summary>Whether the arguments fit the method's parameters (same count, assignable types).</summary>
+        internal static bool Binds(MethodInfo method, object[] args)
         {
-            bound = null;
+            var parameters = method.GetParameters();
             if (parameters.Length != args.Length) return false;
-            var values = new object[args.Length];
             for (int i = 0; i < args.Length; i++)
             {
                 Type type = parameters[i].ParameterType;
-                object arg = args[i];
-                if (arg == null ? type.IsValueType : !type.IsInstanceOfType(arg))
-                {
-                    if (arg == null || !type.IsPrimitive || !arg.GetType().IsPrimitive) return false;
-                    arg = Convert.ChangeType(arg, type);
-                }
-
-                values[i] = arg;
+                if (args[i] == null ? type.IsValueType : !type.IsInstanceOfType(args[i])) return false;
             }
 
-            bound = values;
             return true;
-        }
-
-        /// <summary>Arguments as the Java side sees them: a wrapped object becomes the object itself.</summary>
-        private static object[] ToJava(object[] args)
-        {
-            var result = new object[args.Length];
-            for (int i = 0; i < args.Length; i++)
-            {
-                result[i] = args[i] is AndroidJavaObject o ? o.Target(false) : args[i];
-            }
-
-            return result;
         }
 
         private static T FromJava<T>(object value)
         {
-            if (value == null) return default;
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)Wrap(value);
-            if (value is T t) return t;
-            return (T)Convert.ChangeType(value, typeof(T));
+            return value == null ? default : (T)value;
         }
 
         private static Exception FromJava(Exception e)
@@ -201,42 +132,31 @@ namespace UnityEngine
     /// </summary>
     public class AndroidJavaProxy
     {
-        public readonly string javaInterfaceName;
+        private readonly string javaInterface;
 
         public AndroidJavaProxy(string javaInterface)
         {
-            javaInterfaceName = javaInterface;
+            this.javaInterface = javaInterface;
         }
 
         public virtual AndroidJavaObject Invoke(string methodName, object[] args)
         {
-            args ??= Array.Empty<object>();
-            var fromJava = new object[args.Length];
-            for (int i = 0; i < args.Length; i++)
+            // Java objects reach C# wrapped; strings and numbers as they are.
+            var fromJava = Array.ConvertAll(args, a => a == null || a is string || a.GetType().IsPrimitive ? a : AndroidJavaObject.Wrap(a));
+            foreach (var method in GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
             {
-                object arg = args[i];
-                fromJava[i] = arg == null || arg is string || arg.GetType().IsPrimitive ? arg : AndroidJavaObject.Wrap(arg);
-            }
-
-            var flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-            for (Type type = GetType(); type != null; type = type.BaseType)
-            {
-                foreach (var method in type.GetMethods(flags | BindingFlags.DeclaredOnly))
+                if (method.Name != methodName || !AndroidJavaObject.Binds(method, fromJava)) continue;
+                try
                 {
-                    if (method.Name != methodName || !AndroidJavaObject.TryBind(method.GetParameters(), fromJava, out var bound)) continue;
-                    try
-                    {
-                        object result = method.Invoke(this, bound);
-                        return result is string || result?.GetType().IsPrimitive == true ? null : AndroidJavaObject.Wrap(result);
-                    }
-                    catch (TargetInvocationException e)
-                    {
-                        ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                    }
+                    return AndroidJavaObject.Wrap(method.Invoke(this, fromJava));
+                }
+                catch (TargetInvocationException e)
+                {
+                    ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 }
             }
 
-            throw new Exception($"No such proxy method: {javaInterfaceName}.{methodName} for {args.Length} arguments");
+            throw new Exception($"No such proxy method: {javaInterface}.{methodName} for {args.Length} arguments");
         }
     }
 }

@@ -3,7 +3,6 @@
 // answers unpaid. A test may make init or login fail (FailInit, FailLogin) and put it back (Reset).
 using System;
 using System.Collections.Generic;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
@@ -124,16 +123,7 @@ namespace com.m3839.sdk.unity
         /// <summary>Never pays: answers the order back unpaid.</summary>
         public void pay(string json, AndroidJavaProxy listener)
         {
-            JObject order;
-            try
-            {
-                order = JObject.Parse(json ?? "{}");
-            }
-            catch (JsonException)
-            {
-                order = new JObject();
-            }
-
+            JObject order = JObject.Parse(json);
             var payInfo = new PayInfo((string)order["goodsName"], (int?)order["money"] ?? 0, (string)order["cpOrderId"],
                 (string)order["ext"]);
             if (user == null)

@@ -17,7 +17,7 @@ using Newtonsoft.Json.Linq;
 /// address + the function's name, answered with a JSON object whose "code" is 0 on success:
 /// <list type="bullet">
 /// <item>getBan {userId} → {code, banEnd}: the ban's end in ms since 1970, 0 when not banned or over.</item>
-/// <item>getKeyWords {name} → {code, dictionaries}: every player's dictionary names, then the name's own.</item>
+/// <item>getKeyWords {name} → {code, dictionaries}: the dictionary names (the same for every player).</item>
 /// <item>report {reporter, target, image (base64 JPEG, may be empty), roomId, reason} → {code}: kept in <see cref="Reports"/>.</item>
 /// <item>wordFilter {text} → {code, found}: the filter words in the text (spaces ignored, any case), comma-separated; empty when clean.</item>
 /// </list>
@@ -31,14 +31,12 @@ public static class CloudFunctionsServer
         public string Reporter, Target, RoomId, Reason;
         /// <summary>The decoded JPEG bytes; empty when the report had no drawing.</summary>
         public byte[] Image;
-        public DateTime ReceivedUtc;
     }
 
     private sealed class Data
     {
         public Dictionary<string, long> bans = new();
         public List<string> dictionaries = new();
-        public Dictionary<string, List<string>> playerDictionaries = new();
         public List<string> filterWords = new();
     }
 
@@ -49,14 +47,6 @@ public static class CloudFunctionsServer
 
     /// <summary>Banned user ids and their ban's end in ms since 1970; loaded from the data file, editable by a test.</summary>
     public static readonly ConcurrentDictionary<string, long> Bans = new();
-
-    /// <summary>The data file, as the build copies it beside the program.</summary>
-    public static string DataFile => Path.Combine(AppContext.BaseDirectory, "stubs", "CloudFunctions", "cloud-data.json");
-
-    public static bool IsRunning
-    {
-        get { lock (gate) return listener != null; }
-    }
 
     /// <summary>A copy of the reports received so far, oldest first.</summary>
     public static List<Report> Reports
@@ -72,7 +62,6 @@ public static class CloudFunctionsServer
             if (listener != null) return;
             if (data == null) LoadData();
             string prefix = DrawGameSettings.Setting.cloudFunctionsURL;
-            if (!prefix.EndsWith("/")) prefix += "/";
             if (!new Uri(prefix).IsLoopback)
                 throw new InvalidOperationException("The cloud functions stand-in listens on the loopback address only: " + prefix);
             var l = new HttpListener();
@@ -105,7 +94,9 @@ public static class CloudFunctionsServer
 
     private static void LoadData()
     {
-        data = JsonConvert.DeserializeObject<Data>(File.ReadAllText(DataFile)) ?? new Data();
+        // The data file, as the build copies it beside the program.
+        string file = Path.Combine(AppContext.BaseDirectory, "stubs", "CloudFunctions", "cloud-data.json");
+        data = JsonConvert.DeserializeObject<Data>(File.ReadAllText(file));
         Bans.Clear();
         foreach (var pair in data.bans) Bans[pair.Key] = pair.Value;
     }
@@ -185,15 +176,7 @@ public static class CloudFunctionsServer
                 return new JObject { ["code"] = 0, ["banEnd"] = end > now ? end : 0 };
             }
             case "getKeyWords":
-            {
-                string name = Field(request, "name", false);
-                lock (gate)
-                {
-                    var names = new List<string>(data.dictionaries);
-                    if (data.playerDictionaries.TryGetValue(name, out var own)) names.AddRange(own);
-                    return new JObject { ["code"] = 0, ["dictionaries"] = new JArray(names.Distinct()) };
-                }
-            }
+                lock (gate) return new JObject { ["code"] = 0, ["dictionaries"] = new JArray(data.dictionaries) };
             case "report":
             {
                 var report = new Report
@@ -203,7 +186,6 @@ public static class CloudFunctionsServer
                     RoomId = Field(request, "roomId"),
                     Reason = Field(request, "reason", false),
                     Image = Convert.FromBase64String(Field(request, "image", false)),
-                    ReceivedUtc = DateTime.UtcNow,
                 };
                 lock (gate) reports.Add(report);
                 return new JObject { ["code"] = 0 };

@@ -31,10 +31,10 @@ namespace DG.Tweening
         /// Shakes the value around where it was when the shake began and puts it back there at the end:
         /// about <paramref name="vibrato"/> swings per second, each turned by roughly half a circle give
         /// or take <paramref name="randomness"/> degrees, <paramref name="strength"/> far (shrinking to
-        /// nothing with <paramref name="fadeOut"/>), in the x/y plane unless z is not ignored.
+        /// nothing with <paramref name="fadeOut"/>), in the x/y plane.
         /// </summary>
         public static Tween Shake(DOGetter<Vector3> getter, DOSetter<Vector3> setter, float duration,
-            float strength = 3f, int vibrato = 10, float randomness = 90f, bool ignoreZAxis = true, bool fadeOut = true)
+            float strength, int vibrato, float randomness, bool fadeOut = true)
         {
             Vector3 start = default;
             Vector3[] points = null;
@@ -42,7 +42,7 @@ namespace DG.Tweening
                 () =>
                 {
                     start = getter();
-                    points = ShakePoints(strength, Math.Max(2, (int)(vibrato * duration)), randomness, ignoreZAxis, fadeOut);
+                    points = ShakePoints(strength, Math.Max(2, (int)(vibrato * duration)), randomness, fadeOut);
                 },
                 e =>
                 {
@@ -58,21 +58,17 @@ namespace DG.Tweening
         /// <summary>
         /// Kills every live tween whose target is <paramref name="targetOrId"/>; with
         /// <paramref name="complete"/> each first jumps to its end and fires its OnComplete.
-        /// Returns how many were killed.
         /// </summary>
-        public static int Kill(object targetOrId, bool complete = false)
+        public static void Kill(object targetOrId, bool complete)
         {
             DropIfReset();
-            int killed = 0;
             foreach (Tween tween in tweens.ToArray())
             {
-                if (tween.IsActive() && ReferenceEquals(tween.target, targetOrId))
+                if (tween.active && ReferenceEquals(tween.target, targetOrId))
                 {
                     tween.Kill(complete);
-                    killed++;
                 }
             }
-            return killed;
         }
 
         internal static Tween Make<T>(DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, Func<T, T, float, T> lerp)
@@ -88,7 +84,6 @@ namespace DG.Tweening
             if (updater == null)
             {
                 var go = new GameObject("[DOTween]");
-                go.hideFlags = HideFlags.HideAndDontSave;
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 updater = go.AddComponent<DOTweenUpdater>();
             }
@@ -104,12 +99,12 @@ namespace DG.Tweening
             for (int i = 0; i < tweens.Count; i++)
             {
                 Tween tween = tweens[i];
-                if (tween.IsActive() && tween.createdFrame != frame)
+                if (tween.active && tween.createdFrame != frame)
                 {
                     tween.Advance(deltaTime);
                 }
             }
-            tweens.RemoveAll(t => !t.IsActive());
+            tweens.RemoveAll(t => !t.active);
         }
 
         /// <summary>The updater is gone when the engine was reset: its tweens are dropped with it.</summary>
@@ -119,13 +114,13 @@ namespace DG.Tweening
             {
                 foreach (Tween tween in tweens)
                 {
-                    tween.Drop();
+                    tween.active = false;
                 }
                 tweens.Clear();
             }
         }
 
-        private static Vector3[] ShakePoints(float strength, int swings, float randomness, bool ignoreZAxis, bool fadeOut)
+        private static Vector3[] ShakePoints(float strength, int swings, float randomness, bool fadeOut)
         {
             var points = new Vector3[swings + 1];
             float angle = (float)(shakeRandom.NextDouble() * 360.0);
@@ -133,8 +128,7 @@ namespace DG.Tweening
             {
                 float size = fadeOut ? strength * (swings - i) / (swings - 1) : strength;
                 float rad = angle * MathF.PI / 180f;
-                float z = ignoreZAxis ? 0f : size * (float)(shakeRandom.NextDouble() * 2.0 - 1.0);
-                points[i] = new Vector3(MathF.Cos(rad) * size, MathF.Sin(rad) * size, z);
+                points[i] = new Vector3(MathF.Cos(rad) * size, MathF.Sin(rad) * size, 0f);
                 angle += 180f + (float)(shakeRandom.NextDouble() * 2.0 - 1.0) * randomness;
             }
             return points;

@@ -11,7 +11,6 @@ namespace DG.Tweening
     /// <summary>The eases the game uses; InFlash is approximated by an accelerating quad.</summary>
     public enum Ease
     {
-        Unset,
         Linear,
         InSine,
         OutSine,
@@ -38,7 +37,8 @@ namespace DG.Tweening
         private float delay, elapsed;
         private Ease ease = Ease.OutQuad;
         private TweenCallback onComplete;
-        private bool started, active = true, complete;
+        internal bool active = true;
+        private bool started, complete;
 
         internal Tween(float duration, Action startup, Action<float> apply)
         {
@@ -71,12 +71,8 @@ namespace DG.Tweening
             return this;
         }
 
-        public bool IsActive() => active;
-
-        public bool IsComplete() => complete;
-
         /// <summary>Kills this tween; with <paramref name="complete"/> it first jumps to its end.</summary>
-        public void Kill(bool complete = false)
+        internal void Kill(bool complete)
         {
             if (complete)
             {
@@ -88,7 +84,7 @@ namespace DG.Tweening
         /// <summary>Waits while the tween is alive and not complete.</summary>
         public CustomYieldInstruction WaitForCompletion() => new WaitForTween(this);
 
-        internal bool IsTargetGone() =>
+        private bool IsTargetGone() =>
             (target is UnityEngine.Object o && o == null) || (!ReferenceEquals(owner, null) && owner == null);
 
         internal void Advance(float deltaTime)
@@ -116,7 +112,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Jumps to the end and fires OnComplete (once); a dead target just ends it.</summary>
-        internal void Complete()
+        private void Complete()
         {
             if (!active)
             {
@@ -140,8 +136,6 @@ namespace DG.Tweening
             }
         }
 
-        internal void Drop() => active = false;
-
         private void Start()
         {
             if (!started)
@@ -152,13 +146,12 @@ namespace DG.Tweening
         }
 
         /// <summary>Eased progress for linear progress t in [0, 1]; every ease maps 0 to 0 and 1 to 1.</summary>
-        public static float Evaluate(Ease ease, float t)
+        private static float Evaluate(Ease ease, float t)
         {
             switch (ease)
             {
                 case Ease.InSine: return 1f - MathF.Cos(t * MathF.PI / 2f);
                 case Ease.OutSine: return MathF.Sin(t * MathF.PI / 2f);
-                case Ease.Unset:
                 case Ease.OutQuad: return 1f - (1f - t) * (1f - t);
                 case Ease.OutCubic: return 1f - (1f - t) * (1f - t) * (1f - t);
                 case Ease.InFlash: return t * t;

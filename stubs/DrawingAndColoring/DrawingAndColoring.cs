@@ -38,17 +38,10 @@ namespace TeldaVel.DrawingAndColoring.Logic
         /// </summary>
         public void CleanCurrentShapeScreen()
         {
-            if (shapesContainer == null)
-            {
-                return;
-            }
             foreach (LineRenderer line in shapesContainer.GetComponentsInChildren<LineRenderer>(true))
             {
-                if (line.transform != shapesContainer)
-                {
-                    line.gameObject.SetActive(false);
-                    Destroy(line.gameObject);
-                }
+                line.gameObject.SetActive(false);
+                Destroy(line.gameObject);
             }
         }
 
@@ -63,12 +56,10 @@ namespace TeldaVel.DrawingAndColoring.Logic
             go.transform.SetParent(shapesContainer, false);
             var line = go.AddComponent<LineRenderer>();
             line.useWorldSpace = false;
-            if (currentTool != null)
-            {
-                line.sharedMaterial = currentTool.material;
-            }
+            line.sharedMaterial = currentTool.material;
+            // Before a thickness is picked, strokes are 0.1 wide.
             line.startWidth = line.endWidth = currentThickness != null ? currentThickness.value : 0.1f;
-            line.startColor = line.endColor = colorManager != null ? colorManager.CurrentColor.Evaluate(0f) : Color.black;
+            line.startColor = line.endColor = colorManager.CurrentColor.Evaluate(0f);
             line.positionCount = points.Length;
             line.SetPositions(points);
             return line;
@@ -110,27 +101,17 @@ namespace TeldaVel.DrawingAndColoring.Logic
         }
     }
 
-    /// <summary>What the tool and thickness buttons call.</summary>
+    /// <summary>What the tool and thickness buttons call; they set the drawing manager's choice.</summary>
     public class UIEvents : MonoBehaviour
     {
-        public GameManager gameManager;
-
-        private GameManager Manager => gameManager != null ? gameManager : GameManager.instance;
-
         public void ToolClickEvent(Tool tool)
         {
-            if (Manager != null)
-            {
-                Manager.currentTool = tool;
-            }
+            GameManager.instance.currentTool = tool;
         }
 
         public void ThicknessSizeEvent(ThicknessSize thicknessSize)
         {
-            if (Manager != null)
-            {
-                Manager.currentThickness = thicknessSize;
-            }
+            GameManager.instance.currentThickness = thicknessSize;
         }
     }
 }

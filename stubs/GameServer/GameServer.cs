@@ -70,27 +70,10 @@ public static class GameServer
         return MgobeServer.SendFromGameSvr(roomId, null, gameStateJson);
     }
 
-    /// <summary>The room's current state text as GCS would answer it now; null when the room has none yet.</summary>
-    public static string GetState(string roomId)
-    {
-        lock (gate)
-        {
-            return roomId != null && states.TryGetValue(roomId, out var s) ? WithTime(s, NowMs()) : null;
-        }
-    }
-
     /// <summary>A command from a member of the room (called by the room server).</summary>
     internal static void Receive(string roomId, string playerId, string json)
     {
-        JObject body;
-        try
-        {
-            body = JObject.Parse(json);
-        }
-        catch (JsonException)
-        {
-            body = new JObject();
-        }
+        JObject body = JObject.Parse(json);
         string cmd = (string)body["cmd"] ?? "";
         string answer = null;
         lock (gate)

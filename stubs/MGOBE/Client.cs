@@ -32,10 +32,7 @@ namespace com.unity.mgobe
         /// </summary>
         public static void Init(GameInfoPara gameInfo, ConfigPara config, Action<ResponseEvent> callback)
         {
-            if (gameInfo != null)
-            {
-                GameInfo.Assign(gameInfo);
-            }
+            GameInfo.Assign(gameInfo);
             MgobeServer.Boot(gameInfo, id => PlayerId = id, callback);
         }
 
@@ -131,7 +128,7 @@ namespace com.unity.mgobe
         public void JoinRoom(JoinRoomPara para, Action<ResponseEvent> callback)
         {
             string roomId = RoomInfo.Id;
-            Call(me => MgobeServer.JoinRoom(me, roomId, para?.PlayerInfo), callback);
+            Call(me => MgobeServer.JoinRoom(me, roomId, para.PlayerInfo), callback);
         }
 
         public void MatchRoom(MatchRoomPara para, Action<ResponseEvent> callback) =>
@@ -140,22 +137,22 @@ namespace com.unity.mgobe
         public void LeaveRoom(Action<ResponseEvent> callback) => Call(MgobeServer.LeaveRoom, callback);
 
         public void RemovePlayer(RemovePlayerPara para, Action<ResponseEvent> callback) =>
-            Call(me => MgobeServer.RemovePlayer(me, para?.RemovePlayerId), callback);
+            Call(me => MgobeServer.RemovePlayer(me, para.RemovePlayerId), callback);
 
         public void ChangeRoom(ChangeRoomPara para, Action<ResponseEvent> callback) =>
             Call(me => MgobeServer.ChangeRoom(me, para), callback);
 
         public void ChangeCustomPlayerStatus(ChangeCustomPlayerStatusPara para, Action<ResponseEvent> callback) =>
-            Call(me => MgobeServer.ChangeStatus(me, para?.CustomPlayerStatus ?? 0), callback);
+            Call(me => MgobeServer.ChangeStatus(me, para.CustomPlayerStatus), callback);
 
         public void ChangeRoomPlayerProfile(ChangeRoomPlayerProfilePara para, Action<ResponseEvent> callback) =>
-            Call(me => MgobeServer.ChangeProfile(me, para?.CustomProfile), callback);
+            Call(me => MgobeServer.ChangeProfile(me, para.CustomProfile), callback);
 
         public void SendToClient(SendToClientPara para, Action<ResponseEvent> callback) =>
             Call(me => MgobeServer.SendToClient(me, para), callback);
 
         public void SendToGameSvr(SendToGameSvrPara para, Action<ResponseEvent> callback) =>
-            Call(me => MgobeServer.SendToGameSvr(me, para?.Data), callback);
+            Call(me => MgobeServer.SendToGameSvr(me, para.Data), callback);
 
         /// <summary>The booted player's room (GetRoomByRoomIdRsp), or an error when he is in none.</summary>
         public static void GetMyRoom(Action<ResponseEvent> callback) =>

@@ -32,7 +32,6 @@ namespace com.unity.mgobe
         public const int ErrRoomForbidJoin = 20004;
         public const int ErrNotOwner = 20005;
         public const int ErrPlayerNotInRoom = 20006;
-        public const int ErrNoRoomToMatch = 20007;
         /// <summary>Already in another room (the game uses the same code when it refuses locally).</summary>
         public const int ErrAlreadyInRoom = 20013;
 
@@ -42,7 +41,6 @@ namespace com.unity.mgobe
             /// <summary>Every broadcast (*Bst) in arrival order.</summary>
             public List<object> Broadcasts { get; } = new();
             public List<RecvFromClientBst> Chats { get; } = new();
-            public List<RecvFromGameSvrBst> FromGameSvr { get; } = new();
         }
 
         private sealed class Player
@@ -70,7 +68,7 @@ namespace com.unity.mgobe
         [ThreadStatic] private static int busy;
         [ThreadStatic] private static bool draining;
 
-        /// <summary>The server's clock (room CreateTime, the game server's times).</summary>
+        /// <summary>The server's clock (the game server's times).</summary>
         public static Func<DateTime> Now { get; set; } = () => DateTime.UtcNow;
 
         /// <summary>Forgets every room, player and the configuration; also un-inits the client and resets the game server.</summary>
@@ -135,9 +133,6 @@ namespace com.unity.mgobe
         public static ResponseEvent JoinRoomAs(string playerId, string roomId, PlayerInfoPara playerInfo) =>
             As(playerId, me => JoinRoom(me, roomId, playerInfo));
 
-        public static ResponseEvent MatchRoomAs(string playerId, MatchRoomPara para) =>
-            As(playerId, me => MatchRoom(me, para));
-
         public static ResponseEvent LeaveRoomAs(string playerId) => As(playerId, LeaveRoom);
 
         public static ResponseEvent RemovePlayerAs(string playerId, string removePlayerId) =>
@@ -149,12 +144,9 @@ namespace com.unity.mgobe
         public static ResponseEvent SetStatusAs(string playerId, ulong customPlayerStatus) =>
             As(playerId, me => ChangeStatus(me, customPlayerStatus));
 
-        public static ResponseEvent SetProfileAs(string playerId, string customProfile) =>
-            As(playerId, me => ChangeProfile(me, customProfile));
-
-        public static ResponseEvent SendChatAs(string playerId, string msg, RecvType recvType = RecvType.RoomOthers,
-            List<string> recvPlayerList = null) =>
-            As(playerId, me => SendToClient(me, new SendToClientPara { Msg = msg, RecvType = recvType, RecvPlayerList = recvPlayerList }));
+        /// <summary>A chat message to the other members.</summary>
+        public static ResponseEvent SendChatAs(string playerId, string msg) =>
+            As(playerId, me => SendToClient(me, new SendToClientPara { Msg = msg, RecvType = RecvType.RoomOthers }));
 
         public static ResponseEvent SendToGameSvrAs(string playerId, object data) =>
             As(playerId, me => SendToGameSvr(me, data));
@@ -192,7 +184,7 @@ namespace com.unity.mgobe
         /// </summary>
         public static bool SendFromGameSvr(string roomId, string playerId, string data) => Exec(() =>
         {
-            if (roomId == null || !rooms.TryGetValue(roomId, out var room))
+            if (!rooms.TryGetValue(roomId, out var room))
             {
                 return false;
             }
@@ -209,7 +201,7 @@ namespace com.unity.mgobe
         {
             Answer(Exec(() =>
             {
-                if (info == null || string.IsNullOrEmpty(info.OpenId))
+                if (string.IsNullOrEmpty(info.OpenId))
                 {
                     return Err(ErrBadParam, "boot: the open id is missing");
                 }
@@ -218,11 +210,6 @@ namespace com.unity.mgobe
                     return Err(ErrAuth, "boot refused: unknown game id or wrong secret key");
                 }
                 string id = PlayerIdOf(info.OpenId);
-                string previous = Listener.PlayerId;
-                if (previous != null && previous != id && players.TryGetValue(previous, out var old))
-                {
-                    SetOnline(old, false);
-                }
                 SetOnline(GetOrAddPlayer(id), true);
                 onBooted(id);
                 return Ok(null);
@@ -247,7 +234,7 @@ namespace com.unity.mgobe
 
         internal static ResponseEvent CreateRoom(string me, CreateRoomPara para)
         {
-            if (para == null || para.MaxPlayers == 0)
+            if (para.MaxPlayers == 0)
             {
                 return Err(ErrBadParam, "create room: MaxPlayers must be at least 1");
             }
@@ -265,7 +252,6 @@ namespace com.unity.mgobe
             {
                 Id = id, Name = para.RoomName ?? "", Type = para.RoomType ?? "", Owner = me, MaxPlayers = para.MaxPlayers,
                 IsPrivate = para.IsPrivate, CustomProperties = para.CustomProperties ?? "",
-                CreateTime = (ulong)new DateTimeOffset(DateTime.SpecifyKind(Now(), DateTimeKind.Utc)).ToUnixTimeSeconds(),
             };
             info.PlayerList.Add(NewPlayerInfo(p, para.PlayerInfo));
             rooms[id] = new RoomState { Info = info, Seq = ++roomSeq };
@@ -280,12 +266,8 @@ namespace com.unity.mgobe
             {
                 return Err(ErrRoomNotFound, "no room " + roomId);
             }
-            if (p.RoomId == roomId)
-            {
-                return Ok(new JoinRoomRsp { RoomInfo = room.Info.Clone() });
-            }
-            var refused = AddMember(p, room, playerInfo);
-            return refused ?? Ok(new JoinRoomRsp { RoomInfo = room.Info.Clone() });
+            // Joining the room he is in answers as joined.
+            return (p.RoomId == roomId ? null : AddMember(p, room, playerInfo)) ?? OkRoom(room.Info);
         }
 
         /// <summary>Joins the oldest open public room of the type and size; makes one when there is none.</summary>
@@ -297,15 +279,14 @@ namespace com.unity.mgobe
                 return Err(ErrAlreadyInRoom, "already in a room");
             }
             var room = rooms.Values.OrderBy(r => r.Seq).FirstOrDefault(r =>
-                !r.Info.IsPrivate && !r.Info.IsForbidJoin && r.Info.Type == (para?.RoomType ?? "") &&
-                r.Info.MaxPlayers == (para?.MaxPlayers ?? 0) && r.Info.PlayerList.Count < r.Info.MaxPlayers);
+                !r.Info.IsPrivate && !r.Info.IsForbidJoin && r.Info.Type == para.RoomType &&
+                r.Info.MaxPlayers == para.MaxPlayers && r.Info.PlayerList.Count < r.Info.MaxPlayers);
             if (room == null)
             {
-                var made = CreateRoom(me, new CreateRoomPara { RoomName = "match", RoomType = para.RoomType, MaxPlayers = para.MaxPlayers, PlayerInfo = para.PlayerInfo });
-                return made.Code != 0 ? made : Ok(new MatchRoomRsp { RoomInfo = ((CreateRoomRsp)made.Data).RoomInfo });
+                return CreateRoom(me, new CreateRoomPara { RoomName = "match", RoomType = para.RoomType, MaxPlayers = para.MaxPlayers, PlayerInfo = para.PlayerInfo });
             }
             AddMember(p, room, para.PlayerInfo);
-            return Ok(new MatchRoomRsp { RoomInfo = room.Info.Clone() });
+            return OkRoom(room.Info);
         }
 
         /// <summary>Leaves; the owner's role passes to the first remaining player, an empty room closes.</summary>
@@ -317,7 +298,7 @@ namespace com.unity.mgobe
             }
             var info = RemoveMember(room, players[me]);
             Broadcast(room, Members(room).Append(me), s => new LeaveRoomBst { RoomInfo = s, LeavePlayerId = me });
-            return Ok(new LeaveRoomRsp { RoomInfo = info.Clone() });
+            return OkRoom(info);
         }
 
         internal static ResponseEvent RemovePlayer(string me, string target)
@@ -336,7 +317,7 @@ namespace com.unity.mgobe
             }
             RemoveMember(room, players[target]);
             Broadcast(room, Members(room).Append(target), s => new RemovePlayerBst { RoomInfo = s, RemovePlayerId = target });
-            return Ok(new RemovePlayerRsp { RoomInfo = room.Info.Clone() });
+            return OkRoom(room.Info);
         }
 
         internal static ResponseEvent ChangeRoom(string me, ChangeRoomPara para)
@@ -344,10 +325,6 @@ namespace com.unity.mgobe
             if (!TryGetRoom(me, out var room, out var refused, ownerOnly: true))
             {
                 return refused;
-            }
-            if (para == null)
-            {
-                return Err(ErrBadParam, "change room: no parameters");
             }
             if (para.Owner != null && !Members(room).Contains(para.Owner))
             {
@@ -360,7 +337,7 @@ namespace com.unity.mgobe
             info.IsForbidJoin = para.IsForbidJoin ?? info.IsForbidJoin;
             info.CustomProperties = para.CustomProperties ?? info.CustomProperties;
             Broadcast(room, Members(room), s => new ChangeRoomBst { RoomInfo = s });
-            return Ok(new ChangeRoomRsp { RoomInfo = info.Clone() });
+            return OkRoom(info);
         }
 
         internal static ResponseEvent ChangeStatus(string me, ulong status)
@@ -370,9 +347,8 @@ namespace com.unity.mgobe
                 return refused;
             }
             room.Info.PlayerList.First(x => x.Id == me).CustomPlayerStatus = status;
-            Broadcast(room, Members(room),
-                s => new ChangeCustomPlayerStatusBst { RoomInfo = s, ChangePlayerId = me, CustomPlayerStatus = status });
-            return Ok(new ChangeCustomPlayerStatusRsp { RoomInfo = room.Info.Clone() });
+            Broadcast(room, Members(room), s => new ChangeCustomPlayerStatusBst { RoomInfo = s, ChangePlayerId = me });
+            return OkRoom(room.Info);
         }
 
         internal static ResponseEvent ChangeProfile(string me, string profile)
@@ -382,9 +358,8 @@ namespace com.unity.mgobe
                 return refused;
             }
             room.Info.PlayerList.First(x => x.Id == me).CustomProfile = profile ?? "";
-            Broadcast(room, Members(room),
-                s => new ChangeRoomPlayerProfileBst { RoomInfo = s, ChangePlayerId = me, CustomProfile = profile ?? "" });
-            return Ok(new ChangeRoomPlayerProfileRsp { RoomInfo = room.Info.Clone() });
+            Broadcast(room, Members(room), s => new ChangeRoomPlayerProfileBst { RoomInfo = s });
+            return OkRoom(room.Info);
         }
 
         internal static ResponseEvent SendToClient(string me, SendToClientPara para)
@@ -393,18 +368,9 @@ namespace com.unity.mgobe
             {
                 return refused;
             }
-            if (para == null)
-            {
-                return Err(ErrBadParam, "send to client: no parameters");
-            }
-            var to = para.RecvType switch
-            {
-                RecvType.RoomAll => Members(room),
-                RecvType.RoomOthers => Members(room).Where(id => id != me),
-                _ => Members(room).Where(id => para.RecvPlayerList?.Contains(id) == true),
-            };
-            string roomId = room.Info.Id, msg = para.Msg ?? "";
-            Broadcast(room, to.ToList(), _ => new RecvFromClientBst { RoomId = roomId, SendPlayerId = me, Msg = msg });
+            // RecvType is always RoomOthers.
+            string msg = para.Msg ?? "";
+            Broadcast(room, Members(room).Where(id => id != me), _ => new RecvFromClientBst { SendPlayerId = me, Msg = msg });
             return Ok(null);
         }
 
@@ -414,10 +380,6 @@ namespace com.unity.mgobe
             if (!TryGetRoom(me, out var room, out var refused))
             {
                 return refused;
-            }
-            if (data == null)
-            {
-                return Err(ErrBadParam, "send to game server: no data");
             }
             GameServer.Receive(room.Info.Id, me, data as string ?? JsonConvert.SerializeObject(data));
             return Ok(null);
@@ -430,14 +392,10 @@ namespace com.unity.mgobe
                 : refused;
         }
 
-        /// <summary>Public rooms of the type (all types when empty), by creation, one 1-based page.</summary>
+        /// <summary>Public rooms of the type, by creation, one 1-based page.</summary>
         internal static ResponseEvent GetRoomList(GetRoomListPara para)
         {
-            if (para == null || para.PageNo < 1 || para.PageSize < 1)
-            {
-                return Err(ErrBadParam, "room list: PageNo and PageSize must be at least 1");
-            }
-            var listed = rooms.Values.Where(r => !r.Info.IsPrivate && (string.IsNullOrEmpty(para.RoomType) || r.Info.Type == para.RoomType));
+            var listed = rooms.Values.Where(r => !r.Info.IsPrivate && r.Info.Type == para.RoomType);
             var ordered = (para.IsDesc ? listed.OrderByDescending(r => r.Seq) : listed.OrderBy(r => r.Seq)).ToList();
             var rsp = new GetRoomListRsp { Total = (ulong)ordered.Count };
             rsp.RoomList.AddRange(ordered.Skip((para.PageNo - 1) * para.PageSize).Take(para.PageSize).Select(r => r.Info.Clone()));
@@ -449,6 +407,8 @@ namespace com.unity.mgobe
         #region Internals (called under the lock)
 
         private static ResponseEvent Ok(object data) => new() { Code = 0, Msg = "ok", Data = data };
+
+        private static ResponseEvent OkRoom(RoomInfo info) => Ok(new RoomMessage { RoomInfo = info.Clone() });
 
         private static ResponseEvent Err(int code, string msg) => new() { Code = code, Msg = msg };
 
@@ -559,7 +519,6 @@ namespace com.unity.mgobe
             Id = p.Id, Name = para?.Name ?? "", CustomProfile = para?.CustomProfile ?? "",
             CustomPlayerStatus = para?.CustomPlayerStatus ?? 0,
             CommonNetworkState = p.Online ? NetworkState.CommonOnline : NetworkState.CommonOffline,
-            RelayNetworkState = NetworkState.RelayOffline,
         };
 
         /// <summary>Adds a player to a room and tells the others; the refusal, or null when joined.</summary>
@@ -631,10 +590,6 @@ namespace com.unity.mgobe
                 if (bst is RecvFromClientBst chat)
                 {
                     p.Inbox.Chats.Add(chat);
-                }
-                else if (bst is RecvFromGameSvrBst fromSvr)
-                {
-                    p.Inbox.FromGameSvr.Add(fromSvr);
                 }
             }
         }

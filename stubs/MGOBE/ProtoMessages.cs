@@ -20,7 +20,6 @@ namespace com.unity.mgobe
     {
         [OriginalName("InvalidMatchPlacementType")] InvalidMatchPlacementType = 0,
         [OriginalName("MatchPlayersPlacement")] MatchPlayersPlacement = 1,
-        [OriginalName("MatchRoomPlacement")] MatchRoomPlacement = 2,
     }
 
     /// <summary>A player's connection state as broadcast; 0 is the neutral default (not known).</summary>
@@ -44,10 +43,7 @@ namespace com.unity.mgobe
         public static MessageParser<T> Parser { get; } = new(() => new T());
 
         /// <summary>This type's entry in <see cref="ProtoReflection.Descriptor"/>, found by CLR type.</summary>
-        public static MessageDescriptor Descriptor =>
-            ProtoReflection.Descriptor.MessageTypes.First(m => m.ClrType == typeof(T));
-
-        MessageDescriptor IMessage.Descriptor => Descriptor;
+        MessageDescriptor IMessage.Descriptor => ProtoReflection.Descriptor.MessageTypes.First(m => m.ClrType == typeof(T));
 
         public T Clone()
         {
@@ -79,8 +75,6 @@ namespace com.unity.mgobe
         public override bool Equals(object other) => Equals(other as T);
 
         public override int GetHashCode() => unknownFields?.GetHashCode() ?? 1;
-
-        public override string ToString() => JsonFormatter.ToDiagnosticString(this);
     }
 
     /// <summary>A group (MGOBE's player groups); the game does not use groups.</summary>

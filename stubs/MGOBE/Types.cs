@@ -5,14 +5,13 @@
 using System.Collections.Generic;
 using Google.Protobuf;
 using Google.Protobuf.Collections;
-using Newtonsoft.Json;
 
 namespace com.unity.mgobe
 {
     public enum ConnectionType { LongConnect, ShortConnect }
 
-    /// <summary>Who receives a <see cref="Room.SendToClient"/> message.</summary>
-    public enum RecvType { RoomAll, RoomOthers, RoomSome }
+    /// <summary>Who receives a <see cref="Room.SendToClient"/> message (the game sends to the others only).</summary>
+    public enum RecvType { RoomOthers = 1 }
 
     /// <summary>The game's credentials and the player's open id, given to <see cref="Listener.Init"/>.</summary>
     public class GameInfoPara
@@ -22,12 +21,9 @@ namespace com.unity.mgobe
         public string SecretKey { get; set; } = "";
     }
 
-    /// <summary>A request signature, for games that sign on their own server instead of giving the key.</summary>
+    /// <summary>A request signature, for games that sign on their own server (this game gives the key).</summary>
     public class Signature
     {
-        public string Sign { get; set; } = "";
-        public ulong Nonce { get; set; }
-        public ulong Timestamp { get; set; }
     }
 
     /// <summary>Connection settings (kept; the in-process server needs none of them).</summary>
@@ -99,7 +95,7 @@ namespace com.unity.mgobe
     {
         public string Msg { get; set; } = "";
         public RecvType RecvType { get; set; }
-        /// <summary>The receivers when <see cref="RecvType"/> is RoomSome; read during the call only.</summary>
+        /// <summary>The receivers for another RecvType; not read for RoomOthers.</summary>
         public List<string> RecvPlayerList { get; set; }
     }
 
@@ -126,14 +122,11 @@ namespace com.unity.mgobe
         public string CustomProfile { get; set; } = "";
         public ulong CustomPlayerStatus { get; set; }
         public NetworkState CommonNetworkState { get; set; }
-        public NetworkState RelayNetworkState { get; set; }
 
         public PlayerInfo Clone() => (PlayerInfo)MemberwiseClone();
-
-        public override string ToString() => JsonConvert.SerializeObject(this);
     }
 
-    public class RoomInfo : IDeepCloneable<RoomInfo>
+    public class RoomInfo
     {
         public string Id { get; set; } = "";
         public string Name { get; set; } = "";
@@ -143,8 +136,6 @@ namespace com.unity.mgobe
         public bool IsPrivate { get; set; }
         public bool IsForbidJoin { get; set; }
         public string CustomProperties { get; set; } = "";
-        /// <summary>Seconds since 1970 (UTC).</summary>
-        public ulong CreateTime { get; set; }
         public RepeatedField<PlayerInfo> PlayerList { get; private set; } = new();
 
         public RoomInfo Clone()
@@ -153,8 +144,6 @@ namespace com.unity.mgobe
             copy.PlayerList = PlayerList.Clone();
             return copy;
         }
-
-        public override string ToString() => JsonConvert.SerializeObject(this);
     }
 
     /// <summary>The answer to a request: Code 0 is success, otherwise Msg says why.</summary>
@@ -171,8 +160,11 @@ namespace com.unity.mgobe
         public object Data { get; set; }
     }
 
-    /// <summary>Base of the broadcasts and answers that carry the room as it is after the change.</summary>
-    public abstract class RoomMessage
+    /// <summary>
+    /// The broadcasts and answers that carry the room as it is after the change; the answers the game
+    /// does not name (join, match, leave, ...) are plain RoomMessages.
+    /// </summary>
+    public class RoomMessage
     {
         public RoomInfo RoomInfo { get; set; }
     }
@@ -191,21 +183,12 @@ namespace com.unity.mgobe
         public NetworkState NetworkState { get; set; }
     }
 
-    public class ChangeCustomPlayerStatusBst : RoomMessage
-    {
-        public string ChangePlayerId { get; set; } = "";
-        public ulong CustomPlayerStatus { get; set; }
-    }
+    public class ChangeCustomPlayerStatusBst : RoomMessage { public string ChangePlayerId { get; set; } = ""; }
 
-    public class ChangeRoomPlayerProfileBst : RoomMessage
-    {
-        public string ChangePlayerId { get; set; } = "";
-        public string CustomProfile { get; set; } = "";
-    }
+    public class ChangeRoomPlayerProfileBst : RoomMessage { }
 
     public class RecvFromClientBst
     {
-        public string RoomId { get; set; } = "";
         public string SendPlayerId { get; set; } = "";
         public string Msg { get; set; } = "";
     }
@@ -218,20 +201,6 @@ namespace com.unity.mgobe
     }
 
     public class CreateRoomRsp : RoomMessage { }
-
-    public class JoinRoomRsp : RoomMessage { }
-
-    public class MatchRoomRsp : RoomMessage { }
-
-    public class LeaveRoomRsp : RoomMessage { }
-
-    public class RemovePlayerRsp : RoomMessage { }
-
-    public class ChangeRoomRsp : RoomMessage { }
-
-    public class ChangeCustomPlayerStatusRsp : RoomMessage { }
-
-    public class ChangeRoomPlayerProfileRsp : RoomMessage { }
 
     public class GetRoomByRoomIdRsp : RoomMessage { }
 

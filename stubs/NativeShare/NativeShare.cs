@@ -8,43 +8,37 @@ public class NativeShare
 {
     public enum ShareResult
     {
-        Unknown = 0,
         Shared = 1,
         NotShared = 2,
     }
 
     public delegate void ShareResultCallback(ShareResult result, string shareTarget);
 
-    private string title = string.Empty;
-    private string text = string.Empty;
-    private string url = string.Empty;
+    private string title, text, url;
     private readonly List<string> targets = new List<string>();
     private ShareResultCallback callback;
 
     public NativeShare SetTitle(string title)
     {
-        this.title = title ?? string.Empty;
+        this.title = title;
         return this;
     }
 
     public NativeShare SetText(string text)
     {
-        this.text = text ?? string.Empty;
+        this.text = text;
         return this;
     }
 
     public NativeShare SetUrl(string url)
     {
-        this.url = url ?? string.Empty;
+        this.url = url;
         return this;
     }
 
-    public NativeShare AddTarget(string androidPackageName, string androidClassName = null)
+    public NativeShare AddTarget(string androidPackageName)
     {
-        if (!string.IsNullOrEmpty(androidPackageName))
-        {
-            targets.Add(androidPackageName);
-        }
+        targets.Add(androidPackageName);
         return this;
     }
 

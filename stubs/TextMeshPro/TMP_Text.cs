@@ -11,47 +11,27 @@ namespace TMPro
     /// <summary>A link found in the text: its id and the visible characters between its tags.</summary>
     public struct TMP_LinkInfo
     {
-        public TMP_Text textComponent;
-        /// <summary>Where the id starts in the raw text, and its length.</summary>
-        public int linkIdFirstCharacterIndex;
-        public int linkIdLength;
         /// <summary>Index of the link's first visible character, and how many it holds.</summary>
         public int linkTextfirstCharacterIndex;
         public int linkTextLength;
         private string id;
-        private string linkText;
 
-        internal TMP_LinkInfo(TMP_Text owner, string id, int idIndex, int firstCharacter)
+        internal TMP_LinkInfo(string id, int firstCharacter)
         {
-            textComponent = owner;
             this.id = id;
-            linkIdFirstCharacterIndex = idIndex;
-            linkIdLength = id.Length;
             linkTextfirstCharacterIndex = firstCharacter;
             linkTextLength = 0;
-            linkText = string.Empty;
         }
 
-        internal void Close(string visible)
-        {
-            linkTextLength = visible.Length - linkTextfirstCharacterIndex;
-            linkText = visible.Substring(linkTextfirstCharacterIndex, linkTextLength);
-        }
-
-        public string GetLinkID() => id ?? string.Empty;
-
-        public string GetLinkText() => linkText ?? string.Empty;
+        public string GetLinkID() => id;
     }
 
     /// <summary>What the text shows once its rich text tags are taken out.</summary>
     public class TMP_TextInfo
     {
-        public TMP_Text textComponent;
+        /// <summary>Number of visible characters (tags stripped, &lt;br&gt; as a line feed).</summary>
         public int characterCount;
-        public int linkCount;
-        public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
-        /// <summary>The visible characters (tags stripped, &lt;br&gt; as a line feed).</summary>
-        internal string parsedText = string.Empty;
+        public TMP_LinkInfo[] linkInfo;
     }
 
     public abstract class TMP_Text : MaskableGraphic
@@ -78,22 +58,10 @@ namespace TMPro
             }
         }
 
-        public float fontSize { get; set; } = 36f;
-
-        public bool richText { get; set; } = true;
-
         /// <summary>The parsed text; rebuilt after the text changes.</summary>
         public TMP_TextInfo textInfo => m_textInfo ??= Parse();
 
-        public void SetText(string sourceText) => text = sourceText;
-
-        public void SetCharArray(char[] sourceText) => SetCharArray(sourceText, 0, sourceText?.Length ?? 0);
-
-        public void SetCharArray(char[] sourceText, int start, int length) =>
-            text = sourceText == null ? string.Empty : new string(sourceText, start, length);
-
-        /// <summary>The visible text: the text without its rich text tags.</summary>
-        public string GetParsedText() => textInfo.parsedText;
+        public void SetCharArray(char[] sourceText, int start, int length) => text = new string(sourceText, start, length);
 
         private TMP_TextInfo Parse()
         {
@@ -102,7 +70,7 @@ namespace TMPro
             int open = -1;
             for (int i = 0; i < m_text.Length; i++)
             {
-                Match m = m_text[i] == '<' && richText ? tag.Match(m_text, i) : Match.Empty;
+                Match m = m_text[i] == '<' ? tag.Match(m_text, i) : Match.Empty;
                 if (!m.Success)
                 {
                     visible.Append(m_text[i]);
@@ -116,36 +84,29 @@ namespace TMPro
                 }
                 else if (name == "link")
                 {
-                    CloseLink(links, ref open, visible);
+                    CloseLink(links, ref open, visible.Length);
                     if (!closing)
                     {
                         Group value = m.Groups[3];
                         bool quoted = value.Length >= 2 && value.Value[0] == '"';
                         string id = quoted ? value.Value.Substring(1, value.Length - 2) : value.Value;
-                        links.Add(new TMP_LinkInfo(this, id, value.Index + (quoted ? 1 : 0), visible.Length));
+                        links.Add(new TMP_LinkInfo(id, visible.Length));
                         open = links.Count - 1;
                     }
                 }
                 i += m.Length - 1;
             }
-            CloseLink(links, ref open, visible);
-            string parsed = visible.ToString();
-            return new TMP_TextInfo
-            {
-                textComponent = this,
-                characterCount = parsed.Length,
-                linkCount = links.Count,
-                linkInfo = links.ToArray(),
-                parsedText = parsed,
-            };
+            CloseLink(links, ref open, visible.Length);
+            return new TMP_TextInfo { characterCount = visible.Length, linkInfo = links.ToArray() };
         }
 
-        private static void CloseLink(List<TMP_LinkInfo> links, ref int open, StringBuilder visible)
+        /// <summary>Ends the open link (if any) at <paramref name="end"/> visible characters.</summary>
+        private static void CloseLink(List<TMP_LinkInfo> links, ref int open, int end)
         {
             if (open >= 0)
             {
                 TMP_LinkInfo link = links[open];
-                link.Close(visible.ToString());
+                link.linkTextLength = end - link.linkTextfirstCharacterIndex;
                 links[open] = link;
                 open = -1;
             }
@@ -172,7 +133,7 @@ namespace TMPro
                 return -1;
             }
             int character = (int)x;
-            for (int i = 0; i < info.linkCount; i++)
+            for (int i = 0; i < info.linkInfo.Length; i++)
             {
                 TMP_LinkInfo link = info.linkInfo[i];
                 if (character >= link.linkTextfirstCharacterIndex &&

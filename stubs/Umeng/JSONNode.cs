@@ -10,16 +10,16 @@ using System.Text.RegularExpressions;
 
 namespace Umeng
 {
-    /// <summary>Kind of a JSON node.</summary>
+    /// <summary>Kind of a JSON node: an object reports Object, the other nodes None.</summary>
     public enum JSONNodeType
     {
-        Array = 1, Object = 2, String = 3, Number = 4, NullValue = 5, Boolean = 6, None = 7,
+        Object = 2, None = 7,
     }
 
     /// <summary>Leading byte of a node in the binary form written by <see cref="JSONNode.Serialize"/>.</summary>
     public enum JSONBinaryTag
     {
-        Array = 1, Class = 2, Value = 3, IntValue = 4, DoubleValue = 5, BoolValue = 6, FloatValue = 7, NullValue = 8,
+        Array = 1, Class = 2, Value = 3, IntValue = 4, DoubleValue = 5, BoolValue = 6, NullValue = 8,
     }
 
     /// <summary>
@@ -30,11 +30,6 @@ namespace Umeng
     {
         public virtual JSONNodeType Tag => JSONNodeType.None;
         public virtual bool IsObject => false;
-        public virtual bool IsArray => false;
-        public virtual bool IsString => false;
-        public virtual bool IsNumber => false;
-        public virtual bool IsBoolean => false;
-        public virtual bool IsNull => false;
 
         public virtual JSONNode this[string aKey] { get => null; set { } }
         public virtual JSONNode this[int aIndex] { get => null; set { } }
@@ -47,43 +42,25 @@ namespace Umeng
         public virtual IEnumerable<JSONNode> Children { get { yield break; } }
 
         /// <summary>Enumerates the children (an object enumerates its key/value pairs instead).</summary>
-        public IEnumerator GetEnumerator()
-        {
-            foreach (JSONNode child in Children)
-                yield return child;
-        }
+        public IEnumerator GetEnumerator() => Children.GetEnumerator();
 
         /// <summary>The node's value as text ("" for containers).</summary>
-        public virtual string Value { get => ""; set { } }
+        public virtual string Value => "";
         public virtual double AsDouble =>
             double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : 0;
-        public virtual float AsFloat => (float)AsDouble;
-        public virtual int AsInt => (int)AsDouble;
-        public virtual long AsLong =>
-            long.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out long l) ? l : (long)AsDouble;
-        public virtual bool AsBool => bool.TryParse(Value, out bool b) && b;
-        public JSONObject AsObject => this as JSONObject;
-        public JSONArray AsArray => this as JSONArray;
+        public int AsInt => (int)AsDouble;
 
         /// <summary>Compact JSON text.</summary>
-        public override string ToString() => ToString("", "");
-        /// <summary>Indented JSON text.</summary>
-        public string ToString(string aIndent) => ToString(aIndent, "");
-        internal virtual string ToString(string aIndent, string aPrefix) => "null";
+        public override string ToString() => "null";
+        /// <summary>Indented JSON text (only an object indents; other nodes write their compact text).</summary>
+        internal virtual string ToString(string aIndent, string aPrefix) => ToString();
 
         /// <summary>Writes the node in binary form (read back by <see cref="Deserialize"/>).</summary>
         public virtual void Serialize(BinaryWriter aWriter) => aWriter.Write((byte)JSONBinaryTag.NullValue);
 
         public static implicit operator JSONNode(string s) => s == null ? new JSONNull() : new JSONString(s);
-        public static implicit operator JSONNode(int n) => new JSONNumber(n);
-        public static implicit operator JSONNode(float n) => new JSONNumber(n);
         public static implicit operator JSONNode(double n) => new JSONNumber(n);
-        public static implicit operator JSONNode(bool b) => new JSONBool(b);
         public static implicit operator string(JSONNode d) => d == null ? null : d.Value;
-        public static implicit operator int(JSONNode d) => d == null ? 0 : d.AsInt;
-        public static implicit operator float(JSONNode d) => d == null ? 0 : d.AsFloat;
-        public static implicit operator double(JSONNode d) => d == null ? 0 : d.AsDouble;
-        public static implicit operator bool(JSONNode d) => d != null && d.AsBool;
 
         private static bool IsNullLike(object o) => o is null || o is JSONNull || (o is JSONLazyCreator lazy && !lazy.IsCreated);
         public static bool operator ==(JSONNode a, object b) => ReferenceEquals(a, b) || (IsNullLike(a) && IsNullLike(b));
@@ -247,7 +224,6 @@ namespace Umeng
                 JSONBinaryTag.Value => new JSONString(aReader.ReadString()),
                 JSONBinaryTag.IntValue => new JSONNumber(aReader.ReadInt32()),
                 JSONBinaryTag.DoubleValue => new JSONNumber(aReader.ReadDouble()),
-                JSONBinaryTag.FloatValue => new JSONNumber(aReader.ReadSingle()),
                 JSONBinaryTag.BoolValue => new JSONBool(aReader.ReadBoolean()),
                 JSONBinaryTag.NullValue => new JSONNull(),
                 _ => throw new FormatException($"JSON: unknown binary tag {(int)tag}"),

@@ -4,18 +4,16 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using Unity.Collections.LowLevel.Unsafe;
 
 namespace Unity.Collections
 {
-    public enum Allocator { Invalid = 0, None = 1, Temp = 2, TempJob = 3, Persistent = 4 }
+    public enum Allocator { None = 1, Temp = 2, TempJob = 3, Persistent = 4 }
 
-    public enum NativeArrayOptions { UninitializedMemory = 0, ClearMemory = 1 }
+    /// <summary>New native arrays are always cleared.</summary>
+    public enum NativeArrayOptions { ClearMemory = 1 }
 
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Parameter)]
     public sealed class ReadOnlyAttribute : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Parameter)]
     public sealed class WriteOnlyAttribute : Attribute { }
 
     /// <summary>
@@ -33,15 +31,10 @@ namespace Unity.Collections
             if (length < 0) throw new ArgumentOutOfRangeException(nameof(length));
             if (RuntimeHelpers.IsReferenceOrContainsReferences<T>()) throw new ArgumentException($"{typeof(T)} is not unmanaged");
             nuint bytes = (nuint)((long)length * Unsafe.SizeOf<T>());
-            m_Buffer = options == NativeArrayOptions.ClearMemory ? NativeMemory.AllocZeroed(bytes) : NativeMemory.Alloc(bytes);
+            m_Buffer = NativeMemory.AllocZeroed(bytes);
             m_Length = length;
             m_AllocatorLabel = allocator;
             NativeAllocations.Add(m_Buffer);
-        }
-
-        public NativeArray(T[] array, Allocator allocator) : this(array.Length, allocator, NativeArrayOptions.UninitializedMemory)
-        {
-            CopyFrom(array);
         }
 
         public bool IsCreated => m_Buffer != null;
@@ -88,19 +81,6 @@ namespace Unity.Collections
             return new NativeSlice<T>((byte*)m_Buffer + (long)start * Unsafe.SizeOf<T>(), length);
         }
 
-        public void CopyFrom(T[] array)
-        {
-            if (array.Length != m_Length) throw new ArgumentException("Arrays differ in length");
-            for (int i = 0; i < m_Length; i++) this[i] = array[i];
-        }
-
-        public T[] ToArray()
-        {
-            var result = new T[m_Length];
-            for (int i = 0; i < m_Length; i++) result[i] = this[i];
-            return result;
-        }
-
         public IEnumerator<T> GetEnumerator()
         {
             for (int i = 0; i < m_Length; i++) yield return this[i];
@@ -120,7 +100,7 @@ namespace Unity.Collections
     }
 
     /// <summary>A view of consecutive elements of a native array.</summary>
-    public unsafe struct NativeSlice<T> : IEnumerable<T> where T : struct
+    public unsafe struct NativeSlice<T> where T : struct
     {
         internal readonly byte* m_Buffer;
         internal readonly int m_Length;
@@ -130,10 +110,6 @@ namespace Unity.Collections
             m_Buffer = (byte*)buffer;
             m_Length = length;
         }
-
-        public NativeSlice(NativeArray<T> array) : this(array.m_Buffer, array.m_Length) { }
-
-        public static implicit operator NativeSlice<T>(NativeArray<T> array) => new NativeSlice<T>(array);
 
         public int Length => m_Length;
 
@@ -147,27 +123,13 @@ namespace Unity.Collections
         {
             if ((uint)index >= (uint)m_Length) throw new IndexOutOfRangeException($"Index {index} is out of range of '{m_Length}' Length.");
         }
-
-        public T[] ToArray()
-        {
-            var result = new T[m_Length];
-            for (int i = 0; i < m_Length; i++) result[i] = this[i];
-            return result;
-        }
-
-        public IEnumerator<T> GetEnumerator()
-        {
-            for (int i = 0; i < m_Length; i++) yield return this[i];
-        }
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public static class ListExtensions
     {
         public static NativeArray<T> ToNativeArray<T>(this List<T> list, Allocator allocator) where T : struct
         {
-            var array = new NativeArray<T>(list.Count, allocator, NativeArrayOptions.UninitializedMemory);
+            var array = new NativeArray<T>(list.Count, allocator);
             for (int i = 0; i < list.Count; i++) array[i] = list[i];
             return array;
         }
@@ -200,7 +162,5 @@ namespace Unity.Collections.LowLevel.Unsafe
             if (!NativeAllocations.IsLive(nativeArray.m_Buffer)) throw new ObjectDisposedException("NativeArray", "The NativeArray has been deallocated");
             return nativeArray.m_Buffer;
         }
-
-        public static void* GetUnsafeReadOnlyPtr<T>(this NativeArray<T> nativeArray) where T : struct => GetUnsafePtr(nativeArray);
     }
 }

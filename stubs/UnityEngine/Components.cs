@@ -1,6 +1,4 @@
 // Stand-in for Unity's AudioSource, AudioClip and CanvasGroup (called members only).
-using System;
-
 namespace UnityEngine
 {
     /// <summary>Sound data; only its length matters here.</summary>
@@ -14,7 +12,7 @@ namespace UnityEngine
 
     /// <summary>
     /// Plays nothing audible: Play counts in playCount and isPlaying holds until the clip's
-    /// length has passed (a looping or clip-less source plays until stopped).
+    /// length has passed (a looping or clip-less source plays until disabled).
     /// </summary>
     public class AudioSource : Behaviour
     {
@@ -27,9 +25,7 @@ namespace UnityEngine
 
         public AudioClip clip;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
-        public float pitch = 1f;
 
         public float volume
         {
@@ -41,13 +37,10 @@ namespace UnityEngine
         {
             get
             {
-                if (m_playing && !loop && clip != null && Time.timeAsDouble - m_startTime >= clip.length / Math.Max(0.01f, Math.Abs(pitch)))
-                    m_playing = false;
+                if (m_playing && !loop && clip != null && Time.timeAsDouble - m_startTime >= clip.length) m_playing = false;
                 return m_playing;
             }
         }
-
-        public float time => m_playing ? (float)(Time.timeAsDouble - m_startTime) : 0f;
 
         public void Play()
         {
@@ -60,8 +53,6 @@ namespace UnityEngine
             m_playing = true;
             m_startTime = Time.timeAsDouble;
         }
-
-        public void Stop() => m_playing = false;
 
         private void OnEnable()
         {

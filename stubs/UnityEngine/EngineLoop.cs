@@ -13,7 +13,7 @@ namespace UnityEngine
         private static readonly List<Component> s_components = new List<Component>();
         private static readonly List<Component> s_pendingStart = new List<Component>();
         private static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-        private static readonly List<(Object obj, double time)> s_destroyQueue = new List<(Object, double)>();
+        private static readonly List<Object> s_destroyQueue = new List<Object>();
         private static readonly Dictionary<(Type, string, int), MethodInfo> s_messages = new Dictionary<(Type, string, int), MethodInfo>();
 
         public static int frameCount { get; private set; }
@@ -23,15 +23,6 @@ namespace UnityEngine
 
         /// <summary>Every URL given to Application.OpenURL, in order.</summary>
         public static List<string> OpenedUrls { get; } = new List<string>();
-
-        /// <summary>
-        /// Every exception given to Debug.LogException, including those a script message or a
-        /// coroutine threw (Unity logs those and goes on). Not Unity API: for tests.
-        /// </summary>
-        public static List<Exception> LoggedExceptions { get; } = new List<Exception>();
-
-        /// <summary>Last value given to AndroidDevice.SetSustainedPerformanceMode.</summary>
-        public static bool SustainedPerformanceMode { get; internal set; }
 
         /// <summary>
         /// Destroys every object now (OnDisable/OnDestroy run), stops coroutines, puts the clock
@@ -54,16 +45,13 @@ namespace UnityEngine
             Time.ResetClock();
             QuitRequested = false;
             OpenedUrls.Clear();
-            lock (LoggedExceptions) LoggedExceptions.Clear();
             GUIUtility.systemCopyBuffer = "";
-            Application.targetFrameRate = -1;
-            SustainedPerformanceMode = false;
             Random.InitState(Random.DefaultSeed);
         }
 
         /// <summary>
-        /// One frame: advance the clock; Start; Update; resume coroutines; LateUpdate; end of frame
-        /// coroutines; destroy the objects queued by Destroy.
+        /// One frame: advance the clock; Start; Update; resume coroutines; LateUpdate; resume the
+        /// coroutines whose awaited coroutine ended since; destroy the objects queued by Destroy.
         /// </summary>
         public static void Step(float deltaTime = 1f / 30f)
         {
@@ -74,41 +62,11 @@ namespace UnityEngine
             ResumeCoroutines(false);
             Broadcast("LateUpdate");
             ResumeCoroutines(true);
-            for (int i = 0; i < s_destroyQueue.Count; i++)
-            {
-                if (s_destroyQueue[i].time > Time.timeAsDouble + 1e-6) continue;
-                var o = s_destroyQueue[i].obj;
-                s_destroyQueue.RemoveAt(i--);
-                DestroyNow(o);
-            }
+            for (int i = 0; i < s_destroyQueue.Count; i++) DestroyNow(s_destroyQueue[i]);
+            s_destroyQueue.Clear();
             s_components.RemoveAll(c => c.m_destroyed);
             s_objects.RemoveAll(g => g.m_destroyed);
             s_coroutines.RemoveAll(c => c.m_done);
-        }
-
-        public static void Run(float seconds, float deltaTime = 1f / 30f)
-        {
-            int frames = Math.Max(1, (int)Math.Ceiling(seconds / deltaTime - 1e-4));
-            for (int i = 0; i < frames; i++) Step(deltaTime);
-        }
-
-        /// <summary>
-        /// Steps until condition holds (checked before each frame); false when maxSeconds of game
-        /// time passed. The game clock is kept at most 100 times ahead of real time, so work on
-        /// other threads (a request to a local stand-in server) has time to finish.
-        /// </summary>
-        public static bool RunUntil(Func<bool> condition, float maxSeconds = 30f, float deltaTime = 1f / 30f)
-        {
-            double start = Time.unscaledTimeAsDouble, end = start + maxSeconds;
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (Time.unscaledTimeAsDouble >= end - 1e-6) return false;
-                double ahead = (Time.unscaledTimeAsDouble - start) / 100.0 - watch.Elapsed.TotalSeconds;
-                if (ahead > 0.001) System.Threading.Thread.Sleep((int)(ahead * 1000));
-                Step(deltaTime);
-            }
-            return true;
         }
 
         /// <summary>Sends OnApplicationFocus(hasFocus) to the active and enabled behaviours.</summary>
@@ -162,7 +120,7 @@ namespace UnityEngine
             {
                 if (!g.m_activeInHierarchy)
                     foreach (var c in g.m_components)
-                        if (c is MonoBehaviour mb) StopCoroutines(mb, null);
+                        if (c is MonoBehaviour mb) StopCoroutines(mb);
                 foreach (var c in g.m_components.ToArray()) RefreshComponent(c);
             }
         }
@@ -204,62 +162,39 @@ namespace UnityEngine
             }
         }
 
-        internal static void QueueDestroy(Object obj, float t)
+        internal static void QueueDestroy(Object obj)
         {
             if (obj is null || obj.m_destroyed) return;
-            s_destroyQueue.Add((obj, Time.timeAsDouble + t));
+            s_destroyQueue.Add(obj);
         }
 
+        /// <summary>Destroys a GameObject with its children and components, or an asset (Destroy is given no lone components).</summary>
         internal static void DestroyNow(Object obj)
         {
             if (obj is null || obj.m_destroyed) return;
-            switch (obj)
+            if (!(obj is GameObject go))
             {
-                case GameObject go:
-                {
-                    if (go.m_destroying) return;
-                    var all = new List<GameObject>();
-                    Collect(go, all);
-                    foreach (var g in all) g.m_destroying = true;
-                    RefreshActive(go);
-                    foreach (var g in all)
-                        foreach (var c in g.m_components.ToArray())
-                        {
-                            if (c is MonoBehaviour mb) StopCoroutines(mb, null);
-                            if (c.m_awoken && !c.m_destroyed) Send(c, "OnDestroy");
-                        }
-                    foreach (var g in all)
-                    {
-                        foreach (var c in g.m_components) c.m_destroyed = true;
-                        g.m_destroyed = true;
-                    }
-                    go.m_transform.m_parent?.m_children.Remove(go.m_transform);
-                    go.m_transform.m_parent = null;
-                    break;
-                }
-                case Transform:
-                    Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
-                    break;
-                case Component c:
-                {
-                    bool wasOn = c.m_on;
-                    c.m_on = false;
-                    if (wasOn) Send(c, "OnDisable");
-                    if (c is MonoBehaviour mb) StopCoroutines(mb, null);
-                    if (c.m_awoken) Send(c, "OnDestroy");
-                    c.m_destroyed = true;
-                    c.m_gameObject.m_components.Remove(c);
-                    break;
-                }
-                default:
-                    if (obj is ScriptableObject)
-                    {
-                        Send(obj, "OnDisable");
-                        Send(obj, "OnDestroy");
-                    }
-                    obj.m_destroyed = true;
-                    break;
+                obj.m_destroyed = true;
+                return;
             }
+            if (go.m_destroying) return;
+            var all = new List<GameObject>();
+            Collect(go, all);
+            foreach (var g in all) g.m_destroying = true;
+            RefreshActive(go);
+            foreach (var g in all)
+                foreach (var c in g.m_components.ToArray())
+                {
+                    if (c is MonoBehaviour mb) StopCoroutines(mb);
+                    if (c.m_awoken && !c.m_destroyed) Send(c, "OnDestroy");
+                }
+            foreach (var g in all)
+            {
+                foreach (var c in g.m_components) c.m_destroyed = true;
+                g.m_destroyed = true;
+            }
+            go.m_transform.m_parent?.m_children.Remove(go.m_transform);
+            go.m_transform.m_parent = null;
         }
 
         private static void Collect(GameObject go, List<GameObject> all)
@@ -334,18 +269,17 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { m_owner = owner, m_root = routine };
+            var co = new Coroutine { m_owner = owner };
             co.m_stack.Push(routine);
             s_coroutines.Add(co);
             Advance(co);
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> match)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (var co in s_coroutines)
-                if (!co.m_done && co.m_owner == (object)owner && (match == null || match(co)))
-                    co.m_done = true;
+                if (co.m_owner == (object)owner) co.m_done = true;
         }
 
         private static void ResumeCoroutines(bool endOfFrame)
@@ -356,14 +290,11 @@ namespace UnityEngine
                 bool ready;
                 switch (co.m_wait)
                 {
-                    case Coroutine.Wait.EndOfFrame: ready = endOfFrame; break;
                     case Coroutine.Wait.Frame: ready = !endOfFrame && frameCount > co.m_frame; break;
                     case Coroutine.Wait.Seconds:
                         ready = !endOfFrame && frameCount > co.m_frame && Time.timeAsDouble >= co.m_until - 1e-6;
                         break;
-                    case Coroutine.Wait.Routine: ready = ((Coroutine)co.m_waitOn).m_done; break;
-                    case Coroutine.Wait.Async: ready = !endOfFrame && ((AsyncOperation)co.m_waitOn).isDone; break;
-                    default: ready = false; break;
+                    default: ready = ((Coroutine)co.m_waitOn).m_done; break;
                 }
                 if (ready) Advance(co);
             }
@@ -415,12 +346,6 @@ namespace UnityEngine
                         co.m_wait = Coroutine.Wait.Seconds;
                         co.m_until = Time.timeAsDouble + w.m_Seconds;
                     }
-                    else if (cur is WaitForEndOfFrame) co.m_wait = Coroutine.Wait.EndOfFrame;
-                    else if (cur is AsyncOperation op)
-                    {
-                        if (op.isDone) continue;
-                        co.m_wait = Coroutine.Wait.Async;
-                    }
                     else co.m_wait = Coroutine.Wait.Frame;
                     break;
                 }
@@ -438,51 +363,41 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The simulated clock, advanced by EngineLoop.Step.</summary>
+    /// <summary>
+    /// The simulated clock, advanced by EngineLoop.Step. Nothing changes timeScale, so game time,
+    /// real time and time since the level loaded are one clock.
+    /// </summary>
     public static class Time
     {
-        private static double s_time, s_unscaledTime, s_levelTime;
+        private static double s_time;
 
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float timeScale { get; set; } = 1f;
-        public static float time => (float)s_time;
+        public static float unscaledDeltaTime => deltaTime;
         public static double timeAsDouble => s_time;
-        public static float unscaledTime => (float)s_unscaledTime;
-        public static double unscaledTimeAsDouble => s_unscaledTime;
-        public static float realtimeSinceStartup => (float)s_unscaledTime;
-        public static double realtimeSinceStartupAsDouble => s_unscaledTime;
-        public static float timeSinceLevelLoad => (float)s_levelTime;
-        public static double timeSinceLevelLoadAsDouble => s_levelTime;
+        public static double realtimeSinceStartupAsDouble => s_time;
+        public static float timeSinceLevelLoad => (float)s_time;
+        public static double timeSinceLevelLoadAsDouble => s_time;
         public static int frameCount => EngineLoop.frameCount;
 
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
-            deltaTime = dt * timeScale;
-            s_unscaledTime += dt;
-            s_time += deltaTime;
-            s_levelTime += deltaTime;
+            deltaTime = dt;
+            s_time += dt;
         }
 
         internal static void ResetClock()
         {
-            s_time = s_unscaledTime = s_levelTime = 0;
-            deltaTime = unscaledDeltaTime = 0;
-            timeScale = 1f;
+            s_time = 0;
+            deltaTime = 0;
         }
     }
 
-    /// <summary>Base of what a coroutine may yield to wait.</summary>
-    public class YieldInstruction { }
-
     /// <summary>A running coroutine; yielding it waits until it ends.</summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
-        internal enum Wait { Frame, Seconds, Routine, EndOfFrame, Async }
+        internal enum Wait { Frame, Seconds, Routine }
 
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_root;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal bool m_done, m_running;
         internal Wait m_wait;
@@ -493,13 +408,11 @@ namespace UnityEngine
         internal Coroutine() { }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float m_Seconds;
         public WaitForSeconds(float seconds) => m_Seconds = seconds;
     }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     /// <summary>A yield instruction that waits while keepWaiting is true (checked once a frame).</summary>
     public abstract class CustomYieldInstruction : IEnumerator
@@ -507,41 +420,25 @@ namespace UnityEngine
         public abstract bool keepWaiting { get; }
         public object Current => null;
         public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
+        public void Reset() { }
     }
 
     /// <summary>Waits on the unscaled clock; the wait starts when it is first checked.</summary>
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
+        private readonly float m_seconds;
         private double m_until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) => waitTime = time;
+        public WaitForSecondsRealtime(float time) => m_seconds = time;
 
         public override bool keepWaiting
         {
             get
             {
-                if (m_until < 0) m_until = Time.realtimeSinceStartupAsDouble + waitTime;
+                if (m_until < 0) m_until = Time.realtimeSinceStartupAsDouble + m_seconds;
                 bool wait = Time.realtimeSinceStartupAsDouble < m_until - 1e-6;
                 if (!wait) m_until = -1;
                 return wait;
             }
         }
-
-        public override void Reset() => m_until = -1;
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-        public WaitUntil(Func<bool> predicate) => m_predicate = predicate;
-        public override bool keepWaiting => !m_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) => m_predicate = predicate;
-        public override bool keepWaiting => m_predicate();
     }
 }

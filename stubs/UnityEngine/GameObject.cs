@@ -13,12 +13,9 @@ namespace UnityEngine
         internal bool m_activeSelf = true;
         internal bool m_activeInHierarchy;
         internal bool m_destroying;
-        internal bool m_dontDestroyOnLoad;
 
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -27,11 +24,6 @@ namespace UnityEngine
             m_components.Add(m_transform);
             EngineLoop.Register(this, false);
             EngineLoop.RefreshActive(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
         }
 
         /// <summary>Bare object for Instantiate: not registered, not active yet.</summary>
@@ -53,8 +45,6 @@ namespace UnityEngine
             EngineLoop.RefreshActive(this);
         }
 
-        public bool CompareTag(string t) => tag == t;
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type type)
@@ -70,11 +60,6 @@ namespace UnityEngine
             {
                 Debug.LogError($"Can't add component '{type.Name}' to {name} because such a component is already added.");
                 return null;
-            }
-            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (rt != null && GetComponent(rt) == null) AddComponent(rt);
             }
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;
@@ -93,20 +78,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            GetComponents(list);
-            return list.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            foreach (var c in m_components)
-                if (!c.m_destroyed && c is T t) results.Add(t);
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -121,23 +92,10 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        public void GetComponentsInChildren<T>(List<T> results)
         {
             results.Clear();
-            Collect(this, includeInactive, results, false);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive = false)
-        {
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-            {
-                if (!includeInactive && !t.m_gameObject.m_activeInHierarchy) continue;
-                foreach (var c in t.m_gameObject.m_components)
-                    if (!c.m_destroyed && c is T found) return found;
-            }
-            return default;
+            Collect(this, false, results, false);
         }
 
         /// <summary>Depth first, the object itself first; inactive objects only when asked.</summary>
@@ -167,22 +125,10 @@ namespace UnityEngine
         public GameObject gameObject => m_gameObject;
         public Transform transform => m_gameObject?.m_transform;
 
-        public string tag
-        {
-            get => m_gameObject.tag;
-            set => m_gameObject.tag = value;
-        }
-
-        public bool CompareTag(string t) => m_gameObject.tag == t;
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-        public void GetComponents<T>(List<T> results) => m_gameObject.GetComponents(results);
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
         public void GetComponentsInChildren<T>(List<T> results) => m_gameObject.GetComponentsInChildren(results);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_gameObject.GetComponentsInChildren(includeInactive, results);
-        public T GetComponentInParent<T>(bool includeInactive = false) => m_gameObject.GetComponentInParent<T>(includeInactive);
     }
 
     /// <summary>A component that can be enabled and disabled.</summary>
@@ -222,8 +168,6 @@ namespace UnityEngine
             return EngineLoop.StartCoroutine(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutines(this, c => c == routine);
-        public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutines(this, c => c.m_root == routine);
-        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, null);
+        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this);
     }
 }

@@ -28,9 +28,9 @@ namespace UnityEngine
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => m_id;
+        // Dictionaries and sets of engine objects, and test asserts, use these.
         public override int GetHashCode() => m_id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && IsNull(this);
-        public override string ToString() => $"{name} ({GetType().FullName})";
 
         private static bool IsNull(Object o) => o is null || o.m_destroyed;
 
@@ -42,36 +42,15 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
 
-        /// <summary>Destroys the object at the end of the frame (after t seconds of game time).</summary>
-        public static void Destroy(Object obj, float t = 0f) => EngineLoop.QueueDestroy(obj, t);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => EngineLoop.DestroyNow(obj);
+        /// <summary>Destroys the object at the end of the frame.</summary>
+        public static void Destroy(Object obj) => EngineLoop.QueueDestroy(obj);
 
-        /// <summary>There is only one scene, so this only marks the root.</summary>
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.m_dontDestroyOnLoad = true;
-        }
+        /// <summary>There is only one scene, which is never unloaded: nothing to do.</summary>
+        public static void DontDestroyOnLoad(Object target) { }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-            => (T)Cloner.Clone(original, parent, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object
-        {
-            T clone = (T)Cloner.Clone(original, parent, false);
-            Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return clone;
-        }
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false);
+        /// <summary>Clones a GameObject (or a component's GameObject) under parent, keeping its local placement.</summary>
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
 
         public static T FindObjectOfType<T>(bool includeInactive = false) where T : Object
         {
@@ -85,24 +64,9 @@ namespace UnityEngine
             foreach (var o in EngineLoop.EnumerateObjects(typeof(T), includeInactive)) list.Add((T)o);
             return list.ToArray();
         }
-
-        public static Object FindObjectOfType(Type type, bool includeInactive = false)
-        {
-            foreach (var o in EngineLoop.EnumerateObjects(type, includeInactive)) return o;
-            return null;
-        }
-
-        internal Object CloneShallow()
-        {
-            var o = (Object)MemberwiseClone();
-            o.m_id = Interlocked.Increment(ref s_nextId);
-            o.m_destroyed = false;
-            return o;
-        }
     }
 
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { HideAndDontSave = 61 }
 
     /// <summary>
     /// Instantiate: clones a GameObject hierarchy as Unity does. Each component is a new instance
@@ -116,35 +80,17 @@ namespace UnityEngine
     {
         private static readonly string[] s_engineNamespaces = { "UnityEngine", "TMPro", "DG.Tweening", "LeTai" };
 
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
+        internal static Object Clone(Object original, Transform parent)
         {
             if (original is null || original.m_destroyed)
                 throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
-            if (srcGo == null)
-            {
-                // Assets (materials, textures, scriptable objects): a plain copy.
-                var copy = original.CloneShallow();
-                copy.m_name = original.m_name + "(Clone)";
-                var map0 = new Dictionary<Object, Object> { [original] = copy };
-                CopyFields(original, copy, map0);
-                return copy;
-            }
-
+            GameObject srcGo = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
             var pairs = new List<(Component src, Component dst)>();
             GameObject root = CloneStructure(srcGo, map, pairs);
             root.m_name = srcGo.m_name + "(Clone)";
             foreach (var (src, dst) in pairs) CopyFields(src, dst, map);
-
-            if (parent == null || worldPositionStays)
-            {
-                // The clone starts where the original is in the world.
-                root.m_transform.m_localPosition = srcGo.m_transform.position;
-                root.m_transform.m_localRotation = srcGo.m_transform.rotation;
-                root.m_transform.m_localScale = srcGo.m_transform.lossyScale;
-            }
-            if (parent != null) root.m_transform.SetParentInternal(parent, worldPositionStays);
+            root.m_transform.SetParentInternal(parent);
             EngineLoop.Register(root, true);
             EngineLoop.RefreshActive(root);
             return map[original];
@@ -197,7 +143,7 @@ namespace UnityEngine
 
         private static bool EngineBookkeeping(Type declaring)
             => declaring == typeof(Object) || declaring == typeof(Component) || declaring == typeof(Behaviour)
-               || declaring == typeof(MonoBehaviour) || declaring == typeof(Transform) || declaring == typeof(RectTransform);
+               || declaring == typeof(MonoBehaviour) || declaring == typeof(Transform);
 
         /// <summary>Copies the fields of src into dst (same type) by Unity's rules.</summary>
         private static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth = 0)

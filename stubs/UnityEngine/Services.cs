@@ -1,4 +1,4 @@
-// Stand-in for Unity's services: Random, PlayerPrefs, JsonUtility, Debug, Application, SystemInfo, GUIUtility, Resources, TextAsset, ScriptableObject, SceneManagement, TouchScreenKeyboard, UnityEngine.Android.AndroidDevice.
+// Stand-in for Unity's services: Random, PlayerPrefs, JsonUtility, Debug, Application, SystemInfo, GUIUtility, Resources, TextAsset, SceneManagement, TouchScreenKeyboard, UnityEngine.Android.AndroidDevice.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -96,12 +96,7 @@ namespace UnityEngine
                     {
                         foreach (var p in JObject.Parse(File.ReadAllText(FilePath)).Properties())
                         {
-                            s_values[p.Name] = p.Value.Type switch
-                            {
-                                JTokenType.Integer => (object)p.Value.Value<int>(),
-                                JTokenType.Float => p.Value.Value<float>(),
-                                _ => p.Value.Value<string>()
-                            };
+                            s_values[p.Name] = p.Value.Type == JTokenType.Integer ? p.Value.Value<int>() : p.Value.Value<string>();
                         }
                     }
                 }
@@ -124,21 +119,9 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-
-        public static bool HasKey(string key)
-        {
-            lock (s_lock) return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (s_lock) Values.Remove(key);
-        }
 
         public static void DeleteAll()
         {
@@ -195,26 +178,10 @@ namespace UnityEngine
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
         };
 
-        public static string ToJson(object obj) => ToJson(obj, false);
+        public static string ToJson(object obj) => obj == null ? "" : JsonConvert.SerializeObject(obj, Formatting.None, s_settings);
 
-        public static string ToJson(object obj, bool prettyPrint)
-            => obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_settings);
-
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-
-        public static object FromJson(string json, Type type)
-        {
-            if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
-            return JsonConvert.DeserializeObject(json, type, s_settings);
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (!string.IsNullOrEmpty(json)) JsonConvert.PopulateObject(json, objectToOverwrite, s_settings);
-        }
+        public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonConvert.DeserializeObject<T>(json, s_settings);
     }
-
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     /// <summary>Logs to the console: Log to stdout, warnings, errors and exceptions to stderr.</summary>
     public static class Debug
@@ -223,46 +190,24 @@ namespace UnityEngine
             => (message?.ToString() ?? "Null") + (context is null ? "" : " [" + context.name + "]");
 
         public static void Log(object message) => Console.Out.WriteLine(Text(message, null));
-        public static void Log(object message, Object context) => Console.Out.WriteLine(Text(message, context));
         public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + Text(message, null));
         public static void LogWarning(object message, Object context) => Console.Error.WriteLine("Warning: " + Text(message, context));
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + Text(message, null));
         public static void LogError(object message, Object context) => Console.Error.WriteLine("Error: " + Text(message, context));
         public static void LogException(Exception exception) => LogException(exception, null);
-        public static void LogException(Exception exception, Object context)
-        {
-            lock (EngineLoop.LoggedExceptions) EngineLoop.LoggedExceptions.Add(exception);
-            Console.Error.WriteLine("Exception: " + Text(exception, context));
-        }
+        public static void LogException(Exception exception, Object context) => Console.Error.WriteLine("Exception: " + Text(exception, context));
     }
-
-    public enum RuntimePlatform { WindowsEditor = 7, Android = 11 }
 
     /// <summary>The running player build (not the editor).</summary>
     public static class Application
     {
         public static bool isEditor => false;
-        public static bool isPlaying => true;
         public static string version => "1.0.0";
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static int targetFrameRate { get; set; } = -1;
-
-        public static string persistentDataPath
-        {
-            get
-            {
-                string p = Path.Combine(Path.GetTempPath(), "DrawGame");
-                Directory.CreateDirectory(p);
-                return p;
-            }
-        }
 
         /// <summary>Records the request in EngineLoop.QuitRequested; the host decides.</summary>
-        public static void Quit() => Quit(0);
-
-        public static void Quit(int exitCode)
+        public static void Quit()
         {
-            Debug.Log("Application.Quit(" + exitCode + ")");
+            Debug.Log("Application.Quit(0)");
             EngineLoop.QuitRequested = true;
         }
 
@@ -294,61 +239,33 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A text or binary file shipped with the game.</summary>
+    /// <summary>A text file shipped with the game.</summary>
     public class TextAsset : Object
     {
-        private readonly byte[] m_bytes;
+        internal TextAsset(string text) => this.text = text;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) => m_bytes = Encoding.UTF8.GetBytes(text ?? "");
-        internal TextAsset(byte[] bytes) => m_bytes = bytes;
-
-        public string text => Encoding.UTF8.GetString(m_bytes);
-        public byte[] bytes => (byte[])m_bytes.Clone();
-        public override string ToString() => text;
+        public string text { get; }
     }
 
     /// <summary>Reads text assets from &lt;app dir&gt;/Resources/&lt;path&gt;.json|.txt|.bytes.</summary>
     public static class Resources
     {
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-
-        public static Object Load(string path) => Load(path, typeof(Object));
-
-        public static Object Load(string path, Type systemTypeInstance)
+        public static T Load<T>(string path) where T : Object
         {
-            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
+            if (!typeof(T).IsAssignableFrom(typeof(TextAsset))) return null;
             foreach (var ext in new[] { ".json", ".txt", ".bytes" })
             {
                 string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
-                if (File.Exists(file)) return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+                if (File.Exists(file)) return new TextAsset(Encoding.UTF8.GetString(File.ReadAllBytes(file))) { name = Path.GetFileName(path) } as T;
             }
             return null;
         }
     }
 
-    /// <summary>A data object not attached to a GameObject.</summary>
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
-            so.m_name = "";
-            EngineLoop.Send(so, "Awake");
-            EngineLoop.Send(so, "OnEnable");
-            return so;
-        }
-    }
-
-    /// <summary>A background operation: a scene load.</summary>
-    public class AsyncOperation : YieldInstruction
+    /// <summary>A scene load, which completes at once.</summary>
+    public class AsyncOperation
     {
         public bool allowSceneActivation { get; set; } = true;
-        /// <summary>A load completes at once unless activation is held back (then it stays at 0.9).</summary>
-        public bool isDone => allowSceneActivation;
-        public float progress => isDone ? 1f : 0.9f;
     }
 
     /// <summary>This device has no on-screen keyboard the game must avoid.</summary>
@@ -362,20 +279,12 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
     /// <summary>There is one scene: loading another just completes.</summary>
     public static class SceneManager
     {
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
         {
             Debug.Log("SceneManager.LoadSceneAsync(" + sceneBuildIndex + ")");
-            return new AsyncOperation();
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            Debug.Log("SceneManager.LoadSceneAsync(" + sceneName + ")");
             return new AsyncOperation();
         }
     }
@@ -385,8 +294,8 @@ namespace UnityEngine.Android
 {
     public static class AndroidDevice
     {
-        /// <summary>Recorded in EngineLoop.SustainedPerformanceMode.</summary>
-        public static void SetSustainedPerformanceMode(bool enabled) => EngineLoop.SustainedPerformanceMode = enabled;
+        /// <summary>There is no device performance mode here: nothing to do.</summary>
+        public static void SetSustainedPerformanceMode(bool enabled) { }
     }
 }
 

@@ -13,42 +13,25 @@ namespace UnityEngine
         internal Quaternion m_localRotation = Quaternion.identity;
         internal Vector3 m_localScale = Vector3.one;
 
-        protected Transform() { }
-
-        public Transform parent
-        {
-            get => m_parent;
-            set => SetParent(value, true);
-        }
-
+        public Transform parent => m_parent;
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
 
-        public void SetParent(Transform p) => SetParent(p, true);
-
+        /// <summary>The local position, rotation and scale are kept (every caller passes worldPositionStays = false).</summary>
         public void SetParent(Transform p, bool worldPositionStays)
         {
-            SetParentInternal(p, worldPositionStays);
+            SetParentInternal(p);
             EngineLoop.RefreshActive(m_gameObject);
         }
 
-        internal void SetParentInternal(Transform p, bool worldPositionStays)
+        internal void SetParentInternal(Transform p)
         {
             if (p == m_parent) return;
             for (Transform t = p; t != null; t = t.m_parent)
                 if (t == this) throw new InvalidOperationException("A transform cannot be parented to itself or a child.");
-            Vector3 pos = position, scale = lossyScale;
-            Quaternion rot = rotation;
             m_parent?.m_children.Remove(this);
             m_parent = p;
             p?.m_children.Add(this);
-            if (worldPositionStays)
-            {
-                position = pos;
-                rotation = rot;
-                Vector3 ps = p != null ? p.lossyScale : Vector3.one;
-                m_localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
-            }
         }
 
         private static float Div(float a, float b) => b == 0 ? 0 : a / b;
@@ -72,12 +55,6 @@ namespace UnityEngine
             set => m_localPosition = value;
         }
 
-        public Quaternion localRotation
-        {
-            get => m_localRotation;
-            set => m_localRotation = value;
-        }
-
         public Vector3 localScale
         {
             get => m_localScale;
@@ -90,17 +67,9 @@ namespace UnityEngine
             set => m_localPosition = m_parent != null ? m_parent.InverseTransformPoint(value) : value;
         }
 
-        public Quaternion rotation
-        {
-            get => m_parent != null ? m_parent.rotation * m_localRotation : m_localRotation;
-            set => m_localRotation = m_parent != null ? Quaternion.Inverse(m_parent.rotation) * value : value;
-        }
+        public Quaternion rotation => m_parent != null ? m_parent.rotation * m_localRotation : m_localRotation;
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
+        public Vector3 eulerAngles => rotation.eulerAngles;
 
         /// <summary>World scale as the product of the local scales (rotation skew ignored).</summary>
         public Vector3 lossyScale => m_parent != null ? Vector3.Scale(m_parent.lossyScale, m_localScale) : m_localScale;
@@ -123,7 +92,7 @@ namespace UnityEngine
         public void Rotate(float xAngle, float yAngle, float zAngle)
             => m_localRotation = m_localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
 
-        internal virtual void CopyLocalFrom(Transform src)
+        internal void CopyLocalFrom(Transform src)
         {
             m_localPosition = src.m_localPosition;
             m_localRotation = src.m_localRotation;
@@ -133,15 +102,11 @@ namespace UnityEngine
 
     /// <summary>
     /// A transform with a 2D rectangle. There is no layout pass: anchoredPosition is the local
-    /// position's x and y, and the rect's size is sizeDelta plus the anchors' share of the
-    /// parent's rect.
+    /// position's x and y. Instantiate copies sizeDelta as a serialized field.
     /// </summary>
     public sealed class RectTransform : Transform
     {
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100f, 100f);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
         internal RectTransform() { }
 
@@ -149,32 +114,6 @@ namespace UnityEngine
         {
             get => new Vector2(m_localPosition.x, m_localPosition.y);
             set => m_localPosition = new Vector3(value.x, value.y, m_localPosition.z);
-        }
-
-        public Rect rect
-        {
-            get
-            {
-                Vector2 size = sizeDelta;
-                if (m_parent is RectTransform p)
-                {
-                    Vector2 ps = p.rect.size;
-                    size += Vector2.Scale(anchorMax - anchorMin, ps);
-                }
-                return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
-            }
-        }
-
-        internal override void CopyLocalFrom(Transform src)
-        {
-            base.CopyLocalFrom(src);
-            if (src is RectTransform r)
-            {
-                anchorMin = r.anchorMin;
-                anchorMax = r.anchorMax;
-                sizeDelta = r.sizeDelta;
-                pivot = r.pivot;
-            }
         }
     }
 

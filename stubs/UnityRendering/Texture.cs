@@ -8,51 +8,30 @@ using UnityEngine.Experimental.Rendering;
 
 namespace UnityEngine.Experimental.Rendering
 {
-    public enum GraphicsFormat
-    {
-        None = 0,
-        R8G8B8A8_SRGB = 8,
-        R8G8B8A8_UNorm = 4,
-        B8G8R8A8_SRGB = 56,
-        B8G8R8A8_UNorm = 52,
-        R8G8B8_SRGB = 7,
-        R8G8B8_UNorm = 3,
-    }
+    /// <summary>The texture format: every texture here holds 8-bit RGBA pixels.</summary>
+    public enum GraphicsFormat { R8G8B8A8_UNorm = 4 }
 
-    [Flags]
-    public enum TextureCreationFlags { None = 0, MipChain = 1 }
+    /// <summary>Callers pass 0 (no flags).</summary>
+    public enum TextureCreationFlags { None = 0 }
 }
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-
-    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
-
     /// <summary>Base of every texture: a size and a buffer of pixels, row 0 at the bottom.</summary>
     public class Texture : Object
     {
         internal int m_Width, m_Height;
         internal Color32[] m_Pixels;
 
-        public virtual int width { get => m_Width; set => throw new NotSupportedException("Texture width cannot be set"); }
-        public virtual int height { get => m_Height; set => throw new NotSupportedException("Texture height cannot be set"); }
-        public virtual GraphicsFormat graphicsFormat { get; protected set; } = GraphicsFormat.R8G8B8A8_UNorm;
-
-        internal static GraphicsFormat ToGraphicsFormat(TextureFormat format) =>
-            format == TextureFormat.RGB24 ? GraphicsFormat.R8G8B8_UNorm : GraphicsFormat.R8G8B8A8_UNorm;
+        public int width => m_Width;
+        public int height => m_Height;
+        public GraphicsFormat graphicsFormat => GraphicsFormat.R8G8B8A8_UNorm;
     }
 
     /// <summary>A CPU-side texture: the pixel buffer is the texture, so Apply has nothing to upload.</summary>
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
-            : this(width, height, ToGraphicsFormat(textureFormat), mipChain ? TextureCreationFlags.MipChain : TextureCreationFlags.None)
-        {
-            format = textureFormat;
-        }
+        public Texture2D(int width, int height) : this(width, height, GraphicsFormat.R8G8B8A8_UNorm, TextureCreationFlags.None) { }
 
         public Texture2D(int width, int height, GraphicsFormat format, TextureCreationFlags flags)
         {
@@ -60,31 +39,13 @@ namespace UnityEngine
             m_Width = width;
             m_Height = height;
             m_Pixels = new Color32[width * height];
-            graphicsFormat = format;
-            this.format = TextureFormat.RGBA32;
         }
-
-        public TextureFormat format { get; }
 
         public Color GetPixel(int x, int y) =>
             m_Pixels[Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1)];
 
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = color;
-        }
-
-        public Color32[] GetPixels32() => (Color32[])m_Pixels.Clone();
-
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null || colors.Length != m_Pixels.Length)
-                throw new ArgumentException("Array size must be width * height");
-            Array.Copy(colors, m_Pixels, colors.Length);
-        }
-
         /// <summary>Copies the <paramref name="source"/> rectangle of <see cref="RenderTexture.active"/> to (destX, destY).</summary>
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
+        public void ReadPixels(Rect source, int destX, int destY)
         {
             RenderTexture rt = RenderTexture.active;
             if (rt == null || !rt.IsCreated())
@@ -107,31 +68,19 @@ namespace UnityEngine
             }
         }
 
-        public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
+        public void Apply() { }
     }
 
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth)
-            : this(width, height, depth, GraphicsFormat.R8G8B8A8_UNorm) { }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
-            : this(width, height, depth, GraphicsFormat.R8G8B8A8_UNorm) { }
-
-        public RenderTexture(int width, int height, int depth, GraphicsFormat format)
         {
             m_Width = width;
             m_Height = height;
-            this.depth = depth;
-            graphicsFormat = format;
         }
 
         /// <summary>Where <see cref="Texture2D.ReadPixels"/> reads from.</summary>
         public static RenderTexture active { get; set; }
-
-        public override int width { get => m_Width; set { Release(); m_Width = value; } }
-        public override int height { get => m_Height; set { Release(); m_Height = value; } }
-        public int depth { get; set; }
 
         /// <summary>Not in Unity: the pixels the last <see cref="Camera.Render"/> left (null until created).</summary>
         public Color32[] pixels => m_Pixels;
@@ -145,15 +94,8 @@ namespace UnityEngine
         public bool Create()
         {
             if (m_Width <= 0 || m_Height <= 0) return false;
-            if (m_Pixels == null || m_Pixels.Length != m_Width * m_Height) m_Pixels = new Color32[m_Width * m_Height];
+            m_Pixels ??= new Color32[m_Width * m_Height];
             return true;
-        }
-
-        public void Release()
-        {
-            m_Pixels = null;
-            renderedLines.Clear();
-            renderedSprite = null;
         }
 
         public bool IsCreated() => m_Pixels != null;
@@ -166,26 +108,21 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         /// <summary>The pivot in pixels from the rect's bottom-left corner.</summary>
         public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
+        /// <summary>Unity's default for Sprite.Create (no caller passes another).</summary>
+        public float pixelsPerUnit => 100f;
 
         /// <param name="pivot">Normalised pivot, (0.5, 0.5) is the centre.</param>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             if (texture == null) throw new ArgumentNullException(nameof(texture));
-            return new Sprite
-            {
-                texture = texture,
-                rect = rect,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-                pixelsPerUnit = pixelsPerUnit,
-            };
+            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
         }
     }
 
     public static class ImageConversion
     {
         /// <summary>The texture's pixels as a baseline JPEG (top row first, alpha dropped).</summary>
-        public static byte[] EncodeToJPG(this Texture2D tex, int quality = 75)
+        public static byte[] EncodeToJPG(this Texture2D tex, int quality)
         {
             int w = tex.width, h = tex.height;
             var rgb = new byte[w * h * 3];

@@ -14,17 +14,12 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         private protected readonly List<System.Delegate> m_Calls = new List<System.Delegate>();
-
-        public void RemoveAllListeners() => m_Calls.Clear();
-
-        public int GetListenerCount() => m_Calls.Count;
     }
 
     [System.Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
 
         public void Invoke()
         {
@@ -36,7 +31,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
 
         public void Invoke(T0 arg0)
         {
