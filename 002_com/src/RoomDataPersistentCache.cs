@@ -63,7 +63,11 @@ public class RoomDataPersistentCache : MonoBehaviour
 
                 lock (locker)
                 {
-                    if (roomData.TryGetValue(cache.roomID, out var live)) cache.user = live.user;
+                    if (roomData.TryGetValue(cache.roomID, out var live))
+                    {
+                        cache.user = live.user;
+                    }
+
                     roomData[cache.roomID] = cache;
                 }
             }

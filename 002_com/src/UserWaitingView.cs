@@ -50,10 +50,6 @@ public class UserWaitingView : MonoBehaviour
 
     private UserSharedBooleanType? showing;
     private bool dirty;
-    private float refreshCountdown;
-    // The local player's own change reaches the room info with its reply, which raises no event, so
-    // the list is also read again now and then.
-    private const float refreshInterval = 0.5f;
 
     /// <summary>The flag shown, null when hidden.</summary>
     public UserSharedBooleanType? Showing => showing;
@@ -120,13 +116,7 @@ public class UserWaitingView : MonoBehaviour
 
     private void Update()
     {
-        if (showing == null)
-        {
-            return;
-        }
-
-        refreshCountdown -= Time.unscaledDeltaTime;
-        if (dirty || refreshCountdown <= 0)
+        if (dirty)
         {
             Refresh();
         }
@@ -135,7 +125,6 @@ public class UserWaitingView : MonoBehaviour
     private void Refresh()
     {
         dirty = false;
-        refreshCountdown = refreshInterval;
         if (showing == null)
         {
             return;
