@@ -14,30 +14,21 @@ public class FadeableView : MonoBehaviour
     [System.NonSerialized] public bool isFadingIn;
     [System.NonSerialized] public bool isFadingOut;
 
-    // Bumped by every fade, so a fade that was overtaken by a newer one stops touching the view.
-    private int fadeVersion;
-    private bool holdsEventSystem;
-
-    // The whole EventSystem is held off by a count, as fades of several views can overlap.
-    private static int eventSystemHolds;
-    private static EventSystem heldEventSystem;
-    private static bool heldWasEnabled;
-
     /// <summary>
-    /// Activates the view and fades its alpha to 1. The view's own input is off until the fade
-    /// ends; with restoreEventSystem the whole EventSystem is off too and is turned back on at the
-    /// end (unless it was already off when the fade began).
+    /// Activates the view and fades its alpha to 1. With restoreEventSystem the whole EventSystem is
+    /// off during the fade and back on at its end.
     /// </summary>
     public virtual IEnumerator FadeIn(float delay = 0, float duration = 0.25f, bool restoreEventSystem = false)
     {
-        var group = Group;
-        if (group != null && !gameObject.activeSelf)
+        if (!gameObject.activeSelf)
         {
-            group.alpha = 0;
+            canvasGroup.alpha = 0;
+            gameObject.SetActive(true);
         }
 
-        gameObject.SetActive(true);
-        yield return Fade(true, delay, duration, restoreEventSystem);
+        isFadingIn = true;
+        isFadingOut = false;
+        yield return Fade(1, delay, duration, restoreEventSystem);
     }
 
     /// <summary>
@@ -46,10 +37,14 @@ public class FadeableView : MonoBehaviour
     /// </summary>
     public virtual IEnumerator FadeOut(float delay = 0, float duration = 0.25f, bool disableEventSystem = false)
     {
-        if (gameObject.activeSelf)
+        if (!gameObject.activeSelf)
         {
-            yield return Fade(false, delay, duration, disableEventSystem);
+            yield break;
         }
+
+        isFadingOut = true;
+        isFadingIn = false;
+        yield return Fade(0, delay, duration, disableEventSystem);
     }
 
     /// <summary>Runs before the view fades in, to fill it from the state. Nothing by default.</summary>
@@ -64,104 +59,33 @@ public class FadeableView : MonoBehaviour
         yield break;
     }
 
-    private CanvasGroup Group => canvasGroup != null ? canvasGroup : (canvasGroup = GetComponent<CanvasGroup>());
-
     /// <summary>
-    /// Everything that ends the fade runs in the tween's callback, not in the coroutine: the
-    /// coroutine may be one of this view's own, which stops when the view deactivates itself, or
-    /// another object's that stops early; the view still reaches its final state.
+    /// The end of the fade runs in the tween's callback, not in the coroutine: a fade-out stops this
+    /// view's own coroutines when it deactivates the view, and a caller may stop early.
     /// </summary>
-    private IEnumerator Fade(bool fadeIn, float delay, float duration, bool holdEventSystem)
+    private IEnumerator Fade(float alpha, float delay, float duration, bool holdEventSystem)
     {
-        int version = ++fadeVersion;
-        isFadingIn = fadeIn;
-        isFadingOut = !fadeIn;
-        ReleaseEventSystem();
-        if (holdEventSystem)
+        var events = holdEventSystem ? EventSystem.current : null;
+        if (events != null)
         {
-            HoldEventSystem();
+            events.enabled = false;
         }
 
-        var group = Group;
-        if (group == null)
+        canvasGroup.interactable = canvasGroup.blocksRaycasts = false;
+        canvasGroup.DOKill();
+        yield return canvasGroup.DOFade(alpha, duration).SetDelay(delay).OnComplete(() =>
         {
-            EndFade(version, fadeIn);
-            yield break;
-        }
-
-        group.DOKill();
-        group.interactable = false;
-        group.blocksRaycasts = false;
-        group.DOFade(fadeIn ? 1 : 0, Mathf.Max(0, duration)).SetDelay(Mathf.Max(0, delay))
-            .OnComplete(() => EndFade(version, fadeIn));
-        while (this != null && version == fadeVersion && (isFadingIn || isFadingOut))
-        {
-            yield return null;
-        }
-    }
-
-    private void EndFade(int version, bool fadeIn)
-    {
-        if (this == null || version != fadeVersion)
-        {
-            return;
-        }
-
-        isFadingIn = isFadingOut = false;
-        ReleaseEventSystem();
-        var group = Group;
-        if (group != null)
-        {
-            // Also on after a fade-out, ready for the next show.
-            group.interactable = true;
-            group.blocksRaycasts = true;
-        }
-
-        if (!fadeIn)
-        {
-            // Last, since it stops this view's own coroutines.
-            gameObject.SetActive(false);
-        }
-    }
-
-    private void HoldEventSystem()
-    {
-        // A held EventSystem that was destroyed (the scene went away) ends the old holds.
-        if (eventSystemHolds > 0 && heldEventSystem == null)
-        {
-            eventSystemHolds = 0;
-        }
-
-        holdsEventSystem = true;
-        if (eventSystemHolds++ == 0)
-        {
-            heldEventSystem = EventSystem.current;
-            heldWasEnabled = heldEventSystem != null && heldEventSystem.enabled;
-            if (heldEventSystem != null)
+            isFadingIn = isFadingOut = false;
+            canvasGroup.interactable = canvasGroup.blocksRaycasts = true;
+            if (events != null)
             {
-                heldEventSystem.enabled = false;
-            }
-        }
-    }
-
-    private void ReleaseEventSystem()
-    {
-        if (!holdsEventSystem)
-        {
-            return;
-        }
-
-        holdsEventSystem = false;
-        if (eventSystemHolds > 0 && --eventSystemHolds == 0)
-        {
-            // Only turned back on when the first hold turned it off: whoever else switched it off
-            // keeps it off.
-            if (heldEventSystem != null && heldWasEnabled)
-            {
-                heldEventSystem.enabled = true;
+                events.enabled = true;
             }
 
-            heldEventSystem = null;
-        }
+            if (alpha == 0)
+            {
+                gameObject.SetActive(false);
+            }
+        }).WaitForCompletion();
     }
 }
