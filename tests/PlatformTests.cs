@@ -257,7 +257,7 @@ public class PlatformTests
             Assert.Equal(Enumerable.Repeat("https://www.3839.com", i), EngineLoop.OpenedUrls);
             game.Run(2.7f);
             Assert.Null(game.Dialog.CurrentText);
-            Assert.True(game.Until(() => game.Dialog.CurrentText == Game.LicenceText, 0.5f));
+            Assert.True(game.Until(() => game.Dialog.CurrentText == Game.LicenceText));
         }
 
         game.Run(10);
