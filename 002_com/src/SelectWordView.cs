@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,9 +9,8 @@ using UnityEngine.UI;
 /// The choosing stage: one button per offered word and a bar of the time left. The first pick is
 /// sent to the server, marks the player's RoundConfirm flag and shows who is still choosing.
 /// </summary>
-public class SelectWordView : MonoBehaviour
+public class SelectWordView : FadeableView
 {
-    public CanvasGroup canvasGroup;
     public UserWaitingView waitingView;
     /// <summary>Button i calls OnWordClicked(i) and shows its word in wordTexts[i].</summary>
     public List<Button> wordButtons;
@@ -36,15 +34,8 @@ public class SelectWordView : MonoBehaviour
         }
 
         RefreshTimer();
-        canvasGroup.DOKill();
-        if (!gameObject.activeSelf)
-        {
-            canvasGroup.alpha = 0;
-            gameObject.SetActive(true);
-        }
-
         SoundController.PlaySound(SoundController.SoundType.WindowShow);
-        yield return canvasGroup.DOFade(1, 0.25f).WaitForCompletion();
+        yield return FadeIn(0, 0.25f);
     }
 
     public IEnumerator Hide()
@@ -55,9 +46,7 @@ public class SelectWordView : MonoBehaviour
         }
 
         waitingView.Hide();
-        canvasGroup.DOKill();
-        yield return canvasGroup.DOFade(0, 0.25f).WaitForCompletion();
-        gameObject.SetActive(false);
+        yield return FadeOut(0, 0.25f);
     }
 
     /// <summary>The handler of the word buttons: only the first pick counts, and none after the time is up.</summary>
