@@ -18,7 +18,7 @@ public enum UserSharedBooleanType
 /// A default mask has every flag off.
 /// </summary>
 [Serializable]
-public struct UserSharedBooleanMask : IEquatable<UserSharedBooleanMask>
+public struct UserSharedBooleanMask
 {
     public ulong bits;
 
@@ -33,24 +33,4 @@ public struct UserSharedBooleanMask : IEquatable<UserSharedBooleanMask>
     public static explicit operator ulong(UserSharedBooleanMask mask) => mask.bits;
 
     public static explicit operator UserSharedBooleanMask(ulong bits) => new UserSharedBooleanMask { bits = bits };
-
-    public bool Equals(UserSharedBooleanMask other) => bits == other.bits;
-
-    public override bool Equals(object obj) => obj is UserSharedBooleanMask other && Equals(other);
-
-    public override int GetHashCode() => bits.GetHashCode();
-
-    public override string ToString()
-    {
-        // For example "IsReady|Voted", or "None" when no flag is set.
-        string text = null;
-        foreach (UserSharedBooleanType type in Enum.GetValues(typeof(UserSharedBooleanType)))
-        {
-            if (this[type])
-            {
-                text = text == null ? type.ToString() : text + "|" + type;
-            }
-        }
-        return text ?? "None";
-    }
 }
