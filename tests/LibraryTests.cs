@@ -268,6 +268,13 @@ public class LibraryTests
         background.RequireEnable();
         game.Run(0.5f);
         Assert.True(background.rawImage.enabled);
+
+        // Enabled again before the fade-out ends: the image comes back whole.
+        background.RequireDisable();
+        game.Run(0.1f);
+        background.RequireEnable();
+        game.Run(0.5f);
+        Assert.Equal((true, 1f), (background.rawImage.enabled, background.rawImage.color.a));
     }
 
     [Fact]

@@ -116,8 +116,16 @@ public class RewindTests
         game.Run(1);
         Assert.False(nodes[4].gameObject.activeSelf);
         var rate = Game.Find<RewindRateView>();
-        Push(new GameStateJson { Stage = Stage.Rating, EndWithPainting = true, ThisPlayerID = "dan" }, () => rate.isActiveAndEnabled);
+        Push(new GameStateJson { Stage = Stage.Rating, EndWithPainting = true, ThisPlayerID = "dan" });
+        // Another late drawing comes while that one is decoded over frames; it is kept for the next state.
+        EngineLoop.Step();
+        Push(Rewind(Kind.Paint, "eve", strokeX: 4), at: clock - 500);
+        Wait(() => rate.isActiveAndEnabled);
+        game.Run(0.5f);
         Assert.Equal(3, StrokeX(rate.paintRT.texture));
+        var tiles = Game.Find<RewindChooseView>().paints;
+        Push(new GameStateJson { Stage = Stage.OwnerRating, StartPlayerID = amy, PaintsOwner = new[] { "dan", "eve" } }, () => StrokeX(tiles[1].rawImage.texture) == 4);
+        Assert.Equal(3, StrokeX(tiles[0].rawImage.texture));
         Assert.DoesNotContain(GameServer.Commands, c => c.Cmd == "GRPS");
     }
 

@@ -51,7 +51,9 @@ public class FloatingBackground : MonoBehaviour
     {
         if (disableMask == 1)
         {
-            rawImage.DOKill();
+            // A fade-out still running is completed, so its end hides the image and the restore
+            // below runs.
+            rawImage.DOKill(true);
             if (!rawImage.enabled)
             {
                 rawImage.enabled = true;
@@ -260,7 +262,7 @@ public class PaintAnswerView : FadeableView
         NetworkManager.TryGetMyPlayerInfo(out var myInfo);
         // Sets this player's round-confirm bit on the shared player status, which lets the others
         // see that this player has answered.
-        UserSharedBooleanMask mask = (UserSharedBooleanMask) myInfo.CustomPlayerStatus;
+        UserSharedBooleanMask mask = myInfo == null ? default(UserSharedBooleanMask) : (UserSharedBooleanMask) myInfo.CustomPlayerStatus;
         mask[UserSharedBooleanType.RoundConfirm] = true;
         StartCoroutine(NetworkManager.ChangePlayerProperties(mask));
         StartCoroutine(SendAnswerToServer(answerInput.text));

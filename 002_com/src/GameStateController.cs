@@ -690,6 +690,7 @@ public class GameStateController : MonoBehaviour
                     {
                         yield return NetworkManager.LeaveRoom(null);
                     }
+                    yield break;
                 }
             }
         }
@@ -891,13 +892,13 @@ public class GameStateController : MonoBehaviour
                         yield return null;
                     }
 
+                    // The entry transition uses this state; a newer one that arrives during the
+                    // transition is switched to after it.
+                    messageDirty = false;
                     GameStateJson state = GetCurrentState(room.RoomInfo.Id);
                     SwitchMusic(state, true);
                     yield return transitionManager.TransitionToGame(state);
 
-                    // Whatever arrived during the transition is discarded. The entry transition
-                    // already used the latest state.
-                    messageDirty = false;
                     yield return NetworkManager.ChangePlayerProperties(default);
                     circle.ReleaseCircle();
                 }
@@ -931,16 +932,16 @@ public class GameStateController : MonoBehaviour
                 }
 
                 // Parked paintings are decoded here, outside the message lock, before the state
-                // switch shows them.
+                // switch shows them. The loop runs over a copy: Update may park another painting
+                // while one is decoded across frames, and that one is kept for the next state.
                 if (cachedPaints != null && cachedPaints.Count > 0)
                 {
-                    foreach (var paint in cachedPaints)
+                    foreach (var paint in new List<KeyValuePair<string, string[]>>(cachedPaints))
                     {
                         Debug.Log("解析缓存中玩家=" + paint.Key + "的图像");
                         yield return AddRewindPaintCache(paint.Key, paint.Value);
+                        cachedPaints.Remove(paint.Key);
                     }
-
-                    cachedPaints.Clear();
                 }
 
                 yield return transitionManager.SwitchGameState(state);

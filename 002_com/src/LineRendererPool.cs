@@ -12,7 +12,7 @@ public class LineRendererPool : MonoBehaviour, IObjectPool<LineRenderer>
 {
     [SerializeField] private LineRenderer template;
     [SerializeField] private List<LineRenderer> renderers;
-    private List<LineRenderer> currentUsing;
+    private List<LineRenderer> currentUsing = new List<LineRenderer>();
 
     public LineRenderer Get()
     {
@@ -58,5 +58,5 @@ public class LineRendererPool : MonoBehaviour, IObjectPool<LineRenderer>
         currentUsing.Clear();
     }
 
-    public int CountInactive => currentUsing.Count;
+    public int CountInactive => renderers.Count;
 }

@@ -219,8 +219,12 @@ public class NetworkManager : MonoBehaviour
             }
 
             AwaitResponse response = default;
-            // A retry after a failed boot builds a fresh Room and registers its events again.
-            // Handlers stay attached to the rooms created on earlier attempts.
+            // A retry after a failed boot builds a fresh Room and registers its events again; the
+            // room of the earlier attempt drops its handlers first.
+            if (instance.room != null)
+            {
+                instance.UnregisterAllRoomEvents();
+            }
             instance.room = new Room(null);
             Listener.Add(instance.room);
             instance.RegisterAllRoomEvents();
@@ -640,17 +644,16 @@ public class NetworkManager : MonoBehaviour
     }
 
     public static IEnumerator ChangePlayerIconPath(
-        string iconPath,
+        UserProperties iconPath,
         bool muteError = false,
         IErrorHandler errorHandler = null,
         Action onSucceed = null
     )
     {
-        // The profile is sent as the raw iconPath string. The create, join and match paths send a
-        // JSON-serialised object in this field instead.
+        // The profile is sent JSON-serialised, as the create, join and match paths send it.
         ChangeRoomPlayerProfilePara param = new()
             {
-                CustomProfile = iconPath,
+                CustomProfile = JsonConvert.SerializeObject(iconPath),
             };
 
         while (true)

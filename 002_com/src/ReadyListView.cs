@@ -178,7 +178,10 @@ public class ReadyListView : FadeableView
                 {
                     lastAmIOwner = isOwner;
                     //这里只当不是启动后的第一次计算，且发生了变化时，才显示为您成为了房主
-                    SimpleAlertView.Show(2.0f, "您成为了房主！", false);
+                    if (isOwner)
+                    {
+                        SimpleAlertView.Show(2.0f, "您成为了房主！", false);
+                    }
                 }
 
                 dirtyRefreshTime = null;

@@ -51,6 +51,10 @@ public class ReportWindowView : FadeableView
     {
         mask.RequireMask(transform);
         
+        foreach (var toggle in allToggles)
+        {
+            toggle.isOn = false;
+        }
         defaultToggle.isOn = true;
         inputField.text = string.Empty;
         // Resets the form on every open so a previous report's reason and toggles never carry

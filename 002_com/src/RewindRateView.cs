@@ -59,7 +59,7 @@ public class RewindRateView : FadeableView
             // Kills any running slide without completing it, so the chosen button always tweens to
             // x = 0 from where it currently sits.
             voteUpButton.rectTransform.DOKill(false);
-            voteUpButton.rectTransform.DOAnchorPosX(0, 0.25f).SetEase(Ease.OutCubic).SetTarget(voteUpButton);
+            voteUpButton.rectTransform.DOAnchorPosX(0, 0.25f).SetEase(Ease.OutCubic).SetTarget(voteUpButton.rectTransform);
         }
         else
         {
@@ -70,7 +70,7 @@ public class RewindRateView : FadeableView
             voteDownButton.raycastTarget = false;
             
             voteDownButton.rectTransform.DOKill(false);
-            voteDownButton.rectTransform.DOAnchorPosX(0, 0.25f).SetEase(Ease.OutCubic).SetTarget(voteDownButton);
+            voteDownButton.rectTransform.DOAnchorPosX(0, 0.25f).SetEase(Ease.OutCubic).SetTarget(voteDownButton.rectTransform);
         }
 
         StartCoroutine(ChangePropertyProcess(voteUp));

@@ -100,7 +100,7 @@ public class RoomDataPersistentCache : MonoBehaviour
         {
             if (roomData.TryGetValue(obj.RoomInfo.Id, out var cache))
             {
-                //用户离开，则从缓存里面挪到过期用户组里面，如果已经存在，则不作操作
+                //用户离开，则从缓存里面挪到过期用户组里面，如果已经存在，则替换为最新的
                 cache.PushUserIntoLeftCache(obj.LeavePlayerId);
             }
         }
@@ -315,6 +315,7 @@ public class RoomDataPersistentCache : MonoBehaviour
                 {
                     leftUsers = new List<UserCache>(32);
                 }
+                leftUsers.RemoveAll(u => u.id == userID);
                 // Once 32 are kept the oldest entry is evicted (the list's capacity is no guide: a
                 // loaded list grows to 4, 8, 16...).
                 if(leftUsers.Count >= 32)

@@ -374,7 +374,6 @@ public class RoomListView : MonoBehaviour
             isRequiringConnectionBlock = false;
             connectionCircle.ReleaseCircle();
             SyncUIWithBuffer();
-            shouldSync = false;
 
             // Every finished sync also checks the clipboard for a shared code.
             shouldCheckAutoJoin = true;

@@ -95,8 +95,8 @@ public class SoundController : MonoBehaviour
             musicVolumeDamps = new List<float>(count);
             for(int i = 0; i < volumes.Count; ++i)
             {
-                // The initial damp velocity is set to the track count rather than 0.
-                musicVolumeDamps.Add(count);
+                // Every track starts at rest.
+                musicVolumeDamps.Add(0);
             }
         }
 
