@@ -17,7 +17,6 @@ public class LineRendererPool : MonoBehaviour, IObjectPool<LineRenderer>
     public LineRenderer Get()
     {
         renderers ??= new List<LineRenderer>();
-        currentUsing ??= new List<LineRenderer>();
         
         if (renderers.Count == 0)
         {
