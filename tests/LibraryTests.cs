@@ -198,7 +198,7 @@ public class LibraryTests
         }
     }
 
-    // The messages of 001_comunitymgobe/src (not the stand-in's, made on OpaqueMessage).
+    // The messages of src/com/unity/mgobe (not the stand-in's, made on OpaqueMessage).
     public static IEnumerable<object[]> SdkMessages() => typeof(GseGameSession).Assembly.GetTypes()
         .Where(t => typeof(IMessage).IsAssignableFrom(t) && t.IsSealed && t.BaseType == typeof(object)).Select(t => new object[] { t });
 

@@ -1,4 +1,4 @@
-// Stand-in for the MGOBE SDK's protobuf enums and the messages that 001_comunitymgobe/src names
+// Stand-in for the MGOBE SDK's protobuf enums and the messages that src/com/unity/mgobe names
 // but does not hold (GroupInfo, MatchPlayerInfo, GsePlayerLatency, GseGameProperty,
 // GsePlacedPlayerSession). No file reads their fields, so they keep what they parse and write it back.
 using System.Linq;

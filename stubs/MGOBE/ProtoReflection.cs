@@ -1,5 +1,5 @@
 // Stand-in for the MGOBE SDK's generated protobuf file class (com.unity.mgobe.ProtoReflection):
-// the file descriptor that the SDK's message classes in 001_comunitymgobe/src index into.
+// the file descriptor that the SDK's message classes in src/com/unity/mgobe index into.
 using System;
 using System.Collections.Generic;
 using System.Linq;

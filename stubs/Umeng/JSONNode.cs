@@ -1,5 +1,5 @@
 // Stand-in for the JSON base bundled with the Umeng analytics SDK (JSONNode, its enums, parsing and writing),
-// the base that 002_com/src/Umeng/JSONObject.cs derives from.
+// the base that src/Umeng/JSONObject.cs derives from.
 using System;
 using System.Collections;
 using System.Collections.Generic;
