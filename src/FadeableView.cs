@@ -48,7 +48,7 @@ public class FadeableView : MonoBehaviour
     }
 
     /// <summary>Runs before the view fades in, to fill it from the state. Nothing by default.</summary>
-    public virtual IEnumerator OnAboutToFadeInt(GameStateJson state)
+    public virtual IEnumerator OnAboutToFadeIn(GameStateJson state)
     {
         yield break;
     }

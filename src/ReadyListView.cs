@@ -265,14 +265,14 @@ public class ReadyListView : FadeableView
 
         string ownerID = roomInfo.Owner;
         RepeatedField<PlayerInfo> playerList = roomInfo.PlayerList;
-        bool amIMeReady = false;
+        bool amIReady = false;
         for (int i = 0; i < playerList.Count; i++)
         {
             bool isMe = NetworkManager.IsMe(playerList[i]);
             headNodes[i].SyncWithPlayerInfo(playerList[i], playerList[i].Id == ownerID, isMe, isInKickMode);
             if (isMe)
             {
-                amIMeReady = ((UserSharedBooleanMask)playerList[i].CustomPlayerStatus)[UserSharedBooleanType.IsReady];
+                amIReady = ((UserSharedBooleanMask)playerList[i].CustomPlayerStatus)[UserSharedBooleanType.IsReady];
             }
         }
 
@@ -281,7 +281,7 @@ public class ReadyListView : FadeableView
             headNodes[i].SyncWithPlayerInfo(null, false, false, isInKickMode);
         }
 
-        if (amIMeReady)
+        if (amIReady)
         {
             readyButtonImage.overrideSprite = readyButtonOnSprite;
             readyButtonText.color = new Color32(106, 209, 2, 255);
@@ -313,12 +313,12 @@ public class ReadyListView : FadeableView
     {
         if (NetworkManager.TryGetCurrentRoom(out var room))
         {
-            string srvID = room.RoomInfo.Id;
+            string roomID = room.RoomInfo.Id;
             NativeShare share = new NativeShare();
             share.SetTitle(@"你画我歪");
 
             //qq当作文本分享的话,会转义我们的文本,并且改回来的可能性接近0
-            string msg = "画笔准备好了，就差你一个！你画我歪见！我正在玩《你画我歪》词汇接龙，房间号：[@" + srvID +
+            string msg = "画笔准备好了，就差你一个！你画我歪见！我正在玩《你画我歪》词汇接龙，房间号：[@" + roomID +
                          "@]，复制这条消息即可加入房间。点击链接下载游戏，来和我一起歪出天际！https://www.3839.com/a/137599.htm";
             GUIUtility.systemCopyBuffer = msg;
             if (!Application.isEditor)
@@ -395,7 +395,7 @@ public class ReadyListView : FadeableView
 
     private IEnumerator TryChangeRoomSettingsProperty()
     {
-        if (!NetworkManager.TryGetCurrentRoom(out var _room))
+        if (!NetworkManager.TryGetCurrentRoom(out var room))
         {
             yield break;
         }
@@ -403,12 +403,12 @@ public class ReadyListView : FadeableView
         transitionManager.OpenRoomSettings();
 
         (bool Complete, bool Response) response = default;
-        DrawGameRoomCustomProperties prevProperty = _room.RoomInfo.CustomProperties.IsNullOrEmpty()
+        DrawGameRoomCustomProperties prevProperty = room.RoomInfo.CustomProperties.IsNullOrEmpty()
             ? DrawGameRoomCustomProperties.GetDefault()
-            : JsonConvert.DeserializeObject<DrawGameRoomCustomProperties>(_room.RoomInfo.CustomProperties);
+            : JsonConvert.DeserializeObject<DrawGameRoomCustomProperties>(room.RoomInfo.CustomProperties);
         // The settings view works in terms of public, the room in terms of private, so the value
         // is inverted here and inverted back when saved.
-        bool isPublic = _room.RoomInfo.IsPrivate == false;
+        bool isPublic = room.RoomInfo.IsPrivate == false;
 
         bool isOwner = NetworkManager.AmIOwner();
         bool newIsPublic = isPublic;

@@ -108,11 +108,11 @@ public class ReportWindowView : FadeableView
                 }
             }
             // A guess row has no drawing, so an empty string is sent instead of a snapshot.
-            string jpg = reportingPaintData == null ? string.Empty : RTToJPEG(reportingPaintData);
+            string jpegBase64 = reportingPaintData == null ? string.Empty : RTToJPEG(reportingPaintData);
             
             // Runs on the game-state controller because this window fades out and deactivates
             // right after, which would stop its own coroutines.
-            GameStateController.instance.StartCoroutine(Report(UserInfo.GetHYKBID(reportingUser), jpg, reason));
+            GameStateController.instance.StartCoroutine(Report(UserInfo.GetHYKBID(reportingUser), jpegBase64, reason));
         }
         
         StartCoroutine(FadeOut(duration: 0.25f));

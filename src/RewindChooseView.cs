@@ -48,7 +48,7 @@ public class RewindChooseView : FadeableView
         layout.DOKill(true);
     }
 
-    public override IEnumerator OnAboutToFadeInt(GameStateJson state)
+    public override IEnumerator OnAboutToFadeIn(GameStateJson state)
     {
         rewarded = false;
         

@@ -46,7 +46,7 @@ public class RewindRankView : FadeableView
         yield return base.FadeOut(delay, duration, disableEventSystem);
     }
 
-    public override IEnumerator OnAboutToFadeInt(GameStateJson state)
+    public override IEnumerator OnAboutToFadeIn(GameStateJson state)
     {
         var scores = CollectionPool<List<GameStateJson.Score>, GameStateJson.Score>.Get();
         if (state.Scores != null)

@@ -182,7 +182,7 @@ public class RewindRateView : FadeableView
     /// Runs before the fade-in. For a painting round the rewind cache must exist before it can be
     /// fetched, so the fetch waits on MakeSureRewindCacheExist.
     /// </summary>
-    public override IEnumerator OnAboutToFadeInt(GameStateJson state)
+    public override IEnumerator OnAboutToFadeIn(GameStateJson state)
     {
         NetworkManager.TryFindPlayerInfo(state.ThisPlayerID, out var info);
 

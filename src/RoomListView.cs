@@ -105,8 +105,8 @@ public class RoomListView : MonoBehaviour
                 // focus or refresh.
                 GUIUtility.systemCopyBuffer = string.Empty;
                 // 粘贴板里必须要有内容才尝试调用口令加入
-                bool copyTextIsBundle = copyText.Length == 9;
-                if (copyTextIsBundle)
+                bool copyTextIsRoomID = copyText.Length == 9;
+                if (copyTextIsRoomID)
                 {
                     searchRoomView.cacheRoomID = copyText;
                     //粘贴板就是口令
@@ -114,20 +114,20 @@ public class RoomListView : MonoBehaviour
                 }
                 else
                 {
-                    var local = copyText.IndexOf("[@", System.StringComparison.InvariantCultureIgnoreCase);
+                    var startIndex = copyText.IndexOf("[@", System.StringComparison.InvariantCultureIgnoreCase);
                     var endIndex = copyText.IndexOf("@]", System.StringComparison.InvariantCultureIgnoreCase);
-                    if (local != -1 && endIndex != -1)
+                    if (startIndex != -1 && endIndex != -1)
                     {
                         // Skips past the two-character "[@" marker; e.g. "xx[@ABCDEFGHI@]" gives a
                         // start of 4, an end of 13 and a length of 9. Codes of four characters or
                         // fewer are ignored.
-                        local += 2;
-                        var length = endIndex - local;
+                        startIndex += 2;
+                        var length = endIndex - startIndex;
                         if (length > 4)
                         {
-                            var bundle = copyText.Substring(local, length);
-                            searchRoomView.cacheRoomID = bundle;
-                            StartCoroutine(TryJoinCopyRoomProcess(bundle));
+                            var roomID = copyText.Substring(startIndex, length);
+                            searchRoomView.cacheRoomID = roomID;
+                            StartCoroutine(TryJoinCopyRoomProcess(roomID));
                         }
                     }
                 }
@@ -207,12 +207,12 @@ public class RoomListView : MonoBehaviour
         // Ten rooms per page, rounded up; e.g. 25 rooms give 3 pages, 20 give 2.
         var maxPage = bufferMaxCount.Count == 0 ? 1 : (bufferMaxCount[0] + 9) / 10;
 
-        var emptyRoom = buffer.Count == 0;
-        emptyAlert.enabled = emptyRoom;
-        randomJoinButton.interactable = !emptyRoom;
+        var isListEmpty = buffer.Count == 0;
+        emptyAlert.enabled = isListEmpty;
+        randomJoinButton.interactable = !isListEmpty;
 
-        prevButton.interactable = !emptyRoom && currentPage > 0;
-        nextButton.interactable = !emptyRoom && currentPage < maxPage - 1;
+        prevButton.interactable = !isListEmpty && currentPage > 0;
+        nextButton.interactable = !isListEmpty && currentPage < maxPage - 1;
     }
 
     //当检查到剪贴板的文字是口令的时候执行的函数，加入口令里的对战
@@ -220,18 +220,18 @@ public class RoomListView : MonoBehaviour
     {
         // The first item records that the dialog was answered and the second holds the choice; the
         // coroutine waits until the callback fires.
-        var result = (false, false);
+        var result = (answered: false, accepted: false);
         errorDialog.Show("是否加入来自分享的房间？", "加入", "不要", (yes) =>
         {
             result = (true, yes);
         });
 
-        while (!result.Item1)
+        while (!result.answered)
         {
             yield return null;
         }
 
-        if (!result.Item2)
+        if (!result.accepted)
         {
             yield break;
         }
@@ -270,23 +270,23 @@ public class RoomListView : MonoBehaviour
         if (copyText is not null)
         {
             // 粘贴板里必须要有内容才尝试调用口令加入
-            bool copyTextIsBundle = copyText.Length == 9;
-            if (copyTextIsBundle)
+            bool copyTextIsRoomID = copyText.Length == 9;
+            if (copyTextIsRoomID)
             {
                 searchRoomView.cacheRoomID = copyText;
             }
             else
             {
-                var local = copyText.IndexOf("[@", System.StringComparison.InvariantCultureIgnoreCase);
+                var startIndex = copyText.IndexOf("[@", System.StringComparison.InvariantCultureIgnoreCase);
                 var endIndex = copyText.IndexOf("@]", System.StringComparison.InvariantCultureIgnoreCase);
-                if (local != -1 && endIndex != -1)
+                if (startIndex != -1 && endIndex != -1)
                 {
-                    local += 2;
-                    var length = endIndex - local;
+                    startIndex += 2;
+                    var length = endIndex - startIndex;
                     if (length > 4)
                     {
-                        var bundle = copyText.Substring(local, length);
-                        searchRoomView.cacheRoomID = bundle;
+                        var roomID = copyText.Substring(startIndex, length);
+                        searchRoomView.cacheRoomID = roomID;
                     }
                 }
             }
@@ -384,7 +384,7 @@ public class RoomListView : MonoBehaviour
     private IEnumerator TryCreateRoomProcess()
     {
         transitionManager.OpenRoomSettings();
-        var response = (false, false);
+        var response = (answered: false, confirmed: false);
         var confirmedProperty = DrawGameRoomCustomProperties.GetDefault();
         var isPublic = false;
         // The settings dialog reports back through the callback; the room is only created when the
@@ -396,12 +396,12 @@ public class RoomListView : MonoBehaviour
             isPublic = isRoomPublic ;
         });
 
-        while (!response.Item1)
+        while (!response.answered)
         {
             yield return null;
         }
 
-        if (!response.Item2)
+        if (!response.confirmed)
         {
             yield break;
         }

@@ -28,9 +28,9 @@ public class SelectWordView : FadeableView
         picked = false;
         for (int i = 0; i < wordButtons.Count; i++)
         {
-            bool has = words != null && i < words.Length;
-            wordButtons[i].gameObject.SetActive(has);
-            wordTexts[i].text = has ? words[i] : string.Empty;
+            bool hasWord = words != null && i < words.Length;
+            wordButtons[i].gameObject.SetActive(hasWord);
+            wordTexts[i].text = hasWord ? words[i] : string.Empty;
         }
 
         RefreshTimer();

@@ -60,14 +60,14 @@ public class SoundController : MonoBehaviour
         controller.soundClips[(int)sound].Play();
     }
 
-    public static void SwitchMusic(MusicType sound)
+    public static void SwitchMusic(MusicType music)
     {
         if (controller == null)
         {
             return;
         }
 
-        controller.currentMusicIndex = (int)sound;
+        controller.currentMusicIndex = (int)music;
     }
 
     public static void StopMusic()
@@ -91,8 +91,7 @@ public class SoundController : MonoBehaviour
 
         if(musicVolumeDamps == null)
         {
-            int count = volumes.Count;
-            musicVolumeDamps = new List<float>(count);
+            musicVolumeDamps = new List<float>(volumes.Count);
             for(int i = 0; i < volumes.Count; ++i)
             {
                 // Every track starts at rest.
@@ -108,25 +107,25 @@ public class SoundController : MonoBehaviour
             float velocity = musicVolumeDamps[i];
             float target = i == currentMusicIndex ? musicVolume : 0;
 
-            float newV;
+            float newVolume;
             // Below 0.025 the volume snaps to 0 so the SmoothDamp tail ends and the source can be
             // disabled.
             if (target <= 0.025f && volumes[i] <= 0.025f)
             {
-                newV = 0;
+                newVolume = 0;
             }
             else
             {
                 // A 0.5 second smoothing time crossfades the old track out as the new one fades
                 // in.
-                newV = Mathf.SmoothDamp(volumes[i], target, ref velocity,
+                newVolume = Mathf.SmoothDamp(volumes[i], target, ref velocity,
                  0.5f, float.PositiveInfinity, dt);
             }
             musicVolumeDamps[i] = velocity;
 
-            volumes[i] = newV;
-            musics[i].volume = newV;
-            musics[i].enabled = newV > 0.025f;
+            volumes[i] = newVolume;
+            musics[i].volume = newVolume;
+            musics[i].enabled = newVolume > 0.025f;
         }
         CollectionPool<List<float>, float>.Release(volumes);
     }

@@ -174,18 +174,18 @@ public class UIViewTransitionManager : MonoBehaviour
 
         // Views are faded out one after another, and each wait is skipped when a view is already
         // hidden or is the target.
-        if (!canChat) yield return fl(chatView, target, 0.1f);
-        yield return fl(readyList, target, 0.25f);
-        yield return fl(rewindView, target, 0.25f);
-        yield return fl(rewindChooseView, target, 0.25f);
-        yield return fl(rewindRateView, target, 0.25f);
-        yield return fl(rewindRankView, target, 0.25f);
-        yield return fl(paintView, target, 0.25f);
+        if (!canChat) yield return FadeOutUnlessTarget(chatView, target, 0.1f);
+        yield return FadeOutUnlessTarget(readyList, target, 0.25f);
+        yield return FadeOutUnlessTarget(rewindView, target, 0.25f);
+        yield return FadeOutUnlessTarget(rewindChooseView, target, 0.25f);
+        yield return FadeOutUnlessTarget(rewindRateView, target, 0.25f);
+        yield return FadeOutUnlessTarget(rewindRankView, target, 0.25f);
+        yield return FadeOutUnlessTarget(paintView, target, 0.25f);
         // The fade-in prepare step runs only when the view is not already showing;
         // OnMyStateChanged runs on every switch.
         if (target != null && !target.isActiveAndEnabled)
         {
-            yield return target.OnAboutToFadeInt(nowGameState);
+            yield return target.OnAboutToFadeIn(nowGameState);
             yield return target.FadeIn(0, 0.25f);
         }
 
@@ -196,7 +196,7 @@ public class UIViewTransitionManager : MonoBehaviour
 
         if (canChat && !chatView.isActiveAndEnabled) yield return chatView.FadeIn(0, 0.1f);
 
-        static IEnumerator fl(FadeableView view, FadeableView targetView, float duration)
+        static IEnumerator FadeOutUnlessTarget(FadeableView view, FadeableView targetView, float duration)
         {
             if (view != targetView && view != null && view.isActiveAndEnabled) yield return view.FadeOut(0, duration);
         }
@@ -204,16 +204,16 @@ public class UIViewTransitionManager : MonoBehaviour
 
     public IEnumerator SwitchOutGameState()
     {
-        yield return fm(chatView, 0.1f);
+        yield return FadeOutIfShown(chatView, 0.1f);
         chatView.ClearChats();
-        yield return fm(readyList, 0.25f);
-        yield return fm(rewindView, 0.25f);
-        yield return fm(rewindChooseView, 0.25f);
-        yield return fm(rewindRateView, 0.25f);
-        yield return fm(rewindRankView, 0.25f);
-        yield return fm(paintView, 0.25f);
+        yield return FadeOutIfShown(readyList, 0.25f);
+        yield return FadeOutIfShown(rewindView, 0.25f);
+        yield return FadeOutIfShown(rewindChooseView, 0.25f);
+        yield return FadeOutIfShown(rewindRateView, 0.25f);
+        yield return FadeOutIfShown(rewindRankView, 0.25f);
+        yield return FadeOutIfShown(paintView, 0.25f);
 
-        static IEnumerator fm(FadeableView view, float duration)
+        static IEnumerator FadeOutIfShown(FadeableView view, float duration)
         {
             if (view != null && view.isActiveAndEnabled) yield return view.FadeOut(0, duration);
         }

@@ -137,15 +137,15 @@ public class UserWaitingView : MonoBehaviour
             total = players.Count;
             for (int i = 0; i < total; i++)
             {
-                bool flag = ((UserSharedBooleanMask)players[i].CustomPlayerStatus)[showing.Value];
-                if (flag)
+                bool isDone = ((UserSharedBooleanMask)players[i].CustomPlayerStatus)[showing.Value];
+                if (isDone)
                 {
                     done++;
                 }
 
                 if (i < nodes.Count)
                 {
-                    nodes[i].Sync(players[i], flag);
+                    nodes[i].Sync(players[i], isDone);
                 }
             }
         }
