@@ -126,10 +126,9 @@ public static class GlobalStringBuilder
 
     public static void AppendPeakPointAssign(int _point, int _maxAssignablePoint, bool isMobile = false)
     {
-        int startIndex = 0;
         sb.Append(_point);
 
-        startIndex = sb.Length;
+        int pointLength = sb.Length;
         if (_point == 0)
         {
             sb.Append(endColorText);
@@ -139,15 +138,15 @@ public static class GlobalStringBuilder
         if (_maxAssignablePoint != 0)
         {
             sb.Append('/');
-            int ss = sb.Length;
+            int maxStartIndex = sb.Length;
             sb.Append(_maxAssignablePoint);
             // Counts how many digit places the value is short of the maximum, so dim leading zeros
             // keep the width fixed.
-            int maxLength = sb.Length - ss - startIndex;
-            if (maxLength > 0)
+            int padCount = sb.Length - maxStartIndex - pointLength;
+            if (padCount > 0)
             {
                 sb.Insert(0, endColorText);
-                for (int i = 0; i < maxLength; i++) sb.Insert(0, 0);
+                for (int i = 0; i < padCount; i++) sb.Insert(0, 0);
                 sb.Insert(0, isMobile ? darkMobileColorText : darkMoneyColorText);
             }
 
@@ -156,12 +155,12 @@ public static class GlobalStringBuilder
         else
         {
             // With no maximum, the value is padded to four characters before the infinity mark.
-            int nullLevelLabelLength = 4 - startIndex;
-            if (nullLevelLabelLength > 0)
+            int padCount = 4 - pointLength;
+            if (padCount > 0)
             {
                 sb.Insert(0, endColorText);
-                for (int i = 0; i < nullLevelLabelLength; i++) sb.Insert(0, 0);
-                sb.Insert(0, (isMobile ? darkMobileColorText : darkMoneyColorText));
+                for (int i = 0; i < padCount; i++) sb.Insert(0, 0);
+                sb.Insert(0, isMobile ? darkMobileColorText : darkMoneyColorText);
             }
 
             sb.Insert(0, isMobile ? "LEVEL " : "LV ");
@@ -177,10 +176,10 @@ public static class GlobalStringBuilder
         int length = sb.Length - startIndex;
 
         sb.Insert(startIndex, endColorText);
-        int iLength = _length - length;
+        int padCount = _length - length;
         // Pads up to _length digits with dim zeros; no padding happens when the number is already
         // that long.
-        for (int i = 0; i < iLength; ++i) sb.Insert(startIndex, '0');
+        for (int i = 0; i < padCount; ++i) sb.Insert(startIndex, '0');
         sb.Insert(startIndex, darkMoneyColorText);
     }
 
@@ -191,8 +190,8 @@ public static class GlobalStringBuilder
 
         int length = sb.Length - startIndex;
 
-        int iLength = _length - length;
-        for (int i = 0; i < iLength; ++i) sb.Insert(startIndex, '0');
+        int padCount = _length - length;
+        for (int i = 0; i < padCount; ++i) sb.Insert(startIndex, '0');
     }
 
     public static void AppendMobileNumber(int _number, int _length)
@@ -202,11 +201,11 @@ public static class GlobalStringBuilder
 
         int length = sb.Length - startIndex;
 
-        int iLength = _length - length;
-        if (iLength > 0)
+        int padCount = _length - length;
+        if (padCount > 0)
         {
             sb.Insert(startIndex, endColorText);
-            for (int i = 0; i < iLength; ++i) sb.Insert(startIndex, '0');
+            for (int i = 0; i < padCount; ++i) sb.Insert(startIndex, '0');
             sb.Insert(startIndex, darkMobileColorText);
         }
     }

@@ -113,17 +113,17 @@ public class NumberCharArray
 
         int writeIndex = array.Length - 1 - _alreadyWroteCount;
 
-        const int c_numberCharOffsetToCharset = (int)'0';
+        const int c_numberCharOffsetToCharset = '0';
 
-        bool navigate;
+        bool isNegative;
         if (_number < 0)
         {
-            navigate = true;
+            isNegative = true;
             // int.MinValue stays negative here, so its digit loop does not run and only a '-' is
             // written.
             _number = -_number;
         }
-        else navigate = false;
+        else isNegative = false;
 
         if (_comma)
         {
@@ -154,7 +154,7 @@ public class NumberCharArray
             }
         }
 
-        if (navigate)
+        if (isNegative)
         {
             array[writeIndex] = '-';
             writeIndex--;
@@ -190,13 +190,13 @@ public class NumberCharArray
 
         InternalMakesureCapacity(120 + _precision);
 
-        bool navigate;
+        bool isNegative;
         if (_number < 0f)
         {
-            navigate = true;
+            isNegative = true;
             _number = -_number;
         }
-        else navigate = false;
+        else isNegative = false;
 
         // Empty view; each later step prepends to the left of startIndex.
         startIndex = array.Length;
@@ -206,14 +206,14 @@ public class NumberCharArray
         if (endFixes != null)
         {
             int add = 0;
-            EndFix targetEiff = default;
-            for (int i = 1, endEiffCount = globalEndFixes.Length; i < endEiffCount; i++)
+            EndFix targetEndFix = default;
+            for (int i = 1, endFixCount = globalEndFixes.Length; i < endFixCount; i++)
             {
                 if (_number < globalEndFixes[i].power)
                 {
-                    targetEiff = globalEndFixes[i - 1];
-                    _number /= targetEiff.power;
-                    add = targetEiff.add;
+                    targetEndFix = globalEndFixes[i - 1];
+                    _number /= targetEndFix.power;
+                    add = targetEndFix.add;
                     break;
                 }
             }
@@ -221,7 +221,7 @@ public class NumberCharArray
             // add stays 0 below 1000, so plain values get no suffix text.
             if (add > 0)
             {
-                string fix = targetEiff.fix;
+                string fix = targetEndFix.fix;
                 startIndex -= fix.Length;
                 for (int i = 0; i < fix.Length; i++)
                 {
@@ -293,9 +293,9 @@ public class NumberCharArray
             for (int i = 0; i < _precision; i++)
             {
                 _number *= 10f;
-                int num = (int)_number;
-                array[startIndex + i] = (char)(num + '0');
-                _number -= num;
+                int digit = (int)_number;
+                array[startIndex + i] = (char)(digit + '0');
+                _number -= digit;
             }
 
             startIndex--;
@@ -305,7 +305,7 @@ public class NumberCharArray
         // Integer part goes left of the fraction and any suffix.
         InternalSet(wholeNumber, _comma, this.Length);
 
-        if (navigate)
+        if (isNegative)
         {
             startIndex--;
             array[startIndex] = '-';
@@ -329,13 +329,13 @@ public class NumberCharArray
         startIndex--;
         array[startIndex] = ' ';
 
-        bool navigate;
+        bool isNegative;
         if (_number < 0f)
         {
-            navigate = true;
+            isNegative = true;
             _number = -_number;
         }
-        else navigate = false;
+        else isNegative = false;
 
         _number += k_Power[_precision];
         int wholeNumber = (int)_number;
@@ -349,9 +349,9 @@ public class NumberCharArray
             for (int i = 0; i < _precision; i++)
             {
                 _number *= 10f;
-                int num = (int)_number;
-                array[startIndex + i] = (char)(num + '0');
-                _number -= num;
+                int digit = (int)_number;
+                array[startIndex + i] = (char)(digit + '0');
+                _number -= digit;
             }
 
             startIndex--;
@@ -360,7 +360,7 @@ public class NumberCharArray
 
         InternalSet(wholeNumber, _comma, this.Length);
 
-        if (navigate)
+        if (isNegative)
         {
             startIndex--;
             array[startIndex] = '-';

@@ -30,20 +30,20 @@ public class RandomSample : MonoBehaviour
         CurrentSeed = seed;
         // Seeded picks from the shared generator; its state is saved and restored so other users of
         // UnityEngine.Random see no change.
-        UnityEngine.Random.State didState = UnityEngine.Random.state;
+        UnityEngine.Random.State savedState = UnityEngine.Random.state;
         UnityEngine.Random.InitState(seed);
         foreach (var part in parts)
         {
-            bool has = part.choices != null && part.choices.Length > 0;
-            part.image.sprite = has ? part.choices[UnityEngine.Random.Range(0, part.choices.Length)] : null;
-            part.image.enabled = has;
+            bool hasChoices = part.choices != null && part.choices.Length > 0;
+            part.image.sprite = hasChoices ? part.choices[UnityEngine.Random.Range(0, part.choices.Length)] : null;
+            part.image.enabled = hasChoices;
         }
 
         // The colour is drawn last, so a palette added or removed never changes the part picks.
         Color color = colors != null && colors.Length > 0
             ? colors[UnityEngine.Random.Range(0, colors.Length)]
             : new Color(UnityEngine.Random.Range(0.4f, 1f), UnityEngine.Random.Range(0.4f, 1f), UnityEngine.Random.Range(0.4f, 1f), 1f);
-        UnityEngine.Random.state = didState;
+        UnityEngine.Random.state = savedState;
 
         if (colorTarget != null)
         {

@@ -92,26 +92,26 @@ public class RewindChooseView : FadeableView
         var requirePlayers = CollectionPool<List<string>, string>.Get();
         if (state.Stage == GameStateJson.GameState.OwnerRating)
         {
-            rewardedStatus.gameObject.SetActive(false);
+            rewardedStatus.SetActive(false);
             if (NetworkManager.IsMe(state.StartPlayerID))
             {
-                rewardStatus.gameObject.SetActive(true);
-                waitingStatus.gameObject.SetActive(false);
+                rewardStatus.SetActive(true);
+                waitingStatus.SetActive(false);
                 FillPaints(state, true, requirePlayers);
             }
             else
             {
-                rewardStatus.gameObject.SetActive(false);
-                waitingStatus.gameObject.SetActive(true);
+                rewardStatus.SetActive(false);
+                waitingStatus.SetActive(true);
                 FillPaints(state, false, requirePlayers);
             }
         }
         else if (state.Stage == GameStateJson.GameState.OwnerRatingConfirm)
         {
             SoundController.PlaySound(SoundController.SoundType.RewardCelebrate);
-            rewardStatus.gameObject.SetActive(false);
-            waitingStatus.gameObject.SetActive(false);
-            rewardedStatus.gameObject.SetActive(true);
+            rewardStatus.SetActive(false);
+            waitingStatus.SetActive(false);
+            rewardedStatus.SetActive(true);
             
             rewardedUserNameText.text = $"<size=50><color=#888888>{UserInfo.GetPlayerName(state.CurRate)}</color></size><br>的大作获得本轮最佳";
             FillRewardPaints(state, state.CurRate, requirePlayers);

@@ -55,26 +55,26 @@ public class RewindNode : MonoBehaviour
         }
     }
 
-    public void SetInfo(int round, string playerID, bool isChoose, string text, GameStateJson.eConfirmState conformState)
+    public void SetInfo(int round, string playerID, bool isChoose, string text, GameStateJson.eConfirmState confirmState)
     {
         SetBasicInfo(round, playerID);
         representingUserID = playerID;
         representingPaint = null;
         
-        if (conformState == GameStateJson.eConfirmState.ValueOnLine)
+        if (confirmState == GameStateJson.eConfirmState.ValueOnLine)
         {
             nameText.text = $"{UserInfo.GetPlayerName(playerID)} <color=#bababa>{(isChoose ? "选的" : "猜的")}</color>";
         }
-        else if (conformState == GameStateJson.eConfirmState.NullOffLine)
+        else if (confirmState == GameStateJson.eConfirmState.NullOffLine)
         {
             nameText.text = $"{UserInfo.GetPlayerName(playerID)} <br><color=#bababa>{(isChoose ? "掉线了，服务器老哥帮忙选的" : "掉线了，服务器老哥帮忙猜的")}</color>";
         }
-        else if (conformState == GameStateJson.eConfirmState.NullOnLine ||
-                 conformState == GameStateJson.eConfirmState.None)
+        else if (confirmState == GameStateJson.eConfirmState.NullOnLine ||
+                 confirmState == GameStateJson.eConfirmState.None)
         {
             nameText.text = $"{UserInfo.GetPlayerName(playerID)} <br><color=#bababa>{(isChoose ? "没有选，服务器老哥帮忙选的" : "没有答，服务器老哥帮忙答的")}</color>";
         }
-        else if (conformState == GameStateJson.eConfirmState.ValueOnLintIllegal)
+        else if (confirmState == GameStateJson.eConfirmState.ValueOnLintIllegal)
         {
             nameText.text = $"{UserInfo.GetPlayerName(playerID)} <br><color=#bababa>猜的完全不着调，服务器老哥帮忙猜的</color>";
         }
@@ -91,22 +91,22 @@ public class RewindNode : MonoBehaviour
         renderTexture.texture = null;
     }
     
-    public void SetInfo(int round, string playerID, string question, RenderTexture rt, GameStateJson.eConfirmState conformState)
+    public void SetInfo(int round, string playerID, string question, RenderTexture rt, GameStateJson.eConfirmState confirmState)
     {
         SetBasicInfo(round, playerID);
         representingUserID = playerID;
         representingPaint = rt;
 
-        if (conformState == GameStateJson.eConfirmState.ValueOnLine)
+        if (confirmState == GameStateJson.eConfirmState.ValueOnLine)
         {
             nameText.text = $"{UserInfo.GetPlayerName(playerID)} <color=#bababa>画的</color>";
         }
-        else if (conformState == GameStateJson.eConfirmState.NullOffLine)
+        else if (confirmState == GameStateJson.eConfirmState.NullOffLine)
         {
             nameText.text = $"{UserInfo.GetPlayerName(playerID)} <br><color=#bababa>掉线了，服务器老哥帮忙画的</color>";
         }
-        else if (conformState == GameStateJson.eConfirmState.NullOnLine ||
-                 conformState == GameStateJson.eConfirmState.None)
+        else if (confirmState == GameStateJson.eConfirmState.NullOnLine ||
+                 confirmState == GameStateJson.eConfirmState.None)
         {
             nameText.text = $"{UserInfo.GetPlayerName(playerID)} <color=#bababa>交了白卷</color>";
         }

@@ -30,13 +30,13 @@ public class RewindRankView : FadeableView
 
     private IEnumerator BackToRoomProcess()
     {
-        var req = new UserSharedBooleanMask
+        var mask = new UserSharedBooleanMask
         {
             [UserSharedBooleanType.BackToRoom] = true
         };
         
         // Sets the shared back-to-room flag before asking the server to return.
-        yield return NetworkManager.ChangePlayerProperties(req);
+        yield return NetworkManager.ChangePlayerProperties(mask);
         NetworkManager.SendToServer(NetworkCommand.BackToRoom.Get());
     }
     
@@ -64,11 +64,11 @@ public class RewindRankView : FadeableView
         if (scores.Count > 0)
         {
             // Descending by score.
-            scores.Sort((GameStateJson.Score score, GameStateJson.Score score1) => -score.score.CompareTo(score1.score));
+            scores.Sort((first, second) => -first.score.CompareTo(second.score));
         }
 
-        var min = Mathf.Min(scores.Count, rankNodes.Count);
-        int cur = 0;
+        var shownCount = Mathf.Min(scores.Count, rankNodes.Count);
+        int rank = 0;
         // Equal scores share a rank: 10,10,7 gives ranks 1,1,2.
         int lastScore = int.MaxValue;
         
@@ -78,17 +78,17 @@ public class RewindRankView : FadeableView
         number2.SetAsFirstSibling();
         number1.SetAsFirstSibling();
         
-        for (int i = 0; i < min; i++)
+        for (int i = 0; i < shownCount; i++)
         {
             var score = scores[i];
             if (score.score < lastScore)
             {
-                cur++;
+                rank++;
                 lastScore = score.score;
             }
             
             Transform numberTransform;
-            switch (cur)
+            switch (rank)
             {
                 case 1:
                     numberTransform = number1;
@@ -110,7 +110,7 @@ public class RewindRankView : FadeableView
             rankNode.SyncPlayerInfo(roomPlayer, score.score);
             
             // Ranks beyond 3 are appended at the end, under the fourth header.
-            if (cur > 3)
+            if (rank > 3)
             {
                 rankNode.transform.SetAsLastSibling();
             }
@@ -121,17 +121,17 @@ public class RewindRankView : FadeableView
             rankNode.gameObject.SetActive(true);
         }
                 
-        for (int i = min; i < rankNodes.Count; i++)
+        for (int i = shownCount; i < rankNodes.Count; i++)
         {
             rankNodes[i].gameObject.SetActive(false);
         }
 
-        // Hides headers for ranks nobody reached; cur is the highest rank assigned, 0 when there
+        // Hides headers for ranks nobody reached; rank is the highest rank assigned, 0 when there
         // are no scores.
-        if (cur < 4) number4.gameObject.SetActive(false);
-        if (cur < 3) number3.gameObject.SetActive(false);
-        if (cur < 2) number2.gameObject.SetActive(false);
-        if (cur < 1) number1.gameObject.SetActive(false);
+        if (rank < 4) number4.gameObject.SetActive(false);
+        if (rank < 3) number3.gameObject.SetActive(false);
+        if (rank < 2) number2.gameObject.SetActive(false);
+        if (rank < 1) number1.gameObject.SetActive(false);
         
         CollectionPool<List<GameStateJson.Score>, GameStateJson.Score>.Release(scores);
         yield break;

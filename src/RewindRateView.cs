@@ -108,13 +108,13 @@ public class RewindRateView : FadeableView
         voteUpButton.overrideSprite = null;
         voteDownButton.overrideSprite = null;
 
-        var rejectPos = voteUpButton.rectTransform.anchoredPosition;
-        rejectPos.x = 156f;
-        voteUpButton.rectTransform.anchoredPosition = rejectPos;
+        var anchoredPos = voteUpButton.rectTransform.anchoredPosition;
+        anchoredPos.x = 156f;
+        voteUpButton.rectTransform.anchoredPosition = anchoredPos;
 
-        rejectPos = voteDownButton.rectTransform.anchoredPosition;
-        rejectPos.x = -156f;
-        voteDownButton.rectTransform.anchoredPosition = rejectPos;
+        anchoredPos = voteDownButton.rectTransform.anchoredPosition;
+        anchoredPos.x = -156f;
+        voteDownButton.rectTransform.anchoredPosition = anchoredPos;
     }
 
     /// <summary>
@@ -260,10 +260,10 @@ public class RewindRateView : FadeableView
     /// </summary>
     private void RefreshTimer()
     {
-        var delta = (float)(NetworkManager.GetCurrentServerUTC() - startServerUTC).TotalSeconds;
-        delta = Mathf.Clamp(delta, 0, totalDuration);
+        var elapsed = (float)(NetworkManager.GetCurrentServerUTC() - startServerUTC).TotalSeconds;
+        elapsed = Mathf.Clamp(elapsed, 0, totalDuration);
 
-        var remains = totalDuration - delta;
+        var remains = totalDuration - elapsed;
         progressBar.fillAmount = remains / totalDuration;
     }
 }

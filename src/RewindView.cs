@@ -53,8 +53,7 @@ public class RewindView : FadeableView
         {
             if (state.ConfirmState == GameStateJson.eConfirmState.NullOffLine)
             {
-                int seed = state.ConfirmSeed;
-                yield return controller.AddFallbackRewindCache(thisPlayerID, seed);
+                yield return controller.AddFallbackRewindCache(thisPlayerID, state.ConfirmSeed);
             }
             else
             {
@@ -94,9 +93,9 @@ public class RewindView : FadeableView
         }
 
         // Normalized y = 0 is the bottom of the ScrollRect, which is where the newest entry is.
-        var transPos = scrollRect.normalizedPosition;
-        transPos.y = 0;
+        var targetPos = scrollRect.normalizedPosition;
+        targetPos.y = 0;
         scrollRect.DOKill(false);
-        scrollRect.DONormalizedPos(transPos, 0.2f);
+        scrollRect.DONormalizedPos(targetPos, 0.2f);
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using com.m3839.sdk.bean;
 using com.m3839.sdk.listener;
 using UnityEngine;
@@ -13,8 +12,8 @@ namespace com.m3839.sdk
 		{
 			if (middleware == null)
 			{
-				AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.m3839.sdk.unity.UnityMiddleware");
-				middleware = androidJavaClass.CallStatic<AndroidJavaObject>("getInstance", Array.Empty<object>());
+				AndroidJavaClass middlewareClass = new AndroidJavaClass("com.m3839.sdk.unity.UnityMiddleware");
+				middleware = middlewareClass.CallStatic<AndroidJavaObject>("getInstance");
 			}
 			return middleware;
 		}
@@ -26,7 +25,7 @@ namespace com.m3839.sdk
 
 		public static bool isInitOk()
 		{
-			return getMiddleware().Call<bool>("isInitOk", Array.Empty<object>());
+			return getMiddleware().Call<bool>("isInitOk");
 		}
 
 		public static void login(HykbLoginListener listener)
@@ -41,17 +40,17 @@ namespace com.m3839.sdk
 
 		public static HykbUser getUser()
 		{
-			AndroidJavaObject androidJavaObject = getMiddleware().Call<AndroidJavaObject>("getUser", Array.Empty<object>());
-			if (null != androidJavaObject)
+			AndroidJavaObject javaUser = getMiddleware().Call<AndroidJavaObject>("getUser");
+			if (null != javaUser)
 			{
-				return new HykbUser(androidJavaObject);
+				return new HykbUser(javaUser);
 			}
 			return null;
 		}
 
 		public static void logout()
 		{
-			getMiddleware().Call("logout", Array.Empty<object>());
+			getMiddleware().Call("logout");
 		}
 
 		public static void pay(HykbPayInfo payInfo, HykbPayListener listener)
@@ -77,12 +76,12 @@ namespace com.m3839.sdk
 
 		public static string getVersion()
 		{
-			return getMiddleware().Call<string>("getVersion", Array.Empty<object>());
+			return getMiddleware().Call<string>("getVersion");
 		}
 
 		public static void releaseSDK()
 		{
-			getMiddleware().Call("releaseSDK", Array.Empty<object>());
+			getMiddleware().Call("releaseSDK");
 		}
 	}
 }

@@ -20,10 +20,10 @@ namespace com.m3839.sdk.bean
         public HykbPayInfo(AndroidJavaObject payInfo)
         {
             if (payInfo == null) return;
-            goodsName = payInfo.Call<string>("getGoodsName", Array.Empty<object>());
-            money = payInfo.Call<int>("getMoney", Array.Empty<object>());
-            cpOrderId = payInfo.Call<string>("getCpOrderId", Array.Empty<object>());
-            ext = payInfo.Call<string>("getExt", Array.Empty<object>());
+            goodsName = payInfo.Call<string>("getGoodsName");
+            money = payInfo.Call<int>("getMoney");
+            cpOrderId = payInfo.Call<string>("getCpOrderId");
+            ext = payInfo.Call<string>("getExt");
         }
     }
 }

@@ -10,10 +10,10 @@ namespace com.m3839.sdk.bean
 
 		public HykbUser(AndroidJavaObject user)
 		{
-			this.userId = user.Call<string>("getUserId", System.Array.Empty<object>());
-			this.nick = user.Call<string>("getNick", System.Array.Empty<object>());
-			this.type = user.Call<string>("getType", System.Array.Empty<object>());
-			this.accessToken = user.Call<string>("getAccessToken", System.Array.Empty<object>());
+			this.userId = user.Call<string>("getUserId");
+			this.nick = user.Call<string>("getNick");
+			this.type = user.Call<string>("getType");
+			this.accessToken = user.Call<string>("getAccessToken");
 		}
 
 		public string getUserId()
