@@ -71,10 +71,10 @@ public class ErrorDialog : MonoBehaviour, IErrorHandler
         string no = retry && quit ? "退出游戏" : retry || quit ? "取消" : null;
 
         bool answered = false, choice = false;
-        Show($"[{errCode}]<br>{message}", yes, no, (y) =>
+        Show($"[{errCode}]<br>{message}", yes, no, isYes =>
         {
             answered = true;
-            choice = y;
+            choice = isYes;
         });
         while (!answered && this != null)
         {

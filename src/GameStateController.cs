@@ -177,7 +177,7 @@ public class GameStateController : MonoBehaviour
 
     public void TestWordFilter(string str)
     {
-        StartCoroutine(WordFilter.Filt(str, (r) =>
+        StartCoroutine(WordFilter.Filter(str, (r) =>
         {
             if (!string.IsNullOrEmpty(r))
             {

@@ -22,16 +22,16 @@ public class LogoSceneController : MonoBehaviour
     {
         if (isBootstrap)
         {
-            var scene = SceneManager.LoadSceneAsync(nextSceneIndex);
+            var loadOperation = SceneManager.LoadSceneAsync(nextSceneIndex);
             // Holds activation until the fade-in is done.
-            scene.allowSceneActivation = false;
+            loadOperation.allowSceneActivation = false;
             // Static, so the copy of this controller in the next scene knows it came from the
             // splash.
             isFromLogoScene = true;
             yield return health.DOFade(1, healthFadeDuration).WaitForCompletion();
             healthyFullyShowedTime = Time.realtimeSinceStartupAsDouble;
             Debug.Log($"开始加载正式游戏场景，目前时间 = {healthyFullyShowedTime}");
-            scene.allowSceneActivation = true;
+            loadOperation.allowSceneActivation = true;
         }
         else if (isFromLogoScene)
         {

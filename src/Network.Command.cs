@@ -183,11 +183,11 @@ public class NetworkCommand
         /// Copies the list into an array, so later list changes do not affect the message; a null
         /// list throws.
         /// </summary>
-        public static FetchPaintCache Get(List<string> playerID)
+        public static FetchPaintCache Get(List<string> playerIDs)
             => new FetchPaintCache
             {
                 cmd = "GRPS",
-                playerIds = playerID.ToArray()
+                playerIds = playerIDs.ToArray()
             };
     }
 }

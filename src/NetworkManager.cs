@@ -68,11 +68,11 @@ public class NetworkManager : MonoBehaviour
             {
                 this.joinRoomCheckCD -= Time.unscaledDeltaTime;
             }
-            bool success_l = room.GetNetworkState(ConnectionType.LongConnect);
-            bool success_s = room.GetNetworkState(ConnectionType.ShortConnect);
+            bool isLongConnected = room.GetNetworkState(ConnectionType.LongConnect);
+            bool isShortConnected = room.GetNetworkState(ConnectionType.ShortConnect);
             // The player only counts as online when both the long and the short connection are up.
             // Losing either one is reported as offline.
-            bool isOnline = success_l && success_s;
+            bool isOnline = isLongConnected && isShortConnected;
             if (prevIsOnline != isOnline)
             {
                 prevIsOnline = isOnline;
@@ -302,7 +302,7 @@ public class NetworkManager : MonoBehaviour
     /// 创建房间并把自己加入
     /// </summary>
     /// <param name="playerDisplayName"></param>
-    /// <param name="playerIconPath"></param>
+    /// <param name="playerProperties"></param>
     /// <param name="playerData"></param>
     /// <param name="roomName"></param>
     /// <param name="gameMode"></param>
@@ -311,7 +311,7 @@ public class NetworkManager : MonoBehaviour
     /// <param name="properties"></param>
     public static IEnumerator CreateRoom(
         string playerDisplayName,
-        UserProperties playerIconPath,
+        UserProperties playerProperties,
         UserSharedBooleanMask playerData,
         string roomName,
         string gameMode,
@@ -327,7 +327,7 @@ public class NetworkManager : MonoBehaviour
         PlayerInfoPara playerPara = new()
             {
                 Name = playerDisplayName ?? string.Empty,
-                CustomProfile = JsonConvert.SerializeObject(playerIconPath),
+                CustomProfile = JsonConvert.SerializeObject(playerProperties),
                 CustomPlayerStatus = (ulong)playerData,
             };
         CreateRoomPara roomPara = new()
@@ -644,7 +644,7 @@ public class NetworkManager : MonoBehaviour
     }
 
     public static IEnumerator ChangePlayerIconPath(
-        UserProperties iconPath,
+        UserProperties playerProperties,
         bool muteError = false,
         IErrorHandler errorHandler = null,
         Action onSucceed = null
@@ -653,7 +653,7 @@ public class NetworkManager : MonoBehaviour
         // The profile is sent JSON-serialised, as the create, join and match paths send it.
         ChangeRoomPlayerProfilePara param = new()
             {
-                CustomProfile = JsonConvert.SerializeObject(iconPath),
+                CustomProfile = JsonConvert.SerializeObject(playerProperties),
             };
 
         while (true)
@@ -703,7 +703,7 @@ public class NetworkManager : MonoBehaviour
     /// 加入一个随机的房间
     /// </summary>
     /// <param name="playerDisplayName"></param>
-    /// <param name="playerIconPath"></param>
+    /// <param name="playerProperties"></param>
     /// <param name="playerData"></param>
     /// <param name="gameMode"></param>
     /// <param name="maxPlayer"></param>
@@ -711,7 +711,7 @@ public class NetworkManager : MonoBehaviour
     /// <param name="onSucceed"></param>
     public static IEnumerator MatchAndJoinRandomRoom(
         string playerDisplayName,
-        UserProperties playerIconPath,
+        UserProperties playerProperties,
         UserSharedBooleanMask playerData,
         string gameMode,
         uint maxPlayer,
@@ -722,7 +722,7 @@ public class NetworkManager : MonoBehaviour
         PlayerInfoPara playerPara = new()
             {
                 Name = playerDisplayName ?? string.Empty,
-                CustomProfile = JsonConvert.SerializeObject(playerIconPath),
+                CustomProfile = JsonConvert.SerializeObject(playerProperties),
                 CustomPlayerStatus = (ulong)playerData,
             };
         MatchRoomPara roomPara = new()
@@ -941,15 +941,15 @@ public class NetworkManager : MonoBehaviour
     {
         // The empty pooled list is returned to the pool right after SendToClient is called.
         // RoomOthers selects the recipients, so the list is not needed for targeting.
-        var recv_list = CollectionPool<List<string>, string>.Get();
+        var recvPlayerList = CollectionPool<List<string>, string>.Get();
         SendToClientPara param = new()
             {
                 Msg = message,
                 RecvType = RecvType.RoomOthers,
-                RecvPlayerList = recv_list,
+                RecvPlayerList = recvPlayerList,
             };
         instance.room.SendToClient(param, EmptyResponse);
-        CollectionPool<List<string>, string>.Release(recv_list);
+        CollectionPool<List<string>, string>.Release(recvPlayerList);
     }
 
     /// <summary>
@@ -967,13 +967,13 @@ public class NetworkManager : MonoBehaviour
     /// <returns></returns>
     public static void SendToServer([NotNull] object jsonSerializableObject)
     {
-        SendToGameSvrPara p = new()
+        SendToGameSvrPara para = new()
             {
                 Data = jsonSerializableObject,
             };
         // This fires and forgets, with a null callback, so there are no retries and failures go
         // unreported.
-        instance.room.SendToGameSvr(p, null);
+        instance.room.SendToGameSvr(para, null);
     }
 
     public static IEnumerator SendToServer(
@@ -986,7 +986,7 @@ public class NetworkManager : MonoBehaviour
     {
         int remainRetry = retryCount;
         AwaitResponse response;
-        SendToGameSvrPara p = new()
+        SendToGameSvrPara para = new()
             {
                 Data = jsonSerializableObject,
             };
@@ -1002,7 +1002,7 @@ public class NetworkManager : MonoBehaviour
         do
         {
             response = default;
-            instance.room.SendToGameSvr(p, e => response = new AwaitResponse(e));
+            instance.room.SendToGameSvr(para, e => response = new AwaitResponse(e));
             while (!response.hasResponded)
             {
                 yield return null;

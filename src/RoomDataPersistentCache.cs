@@ -2,7 +2,6 @@ using com.unity.mgobe;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Runtime.Versioning;
 using UnityEngine;
 /// <summary>
 /// Keeps the profiles of the current room's players so they can still be looked up after players
@@ -12,7 +11,7 @@ public class RoomDataPersistentCache : MonoBehaviour
 {
     private readonly Dictionary<string, RoomDataCache> roomData = new Dictionary<string, RoomDataCache>();
     private readonly object locker = new object();
-    private List<(string roomID, string userID)> newUser = new List<(string roomID, string userID)>();
+    private List<(string roomID, string userID)> pendingJoins = new List<(string roomID, string userID)>();
 
     static RoomDataPersistentCache instance = null;
 
@@ -57,7 +56,7 @@ public class RoomDataPersistentCache : MonoBehaviour
         {
             try
             {
-                // Only roomID and leftUsers survive; the user dictionary is JsonIgnore, so it
+                // Only roomID and leftUsers survive; the onlineUsers dictionary is JsonIgnore, so it
                 // comes back empty and the live room's online users are kept.
                 RoomDataCache cache = JsonConvert.DeserializeObject<RoomDataCache>(value);
 
@@ -65,7 +64,7 @@ public class RoomDataPersistentCache : MonoBehaviour
                 {
                     if (roomData.TryGetValue(cache.roomID, out var live))
                     {
-                        cache.user = live.user;
+                        cache.onlineUsers = live.onlineUsers;
                     }
 
                     roomData[cache.roomID] = cache;
@@ -105,19 +104,19 @@ public class RoomDataPersistentCache : MonoBehaviour
             }
         }
         // Drops a pending join, so a player who leaves before Update runs is never added.
-        lock (newUser)      //清除该标记
+        lock (pendingJoins)      //清除该标记
         {
-            newUser.Remove((obj.RoomInfo.Id, obj.LeavePlayerId));
+            pendingJoins.Remove((obj.RoomInfo.Id, obj.LeavePlayerId));
         }
     }
 
     private void OnUserJoinRoom(JoinRoomBst obj)
     {
-        lock (newUser)
+        lock (pendingJoins)
         {
             // Joins are only queued here; Update reads the player list from the current room
             // later.
-            newUser.Add((obj.RoomInfo.Id, obj.JoinPlayerId));
+            pendingJoins.Add((obj.RoomInfo.Id, obj.JoinPlayerId));
         }
     }
 
@@ -150,9 +149,9 @@ public class RoomDataPersistentCache : MonoBehaviour
             // The online set is rebuilt from the room's player list, while departed users are
             // kept.
             cache.ClearOnlineUsers();
-            foreach (var userInfo in roomInfo.PlayerList)
+            foreach (var playerInfo in roomInfo.PlayerList)
             {
-                cache.AddUserIntoCache(userInfo);
+                cache.AddUserIntoCache(playerInfo);
             }
         }
     }
@@ -189,9 +188,9 @@ public class RoomDataPersistentCache : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        lock (newUser)
+        lock (pendingJoins)
         {
-            if (newUser.Count > 0)
+            if (pendingJoins.Count > 0)
             {
                 RoomInfo roomInfo = null;
                 if (NetworkManager.TryGetCurrentRoom(out var room) && room != null && room.RoomInfo != null)
@@ -201,7 +200,7 @@ public class RoomDataPersistentCache : MonoBehaviour
 
                 if (roomInfo != null)
                 {
-                    foreach (var entry in newUser)
+                    foreach (var entry in pendingJoins)
                     {
                         if (entry.roomID != roomInfo.Id)
                         {
@@ -223,7 +222,7 @@ public class RoomDataPersistentCache : MonoBehaviour
                         }
                     }
                 }
-                newUser.Clear();
+                pendingJoins.Clear();
             }
         }
     }
@@ -234,7 +233,7 @@ public class RoomDataPersistentCache : MonoBehaviour
         public string roomID;
 
         [JsonIgnore]
-        public Dictionary<string, UserCache> user;  //不用json储存，节约储存空间并且保存越久，缓存内容会越不准确(直接重新生成)
+        public Dictionary<string, UserCache> onlineUsers;  //不用json储存，节约储存空间并且保存越久，缓存内容会越不准确(直接重新生成)
         /// <summary>
         /// Departed players stay searchable so they can still be found after leaving.
         /// </summary>
@@ -243,7 +242,7 @@ public class RoomDataPersistentCache : MonoBehaviour
         public RoomDataCache(string id, int capacity)
         {
             roomID = id;
-            user = new Dictionary<string, UserCache>(16);
+            onlineUsers = new Dictionary<string, UserCache>(16);
             leftUsers = new List<UserCache>(capacity);
         }
 
@@ -255,9 +254,9 @@ public class RoomDataPersistentCache : MonoBehaviour
         public bool TryFindUserInsideCache(string userID, out UserCache userData)
         {
             // Online users are checked before departed ones.
-            if (user != null)
+            if (onlineUsers != null)
             {
-                if (user.TryGetValue(userID, out userData))
+                if (onlineUsers.TryGetValue(userID, out userData))
                 {
                     return true;
                 }
@@ -265,11 +264,11 @@ public class RoomDataPersistentCache : MonoBehaviour
 
             if (leftUsers != null)
             {
-                foreach (var item in leftUsers)
+                foreach (var leftUser in leftUsers)
                 {
-                    if (item.id == userID)
+                    if (leftUser.id == userID)
                     {
-                        userData = item;
+                        userData = leftUser;
                         return true;
                     }
                 }
@@ -287,19 +286,19 @@ public class RoomDataPersistentCache : MonoBehaviour
                 return;
             }
 
-            if (user == null)
+            if (onlineUsers == null)
             {
-                user = new Dictionary<string, UserCache>(16);
+                onlineUsers = new Dictionary<string, UserCache>(16);
             }
-            user[info.Id] = new UserCache {
+            onlineUsers[info.Id] = new UserCache {
                 id = info.Id, name = info.Name, property = JsonConvert.DeserializeObject<UserProperties>(info.CustomProfile)
             };
         }
 
         public void ClearOnlineUsers()
         {
-            // Throws if user is null; a loaded cache has one, made by the constructor.
-            user.Clear();
+            // Throws if onlineUsers is null; a loaded cache has one, made by the constructor.
+            onlineUsers.Clear();
         }
 
         public void PushUserIntoLeftCache(string userID)
@@ -309,7 +308,7 @@ public class RoomDataPersistentCache : MonoBehaviour
                 return;
             }
 
-            if (user != null && user.TryGetValue(userID, out var userCache))
+            if (onlineUsers != null && onlineUsers.TryGetValue(userID, out var userCache))
             {
                 if (leftUsers == null)
                 {
@@ -323,7 +322,7 @@ public class RoomDataPersistentCache : MonoBehaviour
                     leftUsers.RemoveAt(0);
                 }
                 leftUsers.Add(userCache);
-                user.Remove(userID);
+                onlineUsers.Remove(userID);
             }
         }
     }

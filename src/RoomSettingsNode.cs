@@ -34,10 +34,10 @@ public class RoomSettingsNode : MonoBehaviour
     /// A value that is not in the list selects the first entry. The input is copied into the node's
     /// own list, so later changes to the caller's list are not seen.
     /// </summary>
-    public void SetDataSourceAndIndex(List<System.Object> data, System.Object nowData)
+    public void SetDataSourceAndIndex(List<System.Object> _data, System.Object nowData)
     {
-        int nowIndex = data.IndexOf(nowData);
-        if (nowIndex < 0 || nowIndex >= data.Count)
+        int nowIndex = _data.IndexOf(nowData);
+        if (nowIndex < 0 || nowIndex >= _data.Count)
         {
             nowIndex = 0;
         }
@@ -45,7 +45,7 @@ public class RoomSettingsNode : MonoBehaviour
         dataSource ??= new List<object>();
 
         dataSource.Clear();
-        dataSource.AddRange(data);
+        dataSource.AddRange(_data);
 
         OnIndexChanged();
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using System.Runtime.CompilerServices;
 using com.m3839.sdk.bean;
 using Newtonsoft.Json;
 using com.unity.mgobe;

@@ -157,9 +157,9 @@ public class PlatformTests
     public void TheWordFilterNamesTheWordsFound()
     {
         var game = Game.Started();
-        Assert.Equal("加微信", Run<string>(game, cb => WordFilter.Filt("快 加微信 领奖", cb)));
-        Assert.Equal("违禁词,spam", Run<string>(game, cb => WordFilter.Filt("SPAM 违 禁 词", cb)));
-        Assert.Equal("", Run<string>(game, cb => WordFilter.Filt("一只可爱的小猫", cb)));
+        Assert.Equal("加微信", Run<string>(game, cb => WordFilter.Filter("快 加微信 领奖", cb)));
+        Assert.Equal("违禁词,spam", Run<string>(game, cb => WordFilter.Filter("SPAM 违 禁 词", cb)));
+        Assert.Equal("", Run<string>(game, cb => WordFilter.Filter("一只可爱的小猫", cb)));
 
         var log = new StringWriter();
         var console = Console.Out;
@@ -176,7 +176,7 @@ public class PlatformTests
 
         // The cloud unreachable: the check failed (null), not clean.
         CloudFunctionsServer.Stop();
-        Assert.Null(Run<string>(game, cb => WordFilter.Filt("一只可爱的小猫", cb)));
+        Assert.Null(Run<string>(game, cb => WordFilter.Filter("一只可爱的小猫", cb)));
     }
 
     private sealed class Login : HykbLoginListener
