@@ -25,8 +25,8 @@ public class FloatingBackground : MonoBehaviour
             rawImage.DOKill();
             if (rawImage.enabled)
             {
-                mainCamera.DOColor(new Color(1, 1, 1, 1), 0.25f);
-                rawImage.DOFade(0, 0.25f).OnComplete((() =>
+                mainCamera.DOColor(Color.white, 0.25f);
+                rawImage.DOFade(0, 0.25f).OnComplete(() =>
                 {
                     // The fade can finish after the object is destroyed. Unity's overloaded null
                     // check skips the write in that case.
@@ -34,7 +34,7 @@ public class FloatingBackground : MonoBehaviour
                     {
                         rawImage.enabled = false;
                     }
-                }));
+                });
             }
         }
 
@@ -69,7 +69,7 @@ public class FloatingBackground : MonoBehaviour
             mainCamera.DOKill();
 
             canvasGroup.DOFade(1f, 0.75f);
-            mainCamera.DOColor(new Color(1, 1, 1, 1), 0.75f);
+            mainCamera.DOColor(Color.white, 0.75f);
         }
         lightMask++;
     }

@@ -151,13 +151,13 @@ public struct GameStateJson
     /// StartServerUTC holds milliseconds since 1970; times 10000 gives .NET ticks, then the 1970
     /// tick offset moves it onto the DateTime epoch.
     /// </summary>
-    public DateTime StartUTC => new DateTime(StartServerUTC * 10000 + Constants.TickFrom1970, DateTimeKind.Utc);
+    public DateTime StartUTC => new DateTime(StartServerUTC * TimeSpan.TicksPerMillisecond + Constants.TickFrom1970, DateTimeKind.Utc);
 
     /// <summary>
     /// A zero CurrentServerUTC means no server time has arrived yet, so the start time stands in
     /// for it.
     /// </summary>
-    public DateTime CurrentServerTime => new DateTime((CurrentServerUTC == 0 ? StartServerUTC : CurrentServerUTC) * 10000 + Constants.TickFrom1970, DateTimeKind.Utc);
+    public DateTime CurrentServerTime => new DateTime((CurrentServerUTC == 0 ? StartServerUTC : CurrentServerUTC) * TimeSpan.TicksPerMillisecond + Constants.TickFrom1970, DateTimeKind.Utc);
 
 
     public string GetPrevPlayer()

@@ -33,11 +33,11 @@ public class GameStateController : MonoBehaviour
     public GameObject launchingTextRoot;
     public TMPro.TextMeshProUGUI launchingText;
 
-    object locker = new object();
+    object pendingDataLock = new object();
     List<(string roomId, string data)> pendingData;
     bool messageDirty;
 
-    object locker2 = new object();
+    object pendingChatLock = new object();
 
     /// <summary>
     /// 游戏开始后后台接受到的聊天信息。这个信息会在恢复到前台的时候一起送入聊天框。
@@ -99,7 +99,7 @@ public class GameStateController : MonoBehaviour
 
     private void Test(string str)
     {
-        lock (locker)
+        lock (pendingDataLock)
         {
             str = str.Replace("图片JSON", "[\"" + defaultPaintJson + "\"]");
             NetworkManager.TryGetCurrentRoom(out var room);
@@ -205,7 +205,7 @@ public class GameStateController : MonoBehaviour
         versionText.text = Application.version;
         instance = this;
         pendingData = new List<(string roomId, string data)>(32);
-        lock (locker2)
+        lock (pendingChatLock)
         {
             pendingChat = new Queue<(string playerId, string content)>(32);
         }
@@ -217,12 +217,12 @@ public class GameStateController : MonoBehaviour
         NetworkManager.onMessageFromServer += OnMessageFromServer;
         NetworkManager.onMessageFromOtherPlayer += OnMessageFromOtherPlayer;
         NetworkManager.onMyConnectionStatusChanged += OnMyConnectStatusChanged;
-        currentJson = new Dictionary<string, GameStateJson>();
+        latestStates = new Dictionary<string, GameStateJson>();
     }
 
     private void OnDestroy()
     {
-        onLostPaintsFounded = null;
+        onLostPaintsFound = null;
         
         NetworkManager.onJoinRoom -= OnJoinRoom;
         NetworkManager.onLeaveRoom -= OnLeaveRoom;
@@ -232,10 +232,10 @@ public class GameStateController : MonoBehaviour
         NetworkManager.onMessageFromOtherPlayer -= OnMessageFromOtherPlayer;
         NetworkManager.onMyConnectionStatusChanged -= OnMyConnectStatusChanged;
 
-        lock (locker2) 
+        lock (pendingChatLock) 
             pendingChat.Clear();
         pendingData.Clear();
-        currentJson.Clear();
+        latestStates.Clear();
     }
 
     private IEnumerator Start()
@@ -244,7 +244,7 @@ public class GameStateController : MonoBehaviour
 
         if (!Application.isEditor)
         {
-            global::Umeng.Analytics.StartWithAppKeyAndChannelId(uMengID, uMengChannel);
+            Umeng.Analytics.StartWithAppKeyAndChannelId(uMengID, uMengChannel);
         }
 
         StartCoroutine(FetchDictionary());
@@ -252,7 +252,7 @@ public class GameStateController : MonoBehaviour
 
         startMenuView.SetActive(true);
         background.gameObject.SetActive(true);
-        background.color = new Color(1, 1, 1, 1);
+        background.color = Color.white;
 
         launchingTextRoot.SetActive(true);
         startMenuStartGameButton.gameObject.SetActive(false);
@@ -302,7 +302,7 @@ public class GameStateController : MonoBehaviour
 
     private void OnMessageFromServer(com.unity.mgobe.RecvFromGameSvrBst obj)
     {
-        lock (locker)
+        lock (pendingDataLock)
         {
             pendingData.Add((obj.RoomId, obj.Data));
         }
@@ -310,7 +310,7 @@ public class GameStateController : MonoBehaviour
 
     private void HandleServerMessages()
     {
-        lock (locker)
+        lock (pendingDataLock)
         {
             for (int i = 0; i < pendingData.Count; i++)
             {
@@ -335,15 +335,15 @@ public class GameStateController : MonoBehaviour
                 if (json.RewindingPaints != null && json.RewindingPaints.Count > 0)
                 {
                     Debug.Log("收到了补画数据");
-                    onLostPaintsFounded?.Invoke(json.RewindingPaints);
-                    onLostPaintsFounded = null;
+                    onLostPaintsFound?.Invoke(json.RewindingPaints);
+                    onLostPaintsFound = null;
                     continue;
                 }
 
                 // The server clock is synced from every state message that parses, even one that
                 // is then ignored as stale.
                 NetworkManager.SyncServerTime(json.CurrentServerTime);
-                if (currentJson.TryGetValue(data.roomId, out var oldState))
+                if (latestStates.TryGetValue(data.roomId, out var oldState))
                 {
                     // Only a strictly newer StartServerUTC replaces the stored state. An equal
                     // timestamp counts as stale, so a duplicate message is ignored.
@@ -354,7 +354,7 @@ public class GameStateController : MonoBehaviour
                             Debug.Log("收到了新数据，并且覆盖" + data.roomId + "的缓存，数据内容是" + data.data);
                         }
 
-                        currentJson[data.roomId] = json;
+                        latestStates[data.roomId] = json;
                         messageDirty = true;
                     }
                     // 目前只有补画之类操作的消息会走这里
@@ -387,7 +387,7 @@ public class GameStateController : MonoBehaviour
                         Debug.Log("收到了新数据，这是房间" + data.roomId + "的第一条数据，数据内容是" + data.data);
                     }
 
-                    currentJson[data.roomId] = json;
+                    latestStates[data.roomId] = json;
                     messageDirty = true;
                 }
             }
@@ -396,7 +396,7 @@ public class GameStateController : MonoBehaviour
 
     private void OnMessageFromOtherPlayer(com.unity.mgobe.RecvFromClientBst obj)
     {
-        lock (locker2)
+        lock (pendingChatLock)
         {
             // A queue with more than 20 entries drops the oldest, so a long time in the background
             // does not flood the chat view. System messages added by AddSystemMessageToChatView
@@ -413,19 +413,19 @@ public class GameStateController : MonoBehaviour
     private void HandleChatMessage()
     {
         //接受聊天消息
-        lock (locker2)
+        lock (pendingChatLock)
         {
             while (pendingChat.Count > 0)
             {
-                var mPair = pendingChat.Dequeue();
+                var chat = pendingChat.Dequeue();
                 // A null or empty player id marks a system message queued by this class.
-                if (string.IsNullOrEmpty(mPair.playerId))
+                if (string.IsNullOrEmpty(chat.playerId))
                 {
-                    chatView.AddSystemMessage(mPair.content);
+                    chatView.AddSystemMessage(chat.content);
                 }
                 else
                 {
-                    chatView.OnNewMessageArrival(mPair.playerId, mPair.content);
+                    chatView.OnNewMessageArrival(chat.playerId, chat.content);
                 }
             }
         }
@@ -452,13 +452,13 @@ public class GameStateController : MonoBehaviour
     {
         if (!NetworkManager.IsMe(obj.ChangePlayerId))
         {
-            if (((obj.NetworkState == com.unity.mgobe.NetworkState.CommonOffline) || (obj.NetworkState == com.unity.mgobe.NetworkState.RelayOffline)))
+            if (obj.NetworkState == com.unity.mgobe.NetworkState.CommonOffline || obj.NetworkState == com.unity.mgobe.NetworkState.RelayOffline)
             {
                 AddSystemMessageToChatView(UserInfo.GetPlayerName(obj.ChangePlayerId) + " 掉线了。");
                 return;
             }
 
-            if (((obj.NetworkState == com.unity.mgobe.NetworkState.CommonOnline) || (obj.NetworkState == com.unity.mgobe.NetworkState.RelayOnline)))
+            if (obj.NetworkState == com.unity.mgobe.NetworkState.CommonOnline || obj.NetworkState == com.unity.mgobe.NetworkState.RelayOnline)
             {
                 AddSystemMessageToChatView(UserInfo.GetPlayerName(obj.ChangePlayerId) + " 重新上线了。");
             }
@@ -471,7 +471,7 @@ public class GameStateController : MonoBehaviour
         {
             // When this player leaves, the stored state for the room is dropped. Rejoining then
             // counts as a first message and is accepted whatever its timestamp.
-            currentJson.Remove(obj.RoomInfo.Id);
+            latestStates.Remove(obj.RoomInfo.Id);
         }
         else
         {
@@ -486,13 +486,13 @@ public class GameStateController : MonoBehaviour
 
     public void AddSystemMessageToChatView(string message)
     {
-        lock (locker2)
+        lock (pendingChatLock)
         {
             pendingChat.Enqueue((null, message));
         }
     }
 
-    private Dictionary<string, GameStateJson> currentJson; // 收到了的最新的状态，key对应房间id
+    private Dictionary<string, GameStateJson> latestStates; // 收到了的最新的状态，key对应房间id
 
     /// <summary>
     /// A room with no state yet reads as Prepare, with epoch timestamps. This default is never
@@ -500,7 +500,7 @@ public class GameStateController : MonoBehaviour
     /// </summary>
     private GameStateJson GetCurrentState(string roomID)
     {
-        if (currentJson.TryGetValue(roomID, out var result))
+        if (latestStates.TryGetValue(roomID, out var result))
         {
             return result;
         }
@@ -573,9 +573,9 @@ public class GameStateController : MonoBehaviour
         {
             while (true)
             {
-                initListener.isInitiating = true;
+                initListener.isInitializing = true;
                 HykbPlatform.initSdk(gameID, 1, initListener);
-                while (initListener.isInitiating)
+                while (initListener.isInitializing)
                 {
                     yield return null;
                 }
@@ -615,9 +615,9 @@ public class GameStateController : MonoBehaviour
 
         while (true)
         {
-            loginListener.isLogining = true;
+            loginListener.isLoggingIn = true;
             HykbPlatform.login(loginListener);
-            while (loginListener.isLogining)
+            while (loginListener.isLoggingIn)
             {
                 yield return null;
             }
@@ -686,7 +686,7 @@ public class GameStateController : MonoBehaviour
                     // A banned player gets only a close button, and checkBanOK is never set.
                     // Leaving the room runs while the dialog is showing.
                     errorDialog.Show(banDescription, null, "关闭游戏", (y) => Application.Quit());
-                    if (NetworkManager.TryGetCurrentRoom(out var room))
+                    if (NetworkManager.TryGetCurrentRoom(out _))
                     {
                         yield return NetworkManager.LeaveRoom(null);
                     }
@@ -885,7 +885,7 @@ public class GameStateController : MonoBehaviour
                     // room's first message even when the stage came before (asked on returning to
                     // the room). The screen does not switch using a stale state.
                     messageDirty = false;
-                    currentJson.Remove(room.RoomInfo.Id);
+                    latestStates.Remove(room.RoomInfo.Id);
                     yield return NetworkManager.SendToServer(NetworkCommand.GetCurrentStage.Get(), 3, errorDialog);
                     while (!messageDirty)
                     {
@@ -1066,10 +1066,10 @@ public class GameStateController : MonoBehaviour
 
         // The global Random state is saved and restored, so the seeded pick does not disturb other
         // random users. The same seed always gives the same fallback image on every client.
-        UnityEngine.Random.State didState = UnityEngine.Random.state;
+        UnityEngine.Random.State savedState = UnityEngine.Random.state;
         UnityEngine.Random.InitState(seed);
         int randomIndex = UnityEngine.Random.Range(0, fallbackTextures.Length);
-        UnityEngine.Random.state = didState;
+        UnityEngine.Random.state = savedState;
 
         yield return paintView.RestoreDataIntoRTAsync(fallbackTextures[randomIndex], rt);
     }
@@ -1100,7 +1100,7 @@ public class GameStateController : MonoBehaviour
                 return null;
             }
 
-            return cachedRewindPaints.TryGetValue(playerID, out var rT) ? rT : null;
+            return cachedRewindPaints.TryGetValue(playerID, out var rt) ? rt : null;
         }
     }
 
@@ -1119,45 +1119,45 @@ public class GameStateController : MonoBehaviour
         return fallbackRT;
     }
 
-    public event System.Action<Dictionary<string, GameStateJson.PaintCache>> onLostPaintsFounded;
+    public event System.Action<Dictionary<string, GameStateJson.PaintCache>> onLostPaintsFound;
 
     /// <summary>
     /// 保证回退画板缓存存在方法
     /// </summary>
-    public IEnumerator MakeSureRewindCacheExist(List<string> playerID)
+    public IEnumerator MakeSureRewindCacheExist(List<string> playerIDs)
     {
         // Players who already have a cache are removed with swap-back, so the caller's list order
         // changes and the list is left holding only the missing ids.
-        for (int i = 0; i < playerID.Count; i++)
+        for (int i = 0; i < playerIDs.Count; i++)
         {
-            var playerId = playerID[i];
+            var playerId = playerIDs[i];
             if (playerId != null && cachedRewindPaints.ContainsKey(playerId))
             {
-                playerID.RemoveAtSwapBack(i);
+                playerIDs.RemoveAtSwapBack(i);
                 i--;
             }
         }
 
-        if (playerID.Count == 0)
+        if (playerIDs.Count == 0)
         {
             yield break;
         }
 
-        Debug.Log($"需要补{playerID.Count}幅画");
+        Debug.Log($"需要补{playerIDs.Count}幅画");
 
         bool succeed = false;
         Dictionary<string, GameStateJson.PaintCache> caches = null;
         // The handler is attached before sending, so a reply that comes back quickly is not
         // missed. If the send fails the wait is skipped, because the reply might never come.
-        onLostPaintsFounded += (dict) => caches = dict;
+        onLostPaintsFound += (dict) => caches = dict;
         yield return NetworkManager.SendToServer(
-            NetworkCommand.FetchPaintCache.Get(playerID), 0, null,
+            NetworkCommand.FetchPaintCache.Get(playerIDs), 0, null,
             _ => { succeed = true; });
 
         if (!succeed)
         {
             SimpleAlertView.Show(2, "部分画作数据丢失");
-            onLostPaintsFounded = null;
+            onLostPaintsFound = null;
             yield break;
         }
 
@@ -1182,7 +1182,7 @@ public class GameStateController : MonoBehaviour
         }
 
         caches = null;
-        onLostPaintsFounded = null;
+        onLostPaintsFound = null;
     }
 
     /// <summary>
@@ -1190,19 +1190,19 @@ public class GameStateController : MonoBehaviour
     /// </summary>
     class HYKBDrawGameInitListener : HykbInitListener
     {
-        public bool isInitiating = false;
+        public bool isInitializing = false;
         public int initErrorCode;
         public string initErrorMessage;
 
         public override void OnInitSuccess(HykbUser user)
         {
-            isInitiating = false;
+            isInitializing = false;
             initErrorCode = 0;
         }
 
         public override void OnInitError(int code, string message)
         {
-            isInitiating = false;
+            isInitializing = false;
             initErrorCode = code;
             initErrorMessage = message;
         }
@@ -1222,12 +1222,12 @@ public class GameStateController : MonoBehaviour
 
     class HYKBDrawGameLoginListener : HykbLoginListener
     {
-        public bool isLogining = false;
+        public bool isLoggingIn = false;
         public int loginErrorCode = 0;
 
         public override void OnLoginFinished(bool login, int code, HykbUser user)
         {
-            isLogining = false;
+            isLoggingIn = false;
             // A failed login keeps the SDK code, so 0 always means success.
             loginErrorCode = login ? 0 : code;
         }

@@ -98,13 +98,13 @@ public class PaintAlert : MonoBehaviour
                 canvasGroup.DOKill();
                 transform.DOKill();
                 canvasGroup.DOFade(0, 0.25f).SetDelay(0.2f);
-                transform.DOMoveX(1000, 0.5f).SetEase(Ease.InFlash).OnComplete((() =>
+                transform.DOMoveX(1000, 0.5f).SetEase(Ease.InFlash).OnComplete(() =>
                 {
                     if (gameObject != null)
                     {
                         gameObject.SetActive(false);
                     }
-                }));
+                });
             }
         }
     }
@@ -117,7 +117,7 @@ public class PaintAlert : MonoBehaviour
         float t = (float) (NetworkManager.GetCurrentServerUTC() - startServerUTC.Value).TotalSeconds;
         t = Mathf.Clamp(t, 0, duration);
         float remain = duration - t;
-        progressBar.fillAmount = (remain) / duration;
+        progressBar.fillAmount = remain / duration;
         return t >= duration;
     }
 }

@@ -114,7 +114,7 @@ public class PaintAnswerView : FadeableView
         currentRound = round;
         // A default (unset) confirm state is treated the same as an online player who handed in a
         // blank drawing.
-        if (state == GameStateJson.eConfirmState.NullOnLine || state == default(GameStateJson.eConfirmState))
+        if (state == GameStateJson.eConfirmState.NullOnLine || state == GameStateJson.eConfirmState.None)
         {
             fromUserText.text =
                 $"<size=40><color=#BABABA>来自</color></size><br>{UserInfo.GetPlayerName(fromUser)}<br><size=40><color=#BABABA>交的白卷</color></size>";
@@ -188,7 +188,7 @@ public class PaintAnswerView : FadeableView
         t = Mathf.Clamp(t, 0, totalDuration);
         float remain = totalDuration - t;
         // Same clamp as the alert: the fill runs from 1 at start down to 0 at the deadline.
-        remainTimeSlider.fillAmount = (remain) / totalDuration;
+        remainTimeSlider.fillAmount = remain / totalDuration;
     }
 
     void DisposeCacheData()
@@ -221,9 +221,8 @@ public class PaintAnswerView : FadeableView
                     new Vector2(0, inputArea.height),
                     Camera.main,
                     out var localPoint);
-                var y = localPoint.y;
                 paintPart.DOFade(0, 0.25f);
-                answerPart.DOAnchorPosY(y + 18, 0.25f).SetEase(Ease.OutBounce);
+                answerPart.DOAnchorPosY(localPoint.y + 18, 0.25f).SetEase(Ease.OutBounce);
             }
             else
             {

@@ -115,10 +115,10 @@ public class PaintCanvas : FadeableView
         this.paintDuration = duration;
         this.currentRound = round;
         confirmed = false;
-        var localServerUTIDelta = NetworkManager.GetCurrentServerUTC() - startTime;
+        var sinceStart = NetworkManager.GetCurrentServerUTC() - startTime;
         // The prompt alert is only shown when the round began less than 10 s ago by server time,
         // so a player who joins late does not get the intro.
-        if (localServerUTIDelta.TotalSeconds < 10)
+        if (sinceStart.TotalSeconds < 10)
         {
             alertView.Show(round, question, startTime, 3f);
         }
@@ -177,9 +177,9 @@ public class PaintCanvas : FadeableView
 
     public override IEnumerator FadeOut(float delay, float duration, bool disableEventSystem)
     {
-        if (TeldaVel.DrawingAndColoring.Logic.GameManager.instance != null)
+        if (GameManager.instance != null)
         {
-            TeldaVel.DrawingAndColoring.Logic.GameManager.instance.CleanCurrentShapeScreen();
+            GameManager.instance.CleanCurrentShapeScreen();
         }
         waitingView.Hide();
         alertView.Hide();

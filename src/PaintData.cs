@@ -56,20 +56,20 @@ public struct Float3ToUShortJob : IJobParallelFor
     /// <summary>
     /// One byte step is 10/255, about 0.039 units.
     /// </summary>
-    private const float divided = 10f / 255;
+    private const float step = 10f / 255;
 
     public void Execute(int index)
     {
         // 将 float3 转换为 int2
         float3 f = input[index];
         // For example x = 0 gives (0+5)/0.0392 = 127.5, truncated to 127.
-        int2 i = (int2)((f.xy + new float2(5, 5)) / divided);
+        int2 quantized = (int2)((f.xy + new float2(5, 5)) / step);
 
         // 限制范围 (0, 255)
-        i = math.clamp(i, new int2(0, 0), new int2(255, 255));
+        quantized = math.clamp(quantized, new int2(0, 0), new int2(255, 255));
         output[index] = new CompressedCoordinate { 
-            x = (byte)i.x,
-            y = (byte)i.y
+            x = (byte)quantized.x,
+            y = (byte)quantized.y
         };
     }
 }
@@ -83,13 +83,13 @@ public struct UShortToFloat3Job : IJobParallelFor
     [ReadOnly] public NativeArray<CompressedCoordinate> input; // 输入数组
     [WriteOnly] public NativeArray<float3> output; // 输出数组
 
-    private const float divided = 10f / 255;
+    private const float step = 10f / 255;
 
     public void Execute(int index)
     {
         // 将 int2 转换为 float3
-        CompressedCoordinate i = input[index];
-        float3 f = new float3(i.x, i.y, 0) * divided - new float3(5, 5, 0);
+        CompressedCoordinate coord = input[index];
+        float3 f = new float3(coord.x, coord.y, 0) * step - new float3(5, 5, 0);
         output[index] = f;
     }
 }
@@ -153,15 +153,15 @@ public struct PaintData : System.IDisposable
             lastStartIdx += posCnt;
         }
 
-        NativeArray<float3> poss = new NativeArray<float3>(lastStartIdx, Allocator.TempJob);
+        NativeArray<float3> floatPositions = new NativeArray<float3>(lastStartIdx, Allocator.TempJob);
         // float3 and Vector3 have the same layout, so GetPositions can write straight into the job
         // input.
-        NativeArray<Vector3> vectors = poss.Reinterpret<Vector3>();
+        NativeArray<Vector3> vectors = floatPositions.Reinterpret<Vector3>();
         for (int rendIdx = renderersIndex; rendIdx < end; ++rendIdx)
         {
             LineData data = lineData[rendIdx - renderersIndex];
             renderers[rendIdx].GetPositions(vectors.Slice(
-                (int)data.startIndex, (int)data.count
+                data.startIndex, data.count
             ));
         }
 
@@ -169,13 +169,13 @@ public struct PaintData : System.IDisposable
 
         Float3ToUShortJob job = new Float3ToUShortJob
         {
-            input = poss,
+            input = floatPositions,
             output = positions // 压缩后的坐标列表
         };
         JobHandle handle = job.Schedule(lastStartIdx, 100);
-        // Completed at once because poss is disposed on the next line.
+        // Completed at once because floatPositions is disposed on the next line.
         handle.Complete();
-        poss.Dispose();
+        floatPositions.Dispose();
     }
 
     public int GetRequiredLineCount()
@@ -196,7 +196,7 @@ public struct PaintData : System.IDisposable
             return;
         }
 
-        NativeArray<float3> poss = new NativeArray<float3>(positions.Length, Allocator.TempJob);
+        NativeArray<float3> floatPositions = new NativeArray<float3>(positions.Length, Allocator.TempJob);
 
         var materialDict = DictionaryPool<int, Material>.Get();
         try
@@ -205,7 +205,7 @@ public struct PaintData : System.IDisposable
             UShortToFloat3Job job = new UShortToFloat3Job
             {
                 input = positions,
-                output = poss
+                output = floatPositions
             };
 
             // 调度 Job
@@ -219,7 +219,7 @@ public struct PaintData : System.IDisposable
                 materialDict.Add(p.Value, p.Key);
             }
 
-            NativeArray<Vector3> vectors = poss.Reinterpret<Vector3>();
+            NativeArray<Vector3> vectors = floatPositions.Reinterpret<Vector3>();
             for (int idx = 0; idx < lineRenderers.Count; ++idx)
             {
                 LineRenderer renderer = lineRenderers[idx];
@@ -231,8 +231,8 @@ public struct PaintData : System.IDisposable
 
                 renderer.startWidth = renderer.endWidth = data.WidthFloat;
                 renderer.startColor = renderer.endColor = data.LineColor;
-                NativeSlice<Vector3> subSlice = vectors.Slice((int)data.startIndex, (int)data.count);
-                renderer.positionCount = (int)data.count;
+                NativeSlice<Vector3> subSlice = vectors.Slice(data.startIndex, data.count);
+                renderer.positionCount = data.count;
                 renderer.SetPositions(subSlice);
             }
         }
@@ -242,7 +242,7 @@ public struct PaintData : System.IDisposable
         }
         finally
         {
-            poss.Dispose();
+            floatPositions.Dispose();
             DictionaryPool<int, Material>.Release(materialDict);
         }
     }
@@ -291,9 +291,9 @@ public struct PaintData : System.IDisposable
         );
     }
 
-    public void FromJson(string j, Allocator allocator)
+    public void FromJson(string json, Allocator allocator)
     {
-        if (string.IsNullOrEmpty(j))
+        if (string.IsNullOrEmpty(json))
         {
             lineData = new NativeArray<LineData>(0, allocator, NativeArrayOptions.ClearMemory);
             positions = new NativeArray<CompressedCoordinate>(0, allocator, NativeArrayOptions.ClearMemory);
@@ -301,25 +301,25 @@ public struct PaintData : System.IDisposable
         }
         try
         {
-            byte[] encoding = Convert.FromBase64String(j);
-            NativeArray<int> countArr = FetchArrayFromByteArray<int>(encoding, 0, sizeOfInt, Allocator.Temp);
+            byte[] bytes = Convert.FromBase64String(json);
+            NativeArray<int> countArr = FetchArrayFromByteArray<int>(bytes, 0, sizeOfInt, Allocator.Temp);
             int count = countArr[0];
             countArr.Dispose();
             // checked so that a huge count read from the payload throws instead of wrapping.
             int lineBytes = checked(sizeOfLineData * count);
-            lineData = FetchArrayFromByteArray<LineData>(encoding, sizeOfInt, lineBytes, allocator);
+            lineData = FetchArrayFromByteArray<LineData>(bytes, sizeOfInt, lineBytes, allocator);
             int posOffset = checked(sizeOfInt + lineBytes);
-            positions = FetchArrayFromByteArray<CompressedCoordinate>(encoding,
-                posOffset, encoding.Length - posOffset, allocator
+            positions = FetchArrayFromByteArray<CompressedCoordinate>(bytes,
+                posOffset, bytes.Length - posOffset, allocator
             );
             for (int idx = 0; idx < lineData.Length; ++idx)
             {
                 LineData data = lineData[idx];
                 // Each line's range must fit inside positions so that SetLine slices stay in
                 // bounds.
-                if ((int)data.startIndex + (int)data.count > positions.Length)
+                if (data.startIndex + data.count > positions.Length)
                 {
-                    throw new ArgumentOutOfRangeException(nameof(j));
+                    throw new ArgumentOutOfRangeException(nameof(json));
                 }
             }
         }
@@ -341,13 +341,13 @@ public struct PaintData : System.IDisposable
         }
     }
 
-    unsafe static void CopyArrayIntoByteArray<T>(NativeArray<T> encoding, int offset) where T : struct
+    unsafe static void CopyArrayIntoByteArray<T>(NativeArray<T> source, int offset) where T : struct
     {
-        byte* p0 = (byte*)encoding.GetUnsafePtr();
-        int len = encoding.Length * UnsafeUtility.SizeOf<T>();
+        byte* sourcePtr = (byte*)source.GetUnsafePtr();
+        int len = source.Length * UnsafeUtility.SizeOf<T>();
         fixed (byte* dst = byteBuffer)
         {
-            UnsafeUtility.MemCpy(dst + offset, p0, len);
+            UnsafeUtility.MemCpy(dst + offset, sourcePtr, len);
         }
     }
 

@@ -151,17 +151,17 @@ public class PaintView : FadeableView
     {
         Transform drawTarget = root.GetChild(0);
 
-        using (CollectionPool<List<LineRenderer>, LineRenderer>.Get(out var oldList))
+        using (CollectionPool<List<LineRenderer>, LineRenderer>.Get(out var drawnLines))
         {
             MakeSureLineDictIsReady();
-            drawTarget.GetComponentsInChildren(oldList);
+            drawTarget.GetComponentsInChildren(drawnLines);
             // Strokes with no points are dropped first, so they take no space in any chunk; i is
             // stepped back after each removal so the next entry is not skipped.
-            for (int i = 0; i < oldList.Count; i++)
+            for (int i = 0; i < drawnLines.Count; i++)
             {
-                if (oldList[i].positionCount < 1)
+                if (drawnLines[i].positionCount < 1)
                 {
-                    oldList.RemoveAt(i);
+                    drawnLines.RemoveAt(i);
                     i -= 1;
                 }
             }
@@ -176,9 +176,9 @@ public class PaintView : FadeableView
 
             // When a line would push a chunk past 500, the chunk is closed with that line included
             // (count is bumped first), so one chunk can exceed 500 by up to one line.
-            for (int i = 0; i < oldList.Count; i++)
+            for (int i = 0; i < drawnLines.Count; i++)
             {
-                LineRenderer line = oldList[i];
+                LineRenderer line = drawnLines[i];
                 int size = data.EstimateLineDataSize(line);
                 if (sizeCounter + size <= 500)
                 {
@@ -189,7 +189,7 @@ public class PaintView : FadeableView
                 {
                     sizeCounter = 0;
                     count += 1;
-                    data.LoadFromLines(lineDict, oldList, startIndex, count, allocator);
+                    data.LoadFromLines(lineDict, drawnLines, startIndex, count, allocator);
                     count = 0;
                     // The next chunk starts after the line that closed this one; sizeCounter
                     // restarts at 0 rather than counting any carried line.
@@ -203,7 +203,7 @@ public class PaintView : FadeableView
             // has estimated size 0, nothing more is added.
             if (sizeCounter > 0)
             {
-                data.LoadFromLines(lineDict, oldList, startIndex, count, allocator);
+                data.LoadFromLines(lineDict, drawnLines, startIndex, count, allocator);
                 buffer.Add(data);
             }
         }
@@ -286,10 +286,10 @@ public class PaintView : FadeableView
     /// Renders a saved Sprite into targetRT through fallback2DRenderer, which stays enabled only
     /// for the render.
     /// </summary>
-    public IEnumerator RestoreDataIntoRTAsync(Sprite texture, RenderTexture targetRT)
+    public IEnumerator RestoreDataIntoRTAsync(Sprite sprite, RenderTexture targetRT)
     {
         fallback2DRenderer.enabled = true;
-        fallback2DRenderer.sprite = texture;
+        fallback2DRenderer.sprite = sprite;
         yield return null;
         RenderTexture prevRT = screenShotCamera.targetTexture;
         screenShotCamera.targetTexture = targetRT;
