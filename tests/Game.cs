@@ -22,6 +22,10 @@ public sealed class Game
     public GameStateController Controller { get; private set; }
     public ErrorDialog Dialog => Controller.errorDialog;
 
+    // The frame loop runs on a test's pool thread for the whole test, where Unity has a main thread
+    // of its own; enough workers are kept that the game's web requests start at once.
+    static Game() => ThreadPool.SetMinThreads(16, 16);
+
     /// <summary>
     /// A fresh scene with fresh services; the player's PlayerPrefs are kept unless cleared, and the
     /// room server's rooms and players when <paramref name="keepRooms"/> (a restart of the game).
